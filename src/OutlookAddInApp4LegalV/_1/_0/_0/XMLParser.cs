@@ -1,0 +1,535 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml;
+
+namespace OutlookAddInApp4LegalV._1._0._0
+{
+    /// <summary>
+    /// Writes the add-in's settings files with fixed element names and reads or changes single
+    /// values in them by tag name. The element names are the lookup keys for ReadTextNode and
+    /// ChangeXmlNode, so renaming one, or adding a second element with the same name, changes which
+    /// value those methods find.
+    /// </summary>
+    class XMLParser
+    {
+        #region XMLConfigFile methods
+
+        /// <summary>
+        /// Writes a fresh setup file, overwriting any existing one, so all stored values return to
+        /// these defaults. Failures are logged and swallowed; the caller cannot tell whether the
+        /// file was written.
+        /// </summary>
+        public static void CreateXMLConfig(string pathConfigFile
+                                           , string urlApp4Legal
+                                           , string pathAttachmentsTemporaryDirectory
+                                           , string pathLogFile
+                                           , string sizeLogFile)
+        {
+            CLogger.WriteLog(ELogLevel.INFO, "CreateXMLConfig method (XMLParser Class) - Begin");
+            //Create a new xml file
+            try
+            {
+                // XmlDocument.Save does not create missing folders, so the directory is made
+                // first.
+                if (!Directory.Exists(Path.GetDirectoryName(pathConfigFile)))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(pathConfigFile));
+                }
+                //Create Document
+                XmlDocument xmlDoc = new XmlDocument();
+                //Create and insert Declaration Node
+                XmlNode declarationNode = xmlDoc.CreateXmlDeclaration("1.0", "UTF-8", null);
+                xmlDoc.AppendChild(declarationNode);
+
+                //Create and insert Root node
+                XmlNode angularSetupNode = xmlDoc.CreateElement("App4LegalSetup");
+                xmlDoc.AppendChild(angularSetupNode);
+
+                //Create and insert App4LegalURL node
+                XmlNode UrlNode = xmlDoc.CreateElement("App4LegalURL");
+                UrlNode.AppendChild(xmlDoc.CreateTextNode(urlApp4Legal));
+                angularSetupNode.AppendChild(UrlNode);
+
+                // for updation in the ota  add the new node 
+                XmlNode otaUpdateUrl = xmlDoc.CreateElement("OTAUpdateUrl");
+                // Every element is written, even when empty, because ChangeXmlNode only changes
+                // elements that already exist. An element left out here cannot be set later
+                // through ChangeXmlNode.
+                otaUpdateUrl.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(otaUpdateUrl);
+                //Create and insert AttachmentsTemporaryDirectoryPath node
+                XmlNode attachmentsTemporaryDirectoryPathNode = xmlDoc.CreateElement("AttachmentsTemporaryDirectoryPath");
+                attachmentsTemporaryDirectoryPathNode.AppendChild(xmlDoc.CreateTextNode(pathAttachmentsTemporaryDirectory));
+                angularSetupNode.AppendChild(attachmentsTemporaryDirectoryPathNode);
+
+                //Create and insert App4LegalLogfile node
+                XmlNode app4LegalLogFile = xmlDoc.CreateElement("App4LegalLogFile");
+                //Create and insert App4LegalLogfilePath child of App4LegalLogFile node
+                XmlNode app4LegalLogFileNode = xmlDoc.CreateElement("App4LegalLogFilePath");
+                app4LegalLogFileNode.AppendChild(xmlDoc.CreateTextNode(pathLogFile));
+                app4LegalLogFile.AppendChild(app4LegalLogFileNode);
+                angularSetupNode.AppendChild(app4LegalLogFile);
+                //Create and insert FTP node
+                XmlNode FTPNode = xmlDoc.CreateElement("FTP");
+                FTPNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(FTPNode);
+                //Create and insert FTPU node
+                XmlNode FTPU = xmlDoc.CreateElement("FTPU");
+                FTPU.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(FTPU);
+                //Create and insert FTPState node
+                XmlNode FTPStateNode = xmlDoc.CreateElement("FTPState");
+                FTPStateNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(FTPStateNode);
+                //Create and insert FTPPNode
+                XmlNode FTPPNode = xmlDoc.CreateElement("FTPP");
+                FTPPNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(FTPPNode);
+                //Create and insert OTANode
+                XmlNode OTAStatusNode = xmlDoc.CreateElement("OTAStatus");
+                // Values are kept as text, so these defaults are the literal strings "0", "no" and
+                // "light"; ReadTextNode hands them back unchanged.
+                OTAStatusNode.AppendChild(xmlDoc.CreateTextNode("0"));
+                angularSetupNode.AppendChild(OTAStatusNode);
+                //Create and insert reactApp
+                XmlNode reactApp = xmlDoc.CreateElement("reactApp");
+                reactApp.AppendChild(xmlDoc.CreateTextNode("0"));
+                angularSetupNode.AppendChild(reactApp);
+                //Create and insert includeEmailHeaderAndTimeStamp
+                XmlNode includeEmailHeaderAndTimeStamp = xmlDoc.CreateElement("includeEmailHeaderAndTimeStamp");
+                includeEmailHeaderAndTimeStamp.AppendChild(xmlDoc.CreateTextNode("no"));
+                angularSetupNode.AppendChild(includeEmailHeaderAndTimeStamp);
+                //includeEmailAttachmentInAutomatedRules
+                XmlNode includeEmailAttachmentInAutomatedRules = xmlDoc.CreateElement("includeEmailAttachmentInAutomatedRules");
+                includeEmailAttachmentInAutomatedRules.AppendChild(xmlDoc.CreateTextNode("no"));
+                angularSetupNode.AppendChild(includeEmailAttachmentInAutomatedRules);
+                ////outlookTheme
+                XmlNode outlookTheme = xmlDoc.CreateElement("outlookTheme");
+                outlookTheme.AppendChild(xmlDoc.CreateTextNode("light"));
+                angularSetupNode.AppendChild(outlookTheme);
+                ////themeVersion
+                XmlNode themeVersion = xmlDoc.CreateElement("themeVersion");
+                themeVersion.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(themeVersion);
+                ////themeObj
+                XmlNode themeObj = xmlDoc.CreateElement("themeObj");
+                themeObj.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(themeObj);
+                //Create and insert saved-timer node
+                XmlNode savedTimer = xmlDoc.CreateElement("saved-timer");
+                savedTimer.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(savedTimer);
+                //Create and insert SelectedLanguage node
+                XmlNode SelectedLanguage = xmlDoc.CreateElement("SelectedLanguage");
+                SelectedLanguage.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(SelectedLanguage);
+
+                XmlNode webView2Rendering = xmlDoc.CreateElement("webView2Rendering");
+                webView2Rendering.AppendChild(xmlDoc.CreateTextNode("no"));
+                angularSetupNode.AppendChild(webView2Rendering);
+
+                XmlNode HostedAppURLNode = xmlDoc.CreateElement("HostedAppURL");
+                HostedAppURLNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(HostedAppURLNode);
+
+                XmlNode ImageFormat = xmlDoc.CreateElement("ImageFormat");
+                ImageFormat.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(ImageFormat);
+
+
+                //Finally save it
+                xmlDoc.Save(pathConfigFile);
+            }
+            catch (Exception ex)
+            {
+                CLogger.WriteLog(ELogLevel.ERROR, "CreateXMLConfig method (XMLParser Class) - Exception:" + ex.Message);
+            }
+            CLogger.WriteLog(ELogLevel.INFO, "CreateXMLConfig method (XMLParser Class) - End");
+        }
+        /// <summary>
+        /// Rebuilds the setup file from scratch, carrying over only the URL, the attachments path,
+        /// the log file path and the four FTP values. Every other element that CreateXMLConfig
+        /// writes, such as OTAUpdateUrl, OTAStatus, reactApp, the theme, language and rendering
+        /// values, is absent from the new file. There is no try/catch here, so a directory or save
+        /// failure reaches the caller.
+        /// </summary>
+        public static void UpdateXMLConfig()
+        {
+            
+            if (!Directory.Exists(Path.GetDirectoryName(ThisAddIn.pathConfigFile)))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(ThisAddIn.pathConfigFile));
+            }
+            //Create Document
+            XmlDocument xmlDoc = new XmlDocument();
+            //Create and insert Declaration Node
+            XmlNode declarationNode = xmlDoc.CreateXmlDeclaration("1.0", "UTF-8", null);
+            xmlDoc.AppendChild(declarationNode);
+
+            //Create and insert Root node
+            XmlNode angularSetupNode = xmlDoc.CreateElement("App4LegalSetup");
+            xmlDoc.AppendChild(angularSetupNode);
+
+            //Create and insert App4LegalURL node
+            XmlNode UrlNode = xmlDoc.CreateElement("App4LegalURL");
+            // Each ReadTextNode call loads the file from disk again, so every value must be read
+            // before the Save at the end overwrites it. If the file does not exist yet, each read
+            // gives an empty string and the new file holds empty values.
+            UrlNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false)));
+            angularSetupNode.AppendChild(UrlNode);
+            //Create and insert AttachmentsTemporaryDirectoryPath node
+            XmlNode attachmentsTemporaryDirectoryPathNode = xmlDoc.CreateElement("AttachmentsTemporaryDirectoryPath");
+            attachmentsTemporaryDirectoryPathNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false)));
+            angularSetupNode.AppendChild(attachmentsTemporaryDirectoryPathNode);
+
+            //Create and insert App4LegalLogfile node
+            XmlNode app4LegalLogFile = xmlDoc.CreateElement("App4LegalLogFile");
+            //Create and insert App4LegalLogfilePath child of App4LegalLogFile node
+            XmlNode app4LegalLogFileNode = xmlDoc.CreateElement("App4LegalLogFilePath");
+            // GetElementsByTagName searches the whole document, so the nested log path is found
+            // without naming its App4LegalLogFile parent.
+            app4LegalLogFileNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalLogFilePath", false)));
+            app4LegalLogFile.AppendChild(app4LegalLogFileNode);
+            angularSetupNode.AppendChild(app4LegalLogFile);
+            //Create and insert FTP node
+            XmlNode FTPNode = xmlDoc.CreateElement("FTP");
+            FTPNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "FTP", false)));
+            angularSetupNode.AppendChild(FTPNode);
+            //Create and insert FTPU node
+            XmlNode FTPU = xmlDoc.CreateElement("FTPU");
+            FTPU.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "FTPU", false)));
+            angularSetupNode.AppendChild(FTPU);
+            //Create and insert FTPState node
+            XmlNode FTPStateNode = xmlDoc.CreateElement("FTPState");
+            FTPStateNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "FTPState", false)));
+            angularSetupNode.AppendChild(FTPStateNode);
+            //Create and insert FTPPNode
+            XmlNode FTPPNode = xmlDoc.CreateElement("FTPP");
+            FTPPNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "FTPP", false)));
+            angularSetupNode.AppendChild(FTPPNode);
+
+            //Finally save it
+            xmlDoc.Save(ThisAddIn.pathConfigFile);
+        }
+        #endregion
+        #region XMLFile methods
+
+        /// <summary>
+        /// Writes an empty login file, overwriting any existing one. Unlike CreateXMLConfig it does
+        /// not create the directory, so the folder of pathXMLFile must already exist; otherwise the
+        /// save fails and is only logged.
+        /// </summary>
+        public static void CreateXMLFile(string pathXMLFile)
+        {
+            CLogger.WriteLog(ELogLevel.INFO, "CreateXMLFile method (XMLParser Class) - Begin");
+            //Create a new xml file
+            try
+            {
+                //Create Document
+                XmlDocument xmlDoc = new XmlDocument();
+                //Create and insert Declaration Node
+                XmlNode declarationNode = xmlDoc.CreateXmlDeclaration("1.0", "UTF-8", null);
+                xmlDoc.AppendChild(declarationNode);
+
+                //Create and insert Root node
+                XmlNode angularLoginNode = xmlDoc.CreateElement("App4LegalLogin");
+                xmlDoc.AppendChild(angularLoginNode);
+
+                //Create and insert App4LegalLoginUserID node
+                XmlNode App4LegalLoginUserIDNode = xmlDoc.CreateElement("App4LegalLoginUserID");
+                App4LegalLoginUserIDNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularLoginNode.AppendChild(App4LegalLoginUserIDNode);
+                //Create and insert App4LegalKey node
+                XmlNode App4LegalKeyNode = xmlDoc.CreateElement("App4LegalKey");
+                App4LegalKeyNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularLoginNode.AppendChild(App4LegalKeyNode);
+                //Finally save it
+                xmlDoc.Save(pathXMLFile);
+            }
+            catch (Exception ex)
+            {
+                CLogger.WriteLog(ELogLevel.ERROR, "CreateXMLFile method (XMLParser Class) - Exception:" + ex.Message);
+            }
+            CLogger.WriteLog(ELogLevel.INFO, "CreateXMLFile method (XMLParser Class) - End");
+        }
+
+        #endregion
+
+        #region Outlook versions
+
+        /// <summary>
+        /// Writes the Outlook version file at ThisAddIn.OutlookVerPath, overwriting any existing
+        /// one. Its root is "OTA", the same as the versions file, so the two are told apart only by
+        /// path. Exceptions are logged with their full text, and no begin or end entries are
+        /// written.
+        /// </summary>
+        public static void CreateXMLOutlookVersion()
+        {
+            try
+            {
+                if (!Directory.Exists(Path.GetDirectoryName(ThisAddIn.OutlookVerPath)))
+                { 
+                    Directory.CreateDirectory(Path.GetDirectoryName(ThisAddIn.OutlookVerPath));
+                }
+                //Create Document
+                XmlDocument xmlDoc = new XmlDocument();
+                //Create and insert Declaration Node
+                XmlNode declarationNode = xmlDoc.CreateXmlDeclaration("1.0", "UTF-8", null);
+                xmlDoc.AppendChild(declarationNode);
+
+                //Create and insert Root node
+                XmlNode angularLoginNode = xmlDoc.CreateElement("OTA");
+                xmlDoc.AppendChild(angularLoginNode);
+
+                //Create and insert OutlookVersion node
+                XmlNode OutlookVersionNode = xmlDoc.CreateElement("OutlookVersion");
+                OutlookVersionNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularLoginNode.AppendChild(OutlookVersionNode);
+
+                // Save replaces the whole file, so a version stored earlier is cleared to empty.
+                xmlDoc.Save(ThisAddIn.OutlookVerPath);
+            }
+            catch (Exception ex)
+            {
+                CLogger.WriteLog(ELogLevel.ERROR, "AdvConfig-File failed to load" + ex?.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Writes the versions file at ThisAddIn.Versions with empty organization, product, OTA and
+        /// API version values, overwriting any existing one. Exceptions are logged with their full
+        /// text.
+        /// </summary>
+        public static void CreateXMLVersions()
+        {
+            try
+            {
+                if (!Directory.Exists(Path.GetDirectoryName(ThisAddIn.Versions)))
+                { 
+                    Directory.CreateDirectory(Path.GetDirectoryName(ThisAddIn.Versions));
+                }
+                //Create Document
+                XmlDocument xmlDoc = new XmlDocument();
+                //Create and insert Declaration Node
+                XmlNode declarationNode = xmlDoc.CreateXmlDeclaration("1.0", "UTF-8", null);
+                xmlDoc.AppendChild(declarationNode);
+                
+
+                //Create and insert Root node
+                XmlNode angularLoginNode = xmlDoc.CreateElement("OTA");
+                xmlDoc.AppendChild(angularLoginNode);
+
+                //Create and insert OrganizationName node
+                XmlNode OutlookVersionNode = xmlDoc.CreateElement("OrganizationName");
+                OutlookVersionNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularLoginNode.AppendChild(OutlookVersionNode);
+                
+               
+                XmlNode app4LegalversionNode = xmlDoc.CreateElement("App4legalVersion");
+                app4LegalversionNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularLoginNode.AppendChild(app4LegalversionNode);
+               
+
+                XmlNode otaVersionNode = xmlDoc.CreateElement("OTAVersion");
+                otaVersionNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularLoginNode.AppendChild(otaVersionNode);
+
+
+                XmlNode apiVersionNode = xmlDoc.CreateElement("apiVersion");
+                apiVersionNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularLoginNode.AppendChild(apiVersionNode);
+
+                xmlDoc.Save(ThisAddIn.Versions);
+            }
+            catch (Exception ex)
+            {
+                CLogger.WriteLog(ELogLevel.ERROR, "AdvConfig-File failed to load" + ex?.ToString());
+            }
+        }
+        #endregion
+
+        #region Login
+
+        /// <summary>
+        /// Writes the credentials file with empty Email and Password and InstanceType set to "1",
+        /// overwriting any existing one. The folder must already exist; a failed save is only
+        /// logged.
+        /// </summary>
+        public static void CreateXMLCredentails(string pathXMLCredentails)
+        {
+            CLogger.WriteLog(ELogLevel.INFO, "CreateXMLCredentails method (XMLParser Class) - Begin");
+            //Create a new xml file
+            try
+            {
+                //Create Document
+                XmlDocument xmlDoc = new XmlDocument();
+                //Create and insert Declaration Node
+                XmlNode declarationNode = xmlDoc.CreateXmlDeclaration("1.0", "UTF-8", null);
+                xmlDoc.AppendChild(declarationNode);
+
+                //Create and insert Root node
+                XmlNode angularLoginNode = xmlDoc.CreateElement("App4LegalCredentails");
+                xmlDoc.AppendChild(angularLoginNode);
+
+                //Create and insert Email node
+                XmlNode EmailNode = xmlDoc.CreateElement("Email");
+                EmailNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularLoginNode.AppendChild(EmailNode);
+                //Create and insert Password node
+                XmlNode PasswordNode = xmlDoc.CreateElement("Password");
+                PasswordNode.AppendChild(xmlDoc.CreateTextNode(""));
+                angularLoginNode.AppendChild(PasswordNode);
+                //Create and insert isOffice365Node node
+                XmlNode isOffice365Node = xmlDoc.CreateElement("InstanceType");
+                isOffice365Node.AppendChild(xmlDoc.CreateTextNode("1"));
+                angularLoginNode.AppendChild(isOffice365Node);
+                //Finally save it
+                xmlDoc.Save(pathXMLCredentails);
+            }
+            catch (Exception ex)
+            {
+                CLogger.WriteLog(ELogLevel.ERROR, "CreateXMLCredentails method (XMLParser Class) - Exception:" + ex.Message);
+            }
+            CLogger.WriteLog(ELogLevel.INFO, "CreateXMLCredentails method (XMLParser Class) - End");
+        }
+
+        #endregion
+
+        #region Fav setting
+
+        /// <summary>
+        /// Writes the rules file with a single empty rule1 element, overwriting any existing one.
+        /// The folder must already exist; a failed save is only logged.
+        /// </summary>
+        public static void CreateXMLSettingsApp(string pathXMLSettingsApp)
+        {
+            CLogger.WriteLog(ELogLevel.INFO, "CreateXMLSettingsApp method (XMLParser Class) - Begin");
+            //Create a new xml file
+            try
+            {
+                //Create Document
+                XmlDocument xmlDoc = new XmlDocument();
+                //Create and insert Declaration Node
+                XmlNode declarationNode = xmlDoc.CreateXmlDeclaration("1.0", "UTF-8", null);
+                xmlDoc.AppendChild(declarationNode);
+
+                //Create and insert Root node
+                XmlNode angularLoginNode = xmlDoc.CreateElement("rules");
+                xmlDoc.AppendChild(angularLoginNode);
+
+                //Create and insert rule1 node
+                XmlNode rule1Node = xmlDoc.CreateElement("rule1");
+                rule1Node.AppendChild(xmlDoc.CreateTextNode(""));
+                angularLoginNode.AppendChild(rule1Node);
+                //Finally save it
+                xmlDoc.Save(pathXMLSettingsApp);
+            }
+            catch (Exception ex)
+            {
+                CLogger.WriteLog(ELogLevel.ERROR, "CreateXMLSettingsApp method (XMLParser Class) - Exception:" + ex.Message);
+            }
+            CLogger.WriteLog(ELogLevel.INFO, "CreateXMLSettingsApp method (XMLParser Class) - End");
+        }
+        #endregion
+
+        #region handling XML Configurations
+
+        #region reading the xml config files
+
+        // read config file 
+        public static string ReadTextNode(string pathFile, string targetNode, bool Cipher = false)
+        {
+            string resultString = string.Empty;
+            try
+            {
+                //Create Document
+                XmlDocument xmlDoc = new XmlDocument();
+                if (File.Exists(pathFile))
+                {
+                    //Load the document
+                    xmlDoc.Load(pathFile);
+                    //Get the node from the xml document
+                    XmlNodeList nodeList = xmlDoc.GetElementsByTagName(targetNode);
+                    // Only the first element with this tag name is read, wherever it sits in the
+                    // tree. When no element matches, the indexer gives null and the method returns
+                    // null. A missing file returns the empty string instead.
+                    resultString = nodeList[0]?.InnerText;
+                    
+                    // The stored text passes through Encoding.Default, the system code page,
+                    // before Helpers.Unprotect and again afterwards. ChangeXmlNode uses the same
+                    // conversion around Helpers.Protect, and the two must stay matched or stored
+                    // values will no longer read back.
+                    if (Cipher)
+                    {
+                        // An empty value counts as unset and is returned as it is. This matches
+                        // ChangeXmlNode, which writes an empty string without protecting it.
+                        if (resultString != "")
+                        {
+                            resultString = Encoding.Default.GetString(Helpers.Unprotect(System.Text.Encoding.Default.GetBytes(resultString)));
+                        }
+                    }
+                    
+                }
+            }
+            catch (Exception ex)
+            {
+                // Errors are logged and swallowed; the caller gets resultString as it stood when
+                // the exception was thrown.
+                CLogger.WriteLog(ELogLevel.ERROR, "ReadTextNode method (XMLParser Class) - Exception:" + ex.Message.ToString());
+            }
+            return resultString;
+        }
+
+        //change the node value
+        public static void ChangeXmlNode(string pathFile, string targetNode, string targetNodeText, bool Cipher = false)
+        {
+            try
+            {
+                //Create Document
+                XmlDocument xmlDoc = new XmlDocument();
+                // A missing file is skipped without writing anything and without a log entry.
+                if (File.Exists(pathFile))
+                {
+                    //Load the document
+                    xmlDoc.Load(pathFile);
+                    //Get the node from the xml document
+                    XmlNodeList nodeList = xmlDoc.GetElementsByTagName(targetNode);
+                    byte[] result = null;
+                    //Is auto encryption activated?
+                    //Sets the desired node of the xml document
+                    if (Cipher)
+                    {
+                        // An empty value is stored as empty text rather than protected, so
+                        // ReadTextNode can tell an unset value from a protected one.
+                        if (targetNodeText != "")
+                        {
+                            result = Helpers.Protect(Encoding.Default.GetBytes(targetNodeText));
+                            nodeList[0].InnerText = Encoding.Default.GetString(result);
+                        }
+                        else
+                        {
+                            nodeList[0].InnerText = "";
+                        }
+                    }
+                    else
+                    {
+                        nodeList[0].InnerText = targetNodeText;
+                    }
+                    
+                    // Only the first matching element is changed; the whole document is then saved
+                    // back over the same path.
+                    xmlDoc.Save(pathFile);
+                }
+            }
+            catch (Exception ex)
+            {
+                CLogger.WriteLog(ELogLevel.ERROR, "ChangeXmlNode method (XMLParser Class) - Exception:" + ex.Message.ToString());
+            }
+
+        }
+        #endregion
+
+        #endregion
+    }
+}
