@@ -1,12 +1,7 @@
 using System;
-using App4legal.Helper;
 using App4legal.Model.Classes;
-using App4legal.ModelFactory.BLL;
-using App4legal.Modules.General;
 using Jacksonsoft;
 using Newtonsoft.Json;
-using OTAConfig;
-using OutlookAddInApp4LegalV._1._0._0.Helpers;
 using OutlookAddInApp4LegalV._1._0._0.Properties;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -117,7 +112,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 string errorMsg = string.Empty;
                 // When the user lacks permission, errorMsg receives the text shown in the warning
                 // window.
-                if (!Helpers.userHavePermission(jsondata, ref errorMsg))
+                if (!Helpers.userHavePermission(jsondata, out errorMsg))
                 {
                     e.Window.Cancel();
 
@@ -841,7 +836,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             /// </summary>
             public void MethodScriptSetNewApiKey(string newApiKey)
             {
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", newApiKey);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", newApiKey, true);
                 ThisAddIn.userKey = newApiKey;
             }
 

@@ -74,6 +74,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             this.panel2.Name = "panel2";
             this.panel2.Size = new System.Drawing.Size(634, 565);
             this.panel2.TabIndex = 14;
+            this.panel2.AllowDrop = true;
             this.panel2.DragDrop += new System.Windows.Forms.DragEventHandler(this.panel2_DragDrop);
             this.panel2.DragEnter += new System.Windows.Forms.DragEventHandler(this.panel2_DragEnter);
             this.panel2.DragLeave += new System.EventHandler(this.panel2_DragLeave);

@@ -14,7 +14,6 @@ using Microsoft.Office.Interop.Outlook;
 using System.Collections.Generic;
 using System.Web.Script.Serialization;
 using System.Net.NetworkInformation;
-using OutlookAddInApp4Legal;
 using A4O_MailItem_Class;
 using App4legal.Model.Classes;
 using Microsoft.CSharp;
@@ -645,7 +644,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                        "&country_id=" + CountryId + "&provider_group_id=" +
                         AssignedTeamId + "&user_id=" + AssignedMemberId +
                         "&arrivalDate=" + FiledonId + "&registrationDate=" + RegistrationDateId + "&registrationReference=" + RegistrationRefId +
-                        "&agentType=" + AgentVal + "&agentId=" + AgentNameId + "&filingNumber="+ FilingNbVal;
+                        "&agentType=" + AgentVal + "&agentId=" + AgentNameId + "&filingNumber="+ FilingNbVal + "&expiryDate=" + ExpiryDateId;
                     var results = Jacksonsoft.WaitWindow.Show(WorkerMethodbtnSave_Click, "Please wait.....");
                 }
                 else

@@ -42,6 +42,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             this.panel1.Size = new System.Drawing.Size(648, 428);
             this.panel1.TabIndex = 1;
             this.panel1.Text = "A4O";
+            this.panel1.AllowDrop = true;
+            this.panel1.DragDrop += new System.Windows.Forms.DragEventHandler(this.panel2_DragDrop);
+            this.panel1.DragEnter += new System.Windows.Forms.DragEventHandler(this.panel2_DragEnter);
+            this.panel1.DragLeave += new System.EventHandler(this.panel2_DragLeave);
+            this.panel1.MouseLeave += new System.EventHandler(this.panel2_MouseLeave);
             // 
             // webBrowser1
             // 

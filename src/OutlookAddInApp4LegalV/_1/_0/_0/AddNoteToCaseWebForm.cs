@@ -12,10 +12,8 @@ using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using OutlookAddInApp4LegalV._1._0._0;
-using OutlookAddInApp4LegalV._1._0._0.webAPIs;
 using Microsoft.Office.Interop.Outlook;
 using Newtonsoft.Json;
-using OutlookAddInApp4LegalV._1._0._0.windowsforms;
 using A4O_MailItem_Class;
 using Exception = System.Exception;
 using Action = System.Action;
@@ -409,7 +407,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     note = note.Replace("&", " and ").Replace("=", " equal ").Replace("?", "");
                 }
 
-                if (!ThisAddIn.userId.Equals(" ") && !ThisAddIn.userKey.Equals(" "))
+                if (!string.IsNullOrEmpty(ThisAddIn.userId) && !string.IsNullOrEmpty(ThisAddIn.userKey))
                 {
                     sendingfile();
                 }
@@ -696,11 +694,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             catch (Exception ex)
             {
+                this.Invoke((Action)(() =>
+                {
                 CLogger.WriteLog(ELogLevel.ERROR, "AddNoteToCaseWebForm.cs - WorkerMethodSendingFilesAddCaseNote - Error:" + ex.Message.ToString());
                 OTAMessageBoxWebForm MessageBoxWEbForm = new OTAMessageBoxWebForm(lang.get("Alert_Something_went_wrong_refer__logs_details"), MessageTypeEnum.error);
                 MessageBoxWEbForm.Show();
                 MessageBoxWEbForm.TopMost = true;
                 MessageBoxWEbForm.TopMost = false;
+                }));
             }
 
         }
@@ -743,7 +744,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         if (!string.IsNullOrEmpty(CreateAnother))
                         {
-                            AddNoteToCaseWebForm niw = new AddNoteToCaseWebForm(itemGL, IsContextMenu, "M" + CaseSubject);
+                            AddNoteToCaseWebForm niw = new AddNoteToCaseWebForm(MailItemsSelected, IsContextMenu, "M" + CaseSubject);
                             niw.Show();
                             niw.TopMost = true;
                             niw.TopMost = false;
@@ -1100,6 +1101,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             this.panel1.Name = "panel1";
             this.panel1.Size = new System.Drawing.Size(855, 586);
             this.panel1.TabIndex = 3;
+            this.panel1.AllowDrop = true;
+            this.panel1.DragDrop += new System.Windows.Forms.DragEventHandler(this.panel2_DragDrop);
+            this.panel1.DragEnter += new System.Windows.Forms.DragEventHandler(this.panel2_DragEnter);
+            this.panel1.DragLeave += new System.EventHandler(this.panel2_DragLeave);
+            this.panel1.MouseLeave += new System.EventHandler(this.panel2_MouseLeave);
             // 
             // headerPanel1
             // 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
-using MsgBox;
 using Newtonsoft.Json.Linq;
 
 namespace OutlookAddInApp4LegalV._1._0._0
@@ -206,7 +205,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", UserEmail, ExceptionCondition);
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Password", Password, ExceptionCondition);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Password", Password ?? "", ExceptionCondition);
 
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "InstanceType", InstanceType, false);
                 if (res != null)
@@ -221,12 +220,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
 
                 // Id and key are written both to the XML file and to the static ThisAddIn fields.
-                // When res is null both become null, and WhenSuccess then marks the add-in as
+                // When res is null both become empty, and WhenSuccess then marks the add-in as
                 // signed out.
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalLoginUserID", UserID, false);
-                ThisAddIn.userId = UserID;
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", key, true);
-                ThisAddIn.userKey = key;
+                ThisAddIn.userId = UserID ?? string.Empty;
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", key ?? "", true);
+                ThisAddIn.userKey = key ?? string.Empty;
 
                 WhenSuccess(UserID, key);
 

@@ -10,7 +10,6 @@ using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using OutlookAddInApp4LegalV._1._0._0.Properties;
-using OutlookAddInApp4LegalV._1._0._0.RibbonMainMenuItemUserControls;
 
 namespace OutlookAddInApp4LegalV._1._0._0
 {
@@ -184,7 +183,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     }
                     else
                     {
-                        XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", email, false);
+                        XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", email, true);
 
                         String goToURL = String.Empty;
                         dynamic caribe = Newtonsoft.Json.JsonConvert.DeserializeObject<object>(ssoAPIResponse);
@@ -261,7 +260,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                             string email = dynObj.success.data.email;
 
-                            XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", username, false);
+                            XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", username, true);
 
                             XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", token, true);
 

@@ -17,7 +17,6 @@ using Microsoft.Office.Tools.Outlook;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
 using Newtonsoft.Json;
-using OutlookAddInApp4LegalV._1._0._0.App4legalService;
 using OutlookAddInApp4LegalV._1._0._0.Forms;
 using Exception = System.Exception;
 
@@ -1805,8 +1804,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         }
                                         else
                                         {
-                                            AddIntellectualPropertyCaseWebForm addF =
-                                                new AddIntellectualPropertyCaseWebForm(mail, IsContextMenu);
+                                            AddIntellectualPropertyCaseWebFormv2 addF =
+                                                new AddIntellectualPropertyCaseWebFormv2(mail, IsContextMenu);
                                             Helpers.OpenForm(addF);
                                         }
                                     }
@@ -2354,7 +2353,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         {
                             MailItem mail = selectedObj as MailItem;
 
-                            AddNewHearingWebForm addLM = new AddNewHearingWebForm();
+                            AddNewHearingV710 addLM = new AddNewHearingV710();
                             Helpers.OpenForm(addLM);
                         }
                         else
@@ -2589,7 +2588,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     }
                     else
                     {
-                        AddMeetingWebForm addM = new AddMeetingWebForm();
+                        AddMeetingWebFormV2 addM = new AddMeetingWebFormV2();
                         Helpers.OpenForm(addM);
                     }
                 }
@@ -2623,7 +2622,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     }
                     else
                     {
-                        AddIntellectualPropertyCaseWebForm addIP = new AddIntellectualPropertyCaseWebForm();
+                        AddIntellectualPropertyCaseWebFormv2 addIP = new AddIntellectualPropertyCaseWebFormv2();
                         Helpers.OpenForm(addIP);
                     }
                 }
@@ -2662,12 +2661,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     }
                     else if (ThisAddIn.IsApiVersionAbove3)
                     {
-                        AddNewHearingWebFormV2 addH = new AddNewHearingWebFormV2();
+                        AddNewHearingV710 addH = new AddNewHearingV710();
                         Helpers.OpenForm(addH);
                     }
                     else
                     {
-                        AddNewHearingWebForm addH = new AddNewHearingWebForm();
+                        AddNewHearingV710 addH = new AddNewHearingV710();
                         Helpers.OpenForm(addH);
                     }
                 }
@@ -3075,7 +3074,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 }
                 else
                 {
-                    AddContact addF = new AddContact();
+                    AddContactV8 addF = new AddContactV8();
                     Helpers.OpenForm(addF);
                 }
             }
@@ -3468,7 +3467,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     }
                     else
                     {
-                    AddIntellectualPropertyCaseWebForm addc = new AddIntellectualPropertyCaseWebForm(mail, false);
+                    AddIntellectualPropertyCaseWebFormv2 addc = new AddIntellectualPropertyCaseWebFormv2(mail, false);
                     Helpers.OpenForm(addc);
                     }
                 }

@@ -73,7 +73,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     otaMessage = "App4Legal application that you are trying to log in to is not compatible with the current version of Outlook To App4Legal. Ask your administrator to upgrade App4Legal before proceeding.";
                 }
 
-                OTAInformationMessageBoxWebForm info = new OTAInformationMessageBoxWebForm();
+                OTAInformationMessageBoxWebForm info = new OTAInformationMessageBoxWebForm(otaMessage);
                 info.Show();
             }
         }

@@ -323,8 +323,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
 
 
-                // This acts as a toggle: when the page shows signed in, it only flips the page
-                // back to Sign In and returns before the version check. The early return also
+                // This acts as a toggle: when the page shows signed in, it signs out, flips the
+                // page back to Sign In and returns before the version check. The early return also
                 // skips the End log line.
                 if (loginStat != null)
                 {
@@ -338,6 +338,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         if (lbltitle != null) lbltitle.SetAttribute("value", "Sign in to App4Legal");
                         DeleteAndHideProfileImage();
                         ThisAddIn.IsUpdateFound = false;
+                        SaveCredentials(XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "InstanceType"), null, XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "Email", true));
                         PostError(sgnOut);
                         return;
                     }
@@ -577,12 +578,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 //Write UserID
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalLoginUserID", UID1, false);
-                ThisAddIn.userId = UID1;
+                ThisAddIn.userId = UID1 ?? string.Empty;
 
 
                 //Write UserKey
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", Ukey1, true);
-                ThisAddIn.userKey = Ukey1;
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", Ukey1 ?? "", true);
+                ThisAddIn.userKey = Ukey1 ?? string.Empty;
 
                 WhenSuccess(UID1, Ukey1);
                 if (res != null) Helpers.SaveProfileImage(res);

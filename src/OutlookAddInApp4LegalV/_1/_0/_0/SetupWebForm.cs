@@ -551,9 +551,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 string officeVersion = string.Empty;
                 officeVersion = helper.GetOfficeVersion();
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalLoginUserID", userId, false);
-                ThisAddIn.userId = userId;
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", userKey, true);
-                ThisAddIn.userKey = userKey;
+                ThisAddIn.userId = userId ?? string.Empty;
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", userKey ?? "", true);
+                ThisAddIn.userKey = userKey ?? string.Empty;
                 WhenSuccess(userId, userKey);
                 if (res != null) Helpers.SaveProfileImage(res);
                 else

@@ -4,6 +4,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
     [System.Security.Permissions.PermissionSet(System.Security.Permissions.SecurityAction.Demand, Name = "FullTrust")]
     public sealed partial class ThisAddIn : Microsoft.Office.Tools.Outlook.OutlookAddInBase
     {
+        internal Microsoft.Office.Tools.CustomTaskPaneCollection CustomTaskPanes;
+
+        internal Microsoft.Office.Interop.Outlook.Application Application;
+
         [System.Diagnostics.DebuggerNonUserCode()]
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public ThisAddIn(Microsoft.Office.Tools.Outlook.Factory factory, System.IServiceProvider serviceProvider) :
@@ -143,6 +147,56 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             this.CustomTaskPanes.Dispose();
             base.OnShutdown();
+        }
+    }
+
+    [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "14.0.0.0")]
+    internal sealed partial class Globals
+    {
+        private Globals()
+        {
+        }
+
+        private static ThisAddIn _ThisAddIn;
+
+        private static Microsoft.Office.Tools.Outlook.Factory _factory;
+
+        internal static ThisAddIn ThisAddIn
+        {
+            get
+            {
+                return _ThisAddIn;
+            }
+            set
+            {
+                if ((_ThisAddIn == null))
+                {
+                    _ThisAddIn = value;
+                }
+                else
+                {
+                    throw new System.NotSupportedException();
+                }
+            }
+        }
+
+        internal static Microsoft.Office.Tools.Outlook.Factory Factory
+        {
+            get
+            {
+                return _factory;
+            }
+            set
+            {
+                if ((_factory == null))
+                {
+                    _factory = value;
+                }
+                else
+                {
+                    throw new System.NotSupportedException();
+                }
+            }
         }
     }
 }

@@ -95,6 +95,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public static Boolean newResourcesFolderExists = false;
         public static string menuTag = "App4LegalAddIn";
 
+        public static Boolean Stat = false;
+        public static IRibbonUI r;
+        public static Outlook.Application m_Application;
+        Office.CommandBarButton RCbuttonOne;
+        Outlook.Items inboxItems;
+
         Helpers h = new Helpers();
         Outlook.Explorer currentExplorer = null;
         public static Office.CommandBar menuBar;
@@ -541,6 +547,42 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
+                currentExplorer = this.Application.ActiveExplorer();
+                currentExplorer.SelectionChange += ThisApplication_SelectionChange;
+                this.Application.ItemSend += Application_ItemSend;
+                inboxItems = this.Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderInbox).Items;
+                inboxItems.ItemAdd += items_ItemAdd;
+                this.Application.ItemContextMenuDisplay += Application_ItemContextMenuDisplay;
+                if (h.GetOfficeVersion() == "2007")
+                {
+                    RemoveMenubar();
+                    AddMenuBar();
+                    btnCompanyForm.Click += btnCompanyForm_Click;
+                    btnContactForm.Click += btnContactForm_Click;
+                    btnAddNewLegal.Click += btnAddNewLegal_Click;
+                    btnContractForm.Click += btnContractForm_Click;
+                    btnAddIP.Click += btnAddIP_Click;
+                    btnAddNewLitigation.Click += btnAddNewLitigation_Click;
+                    btnAddNewHearing.Click += btnAddNewHearing_Click;
+                    btnAddNewTask.Click += btnAddNewTask_Click;
+                    btnAddNewMeeting.Click += btnAddNewMeeting_Click;
+                    btnLogEmailCaseNote.Click += btnEamilAsCaseNote_Click;
+                    btnLogAsEmailLitigationCase.Click += btnLogAsEmailLitigationCase_Click;
+                    btnLogAsEmailLegalMatter.Click += btnLogAsEmailLegalMatter_Click;
+                    btnLogAsEmailContract.Click += btnLogAsEmailContract_Click;
+                    btnLogAsEmailIntellectualProperty.Click += btnLogAsEmailIntellectualProperty_Click;
+                    btnApp4LegalHomePage.Click += btnApp4LegalHomePage_Click;
+                    btnCompnay.Click += btnCompnay_Click;
+                    btnContact.Click += btnContact_Click;
+                    btnLitigationCaseLink.Click += btnLitigationCaseLink_Click;
+                    btnLegalMatterLink.Click += btnLegalMatterLink_Click;
+                    btnIPLink.Click += btnIPLink_Click;
+                    btnTaskLink.Click += btnTaskLink_Click;
+                    btnReminder.Click += btnReminder_Click;
+                    btnSetup.Click += btnSetup_Click;
+                    btncheckupdates.Click += btnUpdates_Click;
+                    btnAboutOTA.Click += btnAboutOTA_Click;
+                }
                 BackgroundWorker tryout = new BackgroundWorker();
                 tryout.DoWork += lp;
                 if (!tryout.IsBusy)
@@ -550,6 +592,21 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
             }
 
+        }
+
+        /// <summary>
+        /// Startup work off the UI thread; a restored sign-in then gets the licence and server
+        /// version checks that a fresh sign-in gets.
+        /// </summary>
+        private void lp(object sender, DoWorkEventArgs e)
+        {
+            ThisAddInStartup();
+            if (Stat)
+            {
+                Helpers.checkLicenceRequest(true);
+                Helpers.CheckWebIsNewerVersion();
+            }
+            r?.Invalidate();
         }
 
         /// <summary>
@@ -601,11 +658,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     assignee = temporaryRule[i].assignee,
                 });
 
-                // The cast runs before the null check. A null Item passes through as null and is
-                // skipped below, but any item that is not a MailItem throws InvalidCastException
-                // here.
-                Outlook.MailItem mailItem = (Outlook.MailItem)Item;
-                if (Item != null)
+                // Items that are not mails (meeting requests, reports) come through as null and
+                // are skipped below.
+                Outlook.MailItem mailItem = Item as Outlook.MailItem;
+                if (mailItem != null)
                 {
                     var chkSenderNameFlag = false;
                     var chkReceipientsFlag = false;
@@ -1058,7 +1114,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 string protocol = "http://";
-                this.m_Application = this.Application;
+                m_Application = this.Application;
 
                 try
                 {
@@ -1067,7 +1123,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // C:\a\assembly\b\AddIn.dll gives C:\a\assembly, and C:\a\b\AddIn.dll gives
                     // C:\a\b.
                     String AssemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                    String[] separators = AssemblyPath.Split('\\');
+                    String[] separators = AssemblyPath.Split('\\', '/');
 
                     userPath = separators[0];
 

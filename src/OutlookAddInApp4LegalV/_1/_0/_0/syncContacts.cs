@@ -173,11 +173,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 Microsoft.Office.Interop.Outlook.Items folderItems = contactsFolder.Items;
                 if (folderItems.Count > 0)
                 {
-                    // Every item is cast to ContactItem. An item of any other type throws and ends
-                    // the loop, and the catch then leaves the JSON without its closing "]}".
-                    foreach (Microsoft.Office.Interop.Outlook.ContactItem myContact in folderItems)
+                    // Items of other types (distribution lists) are skipped.
+                    foreach (object folderItem in folderItems)
                     {
-                        if (!String.IsNullOrEmpty(myContact.FullName))
+                        Microsoft.Office.Interop.Outlook.ContactItem myContact = folderItem as Microsoft.Office.Interop.Outlook.ContactItem;
+                        if (myContact != null && !String.IsNullOrEmpty(myContact.FullName))
                         {
                             // JsonConvert.ToString adds the quotes and escapes the name. id and
                             // text both carry the full name, so the names the page sends back can

@@ -1,4 +1,4 @@
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
     using System;
     using System.Collections.Generic;
@@ -10,7 +10,7 @@ namespace OutlookAddInJalreTecV._1._0._0
     using System.Security.Permissions;
     using System.Web.Script.Serialization;
     using System.Windows.Forms;
-    using Jalretec.Model.Classes;
+    using App4legal.Model.Classes;
     using Jacksonsoft;
     using Newtonsoft.Json;
 
@@ -110,7 +110,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                 CLogger.WriteLog(ELogLevel.ERROR, "AddAccount.cs - webBrowser1_DocumentCompleted - dataToPost:" + dataToPost.ToString());
                 // The configured base URL is used as a plain prefix, so it must end with its own
                 // separator.
-                string response = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "modules/api/contacts/manage_money_accounts/", dataToPost);
+                string response = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/contacts/manage_money_accounts/", dataToPost);
                 CLogger.WriteLog(ELogLevel.ERROR, "AddAccount.cs - saveAccounts - Json:" + response.ToString());
                 dynamic resData = Newtonsoft.Json.JsonConvert.DeserializeObject<dynamic>(response);
                 var errormsg = resData["error"];
@@ -224,7 +224,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                     customerId.SetAttribute("value", @"{""model"": ""company"",""member_id"": """ + id + @""",""category_id"": """ + categoryId + @"""}");
                 }
                 string backMessage = @"Company ID is " + id;
-                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "companies/tab_company/" + id;
+                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "companies/tab_company/" + id;
                 string msg = lang.get("Alert_New_Company_added_successfully") + "<a id=\"lnk\" href=\"javascript:void(0)\">" + WebUtility.HtmlEncode(backMessage) + "</a>";
 
                 HtmlElement divCategory = webBrowser1.Document.GetElementById("category-field");
@@ -346,7 +346,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                     customerId.SetAttribute("value", @"{""model"": ""contact"",""member_id"": """ + id + @""",""category_id"": """ + categoryId + @"""}");
                 }
                 string backMessage = @"Contact ID is " + id;
-                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "contacts/edit/" + id;
+                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "contacts/edit/" + id;
                 string msg = lang.get("Alert_New_Contact_added_successfully") + "<a id=\"lnk\" href=\"javascript:void(0)\">" + WebUtility.HtmlEncode(backMessage) + "</a>";
 
                 HtmlElement divCategory = webBrowser1.Document.GetElementById("category-field");

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
     /// <summary>
     /// Creates the local working directories and configuration files used by the add-in.

@@ -1,4 +1,4 @@
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
     /// <summary>
     /// Resolves the hosted app URL used by the add-in.

@@ -1,7 +1,7 @@
 using System.Security.Permissions;
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
-    using Jalretec.Model.Classes;
+    using App4legal.Model.Classes;
     using Jacksonsoft;
     using System;
     using System.Diagnostics;
@@ -12,7 +12,6 @@ namespace OutlookAddInJalreTecV._1._0._0
     using System.Web;
     using System.Windows.Forms;
     using Microsoft.Web.WebView2.Core;
-    using HtmlAgilityPack;
     using Newtonsoft.Json.Linq;
     using System.ComponentModel;
 
@@ -38,7 +37,7 @@ namespace OutlookAddInJalreTecV._1._0._0
             /// </summary>
             public void MethodScriptSetNewApiKey(string newApiKey)
             {
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "JalreTecKey", newApiKey);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", newApiKey, true);
                 ThisAddIn.userKey = newApiKey;
             }
             public void MethodScriptUnAutorizedUser()
@@ -78,7 +77,7 @@ namespace OutlookAddInJalreTecV._1._0._0
         }
 
         #region Global Needed var declarations
-        private Jalretec.Model.Classes.Cases res;
+        private App4legal.Model.Classes.Cases res;
         private String ListOfCases;
         private Language lang;
         private string dataToPostAddCaseGL, DueDate, CasePriority;
@@ -104,7 +103,7 @@ namespace OutlookAddInJalreTecV._1._0._0
             InitializeComponent();
         }
 
-        public LinkedCasesListWeb(Jalretec.Model.Classes.Cases _res)
+        public LinkedCasesListWeb(App4legal.Model.Classes.Cases _res)
         {         
             this.ListOfCases = string.Empty;
             lang = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
@@ -153,6 +152,9 @@ namespace OutlookAddInJalreTecV._1._0._0
                             string imgHref = (ThisAddIn.WebResourcePath + "/aui/images/" + kv.type + ".png")
                         .Replace("\\", "/");
                             string caseName = kv.id;
+                            // Falls back to the text before the first colon of the name. "AB-12:
+                            // Lease" gives "AB-12", and a name with no colon is used whole.
+                            if (string.IsNullOrEmpty(caseName)) caseName = kv.name.Split(':')[0];
 
                             string case_data = string.Empty;
 
@@ -170,7 +172,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                             {
                                 // A failed request or unexpected JSON jumps to the catch block.
                                 // That appends the error card after any cards already built.
-                                case_data = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL") + "modules/api/tasks/edit/" + caseName);
+                                case_data = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL") + "modules/api/tasks/edit/" + caseName);
                                 dynamic item = JToken.Parse(case_data);
                                 dynamic data = item.success.data;
                                 dynamic formData = data.formData;
@@ -186,7 +188,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                             }
                             else
                             {
-                                case_data = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL") + "modules/api/cases/edit/" + caseName);
+                                case_data = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL") + "modules/api/cases/edit/" + caseName);
                                 dynamic item = JToken.Parse(case_data);
                                 dynamic data = item.success.data;
                                 dynamic formData = data.formData;
@@ -220,9 +222,6 @@ namespace OutlookAddInJalreTecV._1._0._0
                             {
                                 FormModified = CreatedOn;
                             }
-                            // Falls back to the text before the first colon of the name. "AB-12:
-                            // Lease" gives "AB-12", and a name with no colon is used whole.
-                            if (string.IsNullOrEmpty(caseName)) caseName = kv.name.Split(':')[0];
                             string caseUrl = kv.url;
                            
                             if (caseUrl != null && caseUrl.Contains("https://www.jalretec.com/site"))
@@ -259,7 +258,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                 CLogger.WriteLog(ELogLevel.ERROR, "Getting related Cases Error: " + ex.Message.ToString());
               ListOfCases += "<div class=\"card\"><div class=\"card-body\">   <div class=\"row\" style=\"padding:0.3rem;\"><div class=\"col-sm-12\" style=\"color: red;\">" +searchingError+ " </div></div></div></div><br>";
             }
-            string aspxFile = OutlookAddInJalreTecV._1._0._0.Properties.Resources.LinkedCases;
+            string aspxFile = OutlookAddInApp4LegalV._1._0._0.Properties.Resources.LinkedCases;
             // Overwrites the page file from the embedded resource on every load. The list is
             // injected only later, in DocumentCompleted, so ListOfCases must be complete before
             // this navigation.

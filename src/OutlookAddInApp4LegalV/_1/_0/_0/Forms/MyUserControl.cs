@@ -8,7 +8,7 @@ using System.Web.Script.Serialization;
 using System.Security.Permissions;
 using System.Dynamic;
 using Outlook = Microsoft.Office.Interop.Outlook;
-using static OutlookAddInApp4LegalV._1._0._0.Model.SetupClasses;
+using OutlookAddInApp4LegalV._1._0._0.Model.SetupClasses;
 using System.Threading;
 using Microsoft.Web.WebView2.WinForms;
 using System.IO;
@@ -199,11 +199,11 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 			}
 
 			/// <summary>
-			/// Returns the static loginDataString shared by all instances.
+			/// Returns the sign-in JSON built by getLoginData, or null when signed out.
 			/// </summary>
 			public string MethodScriptGetLoginData()
 			{
-				return loginDataString;
+				return userControl.getLoginData();
 			}
 
 			public void MethodScriptRemoveRulesData(string ruleGuid)

@@ -1,9 +1,9 @@
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
     /// <summary>
     /// API endpoint paths used by the add-in.
     /// </summary>
-    public class JalreTec_API_Reference
+    public class App4Legal_API_Reference
     {
         /// <summary>
         /// Relative paths with no leading slash; cases and contracts each have their own email note

@@ -1,0 +1,10 @@
+namespace OutlookAddInApp4LegalV._1._0._0
+{
+    public class OTAInformationMessageBoxWebForm : OTAMessageBoxWebForm
+    {
+        public OTAInformationMessageBoxWebForm(string msg)
+            : base(msg, MessageTypeEnum.info)
+        {
+        }
+    }
+}
