@@ -161,7 +161,7 @@ namespace Microsoft.Office.Interop.Outlook
         public void Save() { }
     }
 
-    /// <summary>MAPI properties by tag (…/proptag/0xTTTTTTTT); values set with SetProperty win over the item's own data.</summary>
+    /// <summary>MAPI properties by tag (…/proptag/0xIIIITTTT, keyed by the id IIII whatever the type TTTT); values set with SetProperty win over the item's own data.</summary>
     public class PropertyAccessor
     {
         private readonly Func<string, object> source;
@@ -169,7 +169,11 @@ namespace Microsoft.Office.Interop.Outlook
 
         public PropertyAccessor(Func<string, object> source) => this.source = source;
 
-        private static string Tag(string schemaName) => schemaName.Substring(schemaName.LastIndexOf('/') + 1).ToUpperInvariant().Replace("0X", "0x");
+        private static string Tag(string schemaName)
+        {
+            string tag = schemaName.Substring(schemaName.LastIndexOf('/') + 1);
+            return tag.Length == 10 && tag.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? "0x" + tag.Substring(2, 4).ToUpperInvariant() : tag;
+        }
 
         public object GetProperty(string SchemaName)
         {
@@ -250,7 +254,7 @@ namespace Microsoft.Office.Interop.Outlook
 
         internal override object Property(string tag)
         {
-            switch (tag.Substring(0, 6))
+            switch (tag)
             {
                 case "0x1035": return InternetMessageId;
                 case "0x007D": return TransportMessageHeaders;
@@ -369,7 +373,7 @@ namespace Microsoft.Office.Interop.Outlook
             PropertyAccessor = new PropertyAccessor(tag => tag.StartsWith("0x3712") ? contentId : tag.StartsWith("0x3704") || tag.StartsWith("0x3707") ? FileName : null);
         }
 
-        internal string ContentId { get { try { return PropertyAccessor.GetProperty("0x3712001F") as string; } catch (COMException) { return null; } } }
+        internal string ContentId { get { try { return PropertyAccessor.GetProperty("0x3712") as string; } catch (COMException) { return null; } } }
         public int Index { get; }
         public string FileName { get; }
         public string DisplayName { get; internal set; }
@@ -425,7 +429,7 @@ namespace Microsoft.Office.Interop.Outlook
             Name = name;
             Address = address;
             Type = type;
-            PropertyAccessor = new PropertyAccessor(tag => !tag.StartsWith("0x39FE") ? null : type == "SMTP" ? address : Try(item, "0x5D01001F"));
+            PropertyAccessor = new PropertyAccessor(tag => !tag.StartsWith("0x39FE") ? null : type == "SMTP" ? address : Try(item, "0x5D01"));
         }
 
         private static object Try(PropertyAccessor p, string tag) { try { return p.GetProperty(tag); } catch (COMException) { return null; } }

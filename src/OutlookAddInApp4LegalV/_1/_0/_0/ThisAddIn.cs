@@ -892,6 +892,19 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         {
                         }
                     }
+
+                    // The pane that stays is told about the new selection on its own thread.
+                    if (ManagementRibbon.myCustomTaskPane != null && selectionCount > 0)
+                    {
+                        ManagementRibbon.myCustomTaskPane.Control.BeginInvoke((Action)(() =>
+                        {
+                            Forms.MyUserControl.startLoaderBackEnd();
+                            if (selectionCount == 1)
+                                Forms.MyUserControl.handleEmailItemSelectionChangeBackEndTrigger();
+                            else
+                                Forms.MyUserControl.handleMultiEmailItemSelectionChangeBackEndTrigger();
+                        }));
+                    }
                 });
 
                 // AutoReset is left at true, so Elapsed can fire again until the worker's Stop
@@ -1109,6 +1122,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
             _sb.Append("'");
             return _sb.ToString();
         }
+        // Its own method, so that a runtime without ClickOnce fails inside the caller's try.
+        private static bool IsFirstDeploymentRun()
+        {
+            return System.Deployment.Application.ApplicationDeployment.CurrentDeployment.IsFirstRun;
+        }
+
         public void ThisAddInStartup()
         {
             try
@@ -1175,7 +1194,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     // CurrentDeployment throws when the add-in was not deployed through ClickOnce.
                     // The empty catch lets such runs continue without the first-run refresh.
-                    if (System.Deployment.Application.ApplicationDeployment.CurrentDeployment.IsFirstRun)
+                    if (IsFirstDeploymentRun())
                     {
                         Helpers.UpdateWebResourceDirectory();
                         Helpers.UpdateLangResourcesAtFirstRun();
