@@ -135,6 +135,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// </summary>
         public static void UpdateXMlpathConfigFile()
         {
+            lock (XMLParser.FileLock)
             try
             {
                 XmlDocument xmlDoc = new XmlDocument();

@@ -450,10 +450,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 pwd = passwordhtml;
 
 
-                HtmlElement BtnSubmit = webBrowser1.Document.GetElementById("btnLogin");
-                HtmlElement stateButtinDisplay = webBrowser1.Document.GetElementById("loginStat");
-                var username = webBrowser1.Document.GetElementById("inputUsername");
-                HtmlElement lbl = webBrowser1.Document.GetElementById("lbltitle");
+                HtmlElement BtnSubmit = webBrowser1.Document?.GetElementById("btnLogin");
+                HtmlElement stateButtinDisplay = webBrowser1.Document?.GetElementById("loginStat");
+                var username = webBrowser1.Document?.GetElementById("inputUsername");
+                HtmlElement lbl = webBrowser1.Document?.GetElementById("lbltitle");
                 // Sign-out needs both the hidden state field to read "Sign Out" and Stat to be
                 // true. Otherwise the click falls through to a sign-in with the values entered.
                 if (stateButtinDisplay != null)
@@ -637,7 +637,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             string pwd = pswdhtml;
 
             CLogger.WriteLog(ELogLevel.INFO, "BtnSave_Server (SetupForm Form) - Begin");
-            var Urlval = webBrowser1.Document.GetElementById("inputUrl");
+            var Urlval = webBrowser1.Document?.GetElementById("inputUrl");
             try
             {
                 //URL VALIDATIN

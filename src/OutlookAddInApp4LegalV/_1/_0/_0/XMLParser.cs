@@ -437,96 +437,106 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         #region reading the xml config files
 
+        // One reader or writer at a time: a read racing a save sees a half-written file, and
+        // under Mono a save denied by an open reader has already emptied the file.
+        internal static readonly object FileLock = new object();
+
         // read config file 
         public static string ReadTextNode(string pathFile, string targetNode, bool Cipher = false)
         {
-            string resultString = string.Empty;
-            try
+            lock (FileLock)
             {
-                //Create Document
-                XmlDocument xmlDoc = new XmlDocument();
-                if (File.Exists(pathFile))
+                string resultString = string.Empty;
+                try
                 {
-                    //Load the document
-                    xmlDoc.Load(pathFile);
-                    //Get the node from the xml document
-                    XmlNodeList nodeList = xmlDoc.GetElementsByTagName(targetNode);
-                    // Only the first element with this tag name is read, wherever it sits in the
-                    // tree. When no element matches, the indexer gives null and the method returns
-                    // null. A missing file returns the empty string instead.
-                    resultString = nodeList[0]?.InnerText;
-                    
-                    // The stored text passes through Encoding.Default, the system code page,
-                    // before Helpers.Unprotect and again afterwards. ChangeXmlNode uses the same
-                    // conversion around Helpers.Protect, and the two must stay matched or stored
-                    // values will no longer read back.
-                    if (Cipher)
+                    //Create Document
+                    XmlDocument xmlDoc = new XmlDocument();
+                    if (File.Exists(pathFile))
                     {
-                        // An empty value counts as unset and is returned as it is. This matches
-                        // ChangeXmlNode, which writes an empty string without protecting it.
-                        if (resultString != "")
-                        {
-                            resultString = Encoding.Default.GetString(Helpers.Unprotect(System.Text.Encoding.Default.GetBytes(resultString)));
-                        }
-                    }
+                        //Load the document
+                        xmlDoc.Load(pathFile);
+                        //Get the node from the xml document
+                        XmlNodeList nodeList = xmlDoc.GetElementsByTagName(targetNode);
+                        // Only the first element with this tag name is read, wherever it sits in the
+                        // tree. When no element matches, the indexer gives null and the method returns
+                        // null. A missing file returns the empty string instead.
+                        resultString = nodeList[0]?.InnerText;
                     
+                        // The stored text passes through Encoding.Default, the system code page,
+                        // before Helpers.Unprotect and again afterwards. ChangeXmlNode uses the same
+                        // conversion around Helpers.Protect, and the two must stay matched or stored
+                        // values will no longer read back.
+                        if (Cipher)
+                        {
+                            // An empty value counts as unset and is returned as it is. This matches
+                            // ChangeXmlNode, which writes an empty string without protecting it.
+                            if (resultString != "")
+                            {
+                                resultString = Encoding.Default.GetString(Helpers.Unprotect(System.Text.Encoding.Default.GetBytes(resultString)));
+                            }
+                        }
+                    
+                    }
                 }
+                catch (Exception ex)
+                {
+                    // Errors are logged and swallowed; the caller gets resultString as it stood when
+                    // the exception was thrown.
+                    CLogger.WriteLog(ELogLevel.ERROR, "ReadTextNode method (XMLParser Class) - Exception:" + ex.Message.ToString());
+                }
+                return resultString;
             }
-            catch (Exception ex)
-            {
-                // Errors are logged and swallowed; the caller gets resultString as it stood when
-                // the exception was thrown.
-                CLogger.WriteLog(ELogLevel.ERROR, "ReadTextNode method (XMLParser Class) - Exception:" + ex.Message.ToString());
-            }
-            return resultString;
         }
 
         //change the node value
         public static void ChangeXmlNode(string pathFile, string targetNode, string targetNodeText, bool Cipher = false)
         {
-            try
+            lock (FileLock)
             {
-                //Create Document
-                XmlDocument xmlDoc = new XmlDocument();
-                // A missing file is skipped without writing anything and without a log entry.
-                if (File.Exists(pathFile))
+                try
                 {
-                    //Load the document
-                    xmlDoc.Load(pathFile);
-                    //Get the node from the xml document
-                    XmlNodeList nodeList = xmlDoc.GetElementsByTagName(targetNode);
-                    byte[] result = null;
-                    //Is auto encryption activated?
-                    //Sets the desired node of the xml document
-                    if (Cipher)
+                    //Create Document
+                    XmlDocument xmlDoc = new XmlDocument();
+                    // A missing file is skipped without writing anything and without a log entry.
+                    if (File.Exists(pathFile))
                     {
-                        // An empty value is stored as empty text rather than protected, so
-                        // ReadTextNode can tell an unset value from a protected one.
-                        if (targetNodeText != "")
+                        //Load the document
+                        xmlDoc.Load(pathFile);
+                        //Get the node from the xml document
+                        XmlNodeList nodeList = xmlDoc.GetElementsByTagName(targetNode);
+                        byte[] result = null;
+                        //Is auto encryption activated?
+                        //Sets the desired node of the xml document
+                        if (Cipher)
                         {
-                            result = Helpers.Protect(Encoding.Default.GetBytes(targetNodeText));
-                            nodeList[0].InnerText = Encoding.Default.GetString(result);
+                            // An empty value is stored as empty text rather than protected, so
+                            // ReadTextNode can tell an unset value from a protected one.
+                            if (targetNodeText != "")
+                            {
+                                result = Helpers.Protect(Encoding.Default.GetBytes(targetNodeText));
+                                nodeList[0].InnerText = Encoding.Default.GetString(result);
+                            }
+                            else
+                            {
+                                nodeList[0].InnerText = "";
+                            }
                         }
                         else
                         {
-                            nodeList[0].InnerText = "";
+                            nodeList[0].InnerText = targetNodeText;
                         }
-                    }
-                    else
-                    {
-                        nodeList[0].InnerText = targetNodeText;
-                    }
                     
-                    // Only the first matching element is changed; the whole document is then saved
-                    // back over the same path.
-                    xmlDoc.Save(pathFile);
+                        // Only the first matching element is changed; the whole document is then saved
+                        // back over the same path.
+                        xmlDoc.Save(pathFile);
+                    }
                 }
-            }
-            catch (Exception ex)
-            {
-                CLogger.WriteLog(ELogLevel.ERROR, "ChangeXmlNode method (XMLParser Class) - Exception:" + ex.Message.ToString());
-            }
+                catch (Exception ex)
+                {
+                    CLogger.WriteLog(ELogLevel.ERROR, "ChangeXmlNode method (XMLParser Class) - Exception:" + ex.Message.ToString());
+                }
 
+            }
         }
         #endregion
 
