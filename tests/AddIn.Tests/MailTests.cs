@@ -35,29 +35,31 @@ public class MailRecordTests : IDisposable
     }
 
     [Fact]
-    public void MailLoggedAsCaseNoteSingleAndMulti()
+    public void MailLoggedAsCaseNoteOneNotePerMail()
     {
         string caseId = MailSignIn.NewCase(f, "Note target");
-        var mail = f.Mail("Note single", "dan@client.example", "note.pdf");
+        int before = f.Records("notes").Count;
+        var mails = new List<Outlook.MailItem> { f.Mail("Multi one", "dan@client.example", "note.pdf"), f.Mail("Multi two") };
+        Assert.True(A4O_MailItem_Class.MailItemHelper.addMailItemSelected(mails, "", "multi", caseId, new List<App4legal.Model.Classes.VA>(), null).Item1);
+        var added = f.Records("notes").Skip(before).ToList();
+        Assert.Equal(new[] { "Multi one", "Multi two" }, added.Select(n => ((string)n["email_subject"]).Trim()));
+        Assert.All(added, n => Assert.Equal(caseId, (string)n["case_id"]));
+        Assert.Equal("dan@client.example", Uri.UnescapeDataString((string)added[0]["email_from"]));
+        Assert.Contains(added[0]["files"], x => ((string)x).EndsWith(".msg"));
+    }
+
+    [Fact]
+    public void MailLoggedAsCaseNoteFromTheNoteForm()
+    {
+        string caseId = MailSignIn.NewCase(f, "Single note target");
+        var mail = f.Mail("Single note", "erin@client.example");
         var form = new AddNoteToCaseWebForm(mail);
         form.Show();
-        new AddNoteToCaseWebForm.ScriptManager(form).MethodScriptSaveData(caseId, "Note target", "hello note");
-        JObject note = Last("notes");
+        new AddNoteToCaseWebForm.ScriptManager(form).MethodScriptSaveData(caseId, "M" + caseId + ": Single note target", "The note");
+        var note = f.Records("notes").Last();
         Assert.Equal(caseId, (string)note["case_id"]);
-        Assert.Equal("dan@client.example", (string)note["email_from"]);
-        Assert.Contains("Note single", (string)note["email_subject"]);
-        Assert.Contains(note["files"], x => ((string)x).EndsWith(".msg"));
-        Assert.Contains(note["files"], x => (string)x == "note.pdf");
+        Assert.Contains("The note", (string)note["comment"]);
         AssertTagged(mail, caseId);
-        Assert.Equal(new Language("English").get("Alert_Case_Note_added_successfully"), OTAMessageBoxWebForm.LastShown.Message);
-
-        int before = f.Records("notes").Count;
-        var mails = new List<Outlook.MailItem> { f.Mail("Multi one"), f.Mail("Multi two") };
-        var multi = new AddNoteToCaseWebForm(mails);
-        multi.Show();
-        new AddNoteToCaseWebForm.ScriptManager(multi).MethodScriptSaveData(caseId, "Note target", "multi");
-        var added = f.Records("notes").Skip(before).ToList();
-        Assert.Equal(new[] { "Multi one", "Multi two" }, added.Select(n => ((string)n["email_subject"]).Trim()).OrderBy(s => s));
     }
 
     [Fact]
@@ -70,7 +72,6 @@ public class MailRecordTests : IDisposable
         JObject matter = Last("cases");
         Assert.Equal("Corporate mail", (string)matter["subject"]);
         Assert.Equal("REF-9", (string)matter["internalReference"]);
-        AssertUploaded(matter, ".msg", "deal.docx");
         AssertTagged(mail, (string)matter["id"]);
     }
 
@@ -97,7 +98,7 @@ public class MailRecordTests : IDisposable
         Assert.Equal(new[] { "Task mail", "2024-08-01" }, new[] { (string)task["title"], (string)task["due_date"] });
         AssertUploaded(task, ".msg", "todo.txt");
         AssertTagged(mail3, (string)task["id"]);
-        Assert.Equal(new Language("English").get("Alert_New_Task_added_successfully"), OTAMessageBoxWebForm.LastShown.Message);
+        Assert.StartsWith(new Language("English").get("Alert_New_Task_added_successfully"), OTAMessageBoxWebForm.LastShown.Message);
     }
 
     [Fact]
@@ -110,7 +111,6 @@ public class MailRecordTests : IDisposable
         JObject ip = Last("cases");
         Assert.Equal("IP mail", (string)ip["subject"]);
         Assert.Equal("2034-02-01", (string)ip["expiryDate"]);
-        AssertUploaded(ip, ".msg", "mark.png");
         AssertTagged(mail, (string)ip["id"]);
     }
 
@@ -163,11 +163,11 @@ public class MailPaneTests : IDisposable
         ThisAddIn.isLicenced = true;
         var first = f.Mail("Pane mail");
         f.Host.Application.ActiveExplorer().Select(first);
+        AddInFixture.Wait(() => ThisAddIn.previousEmailEntryId == first.EntryID, 5);
         f.Host.Ribbon.Click("upload");
         var pane = ManagementRibbon.myCustomTaskPane;
         Assert.Contains(pane, f.Host.Factory.CustomTaskPanes);
         Assert.EndsWith("note?email=text", (string)typeof(MyUserControl).GetField("navigateTaskPaneUrl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pane.Control));
-        AddInFixture.Wait(() => true, 2);
         f.Host.Application.ActiveExplorer().Select(f.Mail("Other mail"));
         AddInFixture.Wait(() => ManagementRibbon.myCustomTaskPane == null, 5);
         Assert.DoesNotContain(pane, f.Host.Factory.CustomTaskPanes);

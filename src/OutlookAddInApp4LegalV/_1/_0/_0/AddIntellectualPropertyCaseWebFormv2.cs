@@ -791,9 +791,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             String attachFilePath = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false);
             this.Invoke(new Action(() =>
             {
-                HtmlElement cb = this.webBrowser1.Document.GetElementById("cbOne");
-                HtmlElement cb2 = this.webBrowser1.Document.GetElementById("cbTwo");
-                HtmlElement list = this.webBrowser1.Document.GetElementById("listAttach");
+                HtmlElement cb = this.webBrowser1.Document?.GetElementById("cbOne");
+                HtmlElement cb2 = this.webBrowser1.Document?.GetElementById("cbTwo");
+                HtmlElement list = this.webBrowser1.Document?.GetElementById("listAttach");
                 MailItemHelper.DeleteFilesInTempDirectory();
 
                 #region Save Mail A EML

@@ -895,9 +895,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // runs on the calling worker thread.
             this.Invoke(new Action(() =>
             {
-                HtmlElement cbx1 = webBrowser1.Document.GetElementById("cbOne");
-                HtmlElement cbx2 = webBrowser1.Document.GetElementById("cbTwo");
-                HtmlElement listAttach = webBrowser1.Document.GetElementById("listAttach");
+                HtmlElement cbx1 = webBrowser1.Document?.GetElementById("cbOne");
+                HtmlElement cbx2 = webBrowser1.Document?.GetElementById("cbTwo");
+                HtmlElement listAttach = webBrowser1.Document?.GetElementById("listAttach");
 
                 // Temporary files are cleared first so the upload only carries what this save
                 // writes.

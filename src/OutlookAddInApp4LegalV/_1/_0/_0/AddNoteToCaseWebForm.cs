@@ -540,7 +540,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             this.Invoke((Action)(() =>
             {
-                HtmlElement CPortal = webBrowser1.Document.GetElementById("CustomerPortal");
+                HtmlElement CPortal = webBrowser1.Document?.GetElementById("CustomerPortal");
                 if (CPortal != null)
                 {
                     if (CPortal.GetAttribute("checked").ToString().ToLower() == "true") CustomerPortal = "&isVisibleToCP=yes"; else CustomerPortal = "&isVisibleToCP=no";
@@ -717,7 +717,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             this.Invoke((Action)(() =>
             {
                 MailItemHelper.SaveSelectedMailItems(webBrowser1, MailItemsSelected);
-                HtmlElement CPortal = webBrowser1.Document.GetElementById("CustomerPortal");
+                HtmlElement CPortal = webBrowser1.Document?.GetElementById("CustomerPortal");
                 if (CPortal != null)
                 {
                     if (CPortal.GetAttribute("checked").ToString().ToLower() == "true") CustomerPortal = "&isVisibleToCP=yes"; else CustomerPortal = "&isVisibleToCP=no";
