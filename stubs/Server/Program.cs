@@ -259,7 +259,7 @@ namespace ServerStandIn
                     string term = S(rq, "term").ToLowerInvariant();
                     return Ok("", new JArray(users.Where(x => teams[S(rq, "provider_group_id")] != null || rq.Form["provider_group_id"] == null)
                         .Where(x => (x.First + " " + x.Last).ToLowerInvariant().Contains(term))
-                        .Select(x => new JObject { ["id"] = x.Id.ToString(), ["firstName"] = x.First, ["lastName"] = x.Last })));
+                        .Select(x => new JObject { ["id"] = x.Id.ToString(), ["firstName"] = x.First, ["lastName"] = x.Last, ["name"] = x.First + " " + x.Last })));
                 case "tasks/add" when get:
                     return Ok("", new JObject { ["task_types"] = taskTypes, ["priorities"] = priorities, ["statuses"] = taskStatuses, ["users"] = UserNames(), ["cases"] = CaseNames() });
                 case "tasks/add" when post:

@@ -277,5 +277,6 @@ public class RecordContactAndLinkTests : RecordTestBase
         Pump(() => combo.Items.Count > 0);
         object only = Assert.Single(combo.Items.Cast<object>());
         Assert.Equal(ThisAddIn.userId, only.GetType().GetProperty("id").GetValue(only));
+        Assert.Equal("Alice Smith", combo.GetItemText(only));
     }
 }
