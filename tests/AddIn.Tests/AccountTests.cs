@@ -184,6 +184,18 @@ public class AccountSettingsTests : AccountTestBase
     }
 
     [Fact]
+    public void AutomaticUpdateCheckPromptsOnTheStartupThread()
+    {
+        HttpUpdate.UiThread.Invoke((Action)(() => { })); // prompts that earlier checks posted are open by now
+        var earlier = Application.OpenForms.OfType<OTAUpdateMessageBoxWebForm>().ToList();
+        SignIn();
+        f.Host.AddIn.ThisAddInStartup();
+        Func<Form> prompt = () => Application.OpenForms.OfType<OTAUpdateMessageBoxWebForm>().Except(earlier).FirstOrDefault(p => p.IsHandleCreated);
+        AddInFixture.Wait(() => prompt() != null, 30);
+        Assert.Same(f.UiThread, prompt().Invoke((Func<System.Threading.Thread>)(() => System.Threading.Thread.CurrentThread)));
+    }
+
+    [Fact]
     public void UpdateDownloadLandsInTheTemporaryFolder()
     {
         ThisAddIn.HttpUrl = f.Url + "modules/outlook/updates/download";

@@ -20,7 +20,9 @@ public class AddInFixture : IDisposable
     public const string Email = "alice@example.com", Password = "secret";
     public static string Bin = Path.GetDirectoryName(typeof(AddInFixture).Assembly.Location);
     public readonly string Url, Data = Path.Combine(Path.GetTempPath(), "a4l-test-" + Guid.NewGuid().ToString("N"));
-    public readonly OutlookHost Host;
+    public readonly OutlookHost Host = new OutlookHost();
+    /// <summary>The thread the add-in starts on; it runs a message loop, as Outlook's main thread does.</summary>
+    public readonly Thread UiThread;
     private readonly Process server;
 
     public AddInFixture()
@@ -36,8 +38,11 @@ public class AddInFixture : IDisposable
         string work = Path.Combine(Bin, "Outlook_To_App4Legal");
         if (Directory.Exists(work))
             Directory.Delete(work, true);
-        Host = new OutlookHost();
-        Host.Load();
+        var loaded = new ManualResetEventSlim();
+        UiThread = new Thread(() => { Host.Load(); loaded.Set(); System.Windows.Forms.Application.Run(); }) { IsBackground = true };
+        UiThread.SetApartmentState(ApartmentState.STA);
+        UiThread.Start();
+        loaded.Wait();
         Wait(() => XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "OTAStatus", false) == "1", 60);
         XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", Url, false);
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 
@@ -76,24 +75,22 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
-        /// Worker threads (timer, wait windows) get their own STA thread and message loop.
+        /// A control made on the thread the add-in starts on (ThisAddIn_Startup): the update
+        /// windows are shown on that thread, whichever thread checked.
         /// </summary>
+        public static Control UiThread;
+
         private static void ShowForm(Func<Form> create)
         {
-            if (Thread.CurrentThread.GetApartmentState() == ApartmentState.STA)
+            Action show = () => Helpers.OpenForm(create());
+            if (UiThread.InvokeRequired)
             {
-                Helpers.OpenForm(create());
-                return;
+                UiThread.BeginInvoke(show);
             }
-            Thread thread = new Thread(() =>
+            else
             {
-                using (Form form = create())
-                {
-                    Application.Run(form);
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
+                show();
+            }
         }
     }
 }

@@ -547,6 +547,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
+                HttpUpdate.UiThread = new Control();
+                HttpUpdate.UiThread.CreateControl();
                 currentExplorer = this.Application.ActiveExplorer();
                 currentExplorer.SelectionChange += ThisApplication_SelectionChange;
                 this.Application.ItemSend += Application_ItemSend;
