@@ -44,7 +44,7 @@ public class MailRecordTests : IDisposable
         var added = f.Records("notes").Skip(before).ToList();
         Assert.Equal(new[] { "Multi one", "Multi two" }, added.Select(n => ((string)n["email_subject"]).Trim()));
         Assert.All(added, n => Assert.Equal(caseId, (string)n["case_id"]));
-        Assert.Equal("dan@client.example", Uri.UnescapeDataString((string)added[0]["email_from"]));
+        Assert.Equal("dan@client.example", (string)added[0]["email_from"]);
         Assert.Contains(added[0]["files"], x => ((string)x).EndsWith(".msg"));
     }
 
@@ -55,10 +55,10 @@ public class MailRecordTests : IDisposable
         var mail = f.Mail("Single note", "erin@client.example");
         var form = new AddNoteToCaseWebForm(mail);
         form.Show();
-        new AddNoteToCaseWebForm.ScriptManager(form).MethodScriptSaveData(caseId, "M" + caseId + ": Single note target", "The note");
+        new AddNoteToCaseWebForm.ScriptManager(form).MethodScriptSaveData(caseId, "M" + caseId + ": Single note target", "The note + 1");
         var note = f.Records("notes").Last();
         Assert.Equal(caseId, (string)note["case_id"]);
-        Assert.Contains("The note", (string)note["comment"]);
+        Assert.Contains("The note + 1", (string)note["comment"]);
         AssertTagged(mail, caseId);
     }
 

@@ -80,10 +80,10 @@ public class RecordFormTests : RecordTestBase
         ThisAddIn.isReactSupported = false;
         f.Host.Ribbon.Click("CompanyForm");
         var form = Opened<AddCompanyV8>();
-        var box = Shown(() => new AddCompanyV8.ScriptManager(form).MethodScriptSaveData("Acme Holding", "ACME", "2", "", "1", null, "1", "&address1=Main&city=Beirut", null,
-            "1000", null, "REF-7", "Trading", "2024-01-15", "CR-42", "false", "", "Key client"));
+        var box = Shown(() => new AddCompanyV8.ScriptManager(form).MethodScriptSaveData(Uri.EscapeDataString("Haddad & Partners"), "ACME", "2", "", "1", null, "1", "&address1=Main&city=Beirut", null,
+            "1000", null, "REF-7", "Trading", "2024-01-15", "CR-42", "false", "", Uri.EscapeDataString("Key client")));
         JObject company = Last("companies");
-        AssertFields(company, "name", "Acme Holding", "shortName", "ACME", "company_category_id", "2", "company_legal_type_id", "1", "nationality_id", "1", "city", "Beirut",
+        AssertFields(company, "name", "Haddad & Partners", "shortName", "ACME", "company_category_id", "2", "company_legal_type_id", "1", "nationality_id", "1", "city", "Beirut",
             "capital", "1000", "internalReference", "REF-7", "object", "Trading", "crReleasedOn", "2024-01-15", "registrationNb", "CR-42", "comments", "Key client");
         Assert.Empty(company["money_accounts"]);
         AssertSuccess(box, "Alert_New_Company_added_successfully", "companies/tab_company/" + company["id"]);
@@ -94,7 +94,7 @@ public class RecordFormTests : RecordTestBase
     {
         var form = new AddCompanyV8();
         form.Show();
-        new AddCompanyV8.ScriptManager(form).MethodScriptSaveData("Bank Client", null, "2", null, null, null, null, "", null, "500", "1", null, null, null, null, "false", "", "");
+        new AddCompanyV8.ScriptManager(form).MethodScriptSaveData(Uri.EscapeDataString("Bank Client"), null, "2", null, null, null, null, "", null, "500", "1", null, null, null, null, "false", "", "");
         JObject company = Last("companies");
         Assert.Equal("Bank Client", (string)company["name"]);
         var accounts = Opened<AddAccount>();
@@ -226,7 +226,7 @@ public class RecordContactAndLinkTests : RecordTestBase
     [Fact]
     public void SyncWindowListsOutlookContactsAndCreatesTheChosenOnes()
     {
-        Contacts.Add(new Outlook.ContactItem { FirstName = "Rita", LastName = "Haddad", Email1Address = "rita@client.example", JobTitle = "CFO" });
+        Contacts.Add(new Outlook.ContactItem { FirstName = "Rita", LastName = "Haddad", Email1Address = "rita@client.example", JobTitle = "CFO", MobileTelephoneNumber = "+961 71 222 333" });
         Contacts.Add(new Outlook.MailItem { Subject = "Distribution list" });
         Contacts.Add(new Outlook.ContactItem { FirstName = "Omar", LastName = "Khoury", BusinessAddressCity = "Tyre" });
         ThisAddIn.isReactSupported = false;
@@ -235,7 +235,7 @@ public class RecordContactAndLinkTests : RecordTestBase
         Assert.Subset(new HashSet<string>(JObject.Parse(page.MethodScriptGetContacts())["result"].Select(c => (string)c["text"])), new HashSet<string> { "Rita Haddad", "Omar Khoury" });
         page.MethodScriptSyncContacts("Rita Haddad,Omar Khoury");
         Pump(() => f.Records("contacts").Count(c => (string)c["fullName"] == "Omar Khoury") == 1);
-        AssertFields(f.Records("contacts").OfType<JObject>().Single(c => (string)c["fullName"] == "Rita Haddad"), "email", "rita@client.example", "jobTitle", "CFO");
+        AssertFields(f.Records("contacts").OfType<JObject>().Single(c => (string)c["fullName"] == "Rita Haddad"), "email", "rita@client.example", "jobTitle", "CFO", "mobile", "+961 71 222 333");
         AssertFields(Last("contacts"), "firstName", "Omar", "city", "Tyre");
     }
 

@@ -560,14 +560,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     CaseNotesParams += "&email_from=" + HttpUtility.UrlEncode(h.GetSenderSMTPAddress(itemGL));
                     CaseNotesParams += "&email_from_name=" + HttpUtility.UrlEncode(itemGL.SenderName);
                     CaseNotesParams += "&email_date=" + reformatDate(itemGL.ReceivedTime.ToString());
-                    CaseNotesParams += "&email_subject=" + Helpers.getValidSubjectName(itemGL);
+                    CaseNotesParams += "&email_subject=" + HttpUtility.UrlEncode(Helpers.getValidSubjectName(itemGL));
 
-                    urparams = "&comment=" + Environment.NewLine + note + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + CustomerPortal + "&case_id=" + CaseSubject + CaseNotesParams;
+                    urparams = "&comment=" + Environment.NewLine + HttpUtility.UrlEncode(note) + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + CustomerPortal + "&case_id=" + CaseSubject + CaseNotesParams;
                     data = Web.sendRequestToPostFormDataAddEmailAsNote(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + App4Legal_API_Reference.NewAddNoteApi, dir, urparams);
                 }
                 else
                 {
-                    urparams = "&comment=" + Environment.NewLine + note + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + CustomerPortal + "&case_id=" + CaseSubject;
+                    urparams = "&comment=" + Environment.NewLine + HttpUtility.UrlEncode(note) + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + CustomerPortal + "&case_id=" + CaseSubject;
                     data = Web.sentRequestToPostFormDataANDMultipleFiles(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/cases/note_add", dir, urparams);
                 }
                 var ser = new JavaScriptSerializer();

@@ -299,7 +299,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 string password = string.Empty;
                 id = usrname;
                 password = pwd;
-                dataToPost = "email=" + id + "&password=" + password + "&lang=english&userLogin=" + id;
+                dataToPost = "email=" + HttpUtility.UrlEncode(id) + "&password=" + HttpUtility.UrlEncode(password) + "&lang=english&userLogin=" + HttpUtility.UrlEncode(id);
                 // WaitWindow runs WorkerMethodCloudLogin, which fills valueReturnLogin. The
                 // response is read from that field, not from result.
                 object result = Jacksonsoft.WaitWindow.Show(WorkerMethodCloudLogin, "Please wait.....");

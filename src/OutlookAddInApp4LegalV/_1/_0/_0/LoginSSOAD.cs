@@ -166,7 +166,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 //Validate E-mail
                 if (!String.IsNullOrEmpty(email) || !String.IsNullOrWhiteSpace(email))
                 {
-                    dataToPost = "email=" + email + "&userLogin=" + email;
+                    dataToPost = "email=" + HttpUtility.UrlEncode(email) + "&userLogin=" + HttpUtility.UrlEncode(email);
                     Jacksonsoft.WaitWindow.Show(WorkerMethodSSOLoginRequest, "Please wait.....");
 
                     JavaScriptSerializer serializer = new JavaScriptSerializer();

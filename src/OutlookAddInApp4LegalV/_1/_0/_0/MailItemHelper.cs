@@ -108,7 +108,7 @@ namespace A4O_MailItem_Class
                     DeleteFilesInTempDirectory();
                     Helpers.SaveEmailAsAttachmentWeb(mail);
                     Helpers.SaveExternalAttachmentsWeb(ext);
-                    string fields = "&comment=" + Environment.NewLine + note + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + cpParam + "&case_id=" + caseId;
+                    string fields = "&comment=" + Environment.NewLine + HttpUtility.UrlEncode(note) + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + cpParam + "&case_id=" + caseId;
                     string data;
                     if (emailNote)
                     {
@@ -116,7 +116,7 @@ namespace A4O_MailItem_Class
                         fields += "&email_from=" + HttpUtility.UrlEncode(h.GetSenderSMTPAddress(mail));
                         fields += "&email_from_name=" + HttpUtility.UrlEncode(mail.SenderName);
                         fields += "&email_date=" + mail.ReceivedTime.ToString("yyyy-MM-dd HH:mm:ss");
-                        fields += "&email_subject=" + Helpers.getValidSubjectName(mail);
+                        fields += "&email_subject=" + HttpUtility.UrlEncode(Helpers.getValidSubjectName(mail));
                         data = Web.sendRequestToPostFormDataAddEmailAsNote(baseUrl + App4Legal_API_Reference.NewAddNoteApi, Helpers.UploadDirectory(), fields);
                     }
                     else

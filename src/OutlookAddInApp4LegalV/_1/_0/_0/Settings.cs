@@ -124,7 +124,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     string email = XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "Email", true);
                     // When a stored password exists this signs in again to get the profile;
                     // otherwise the user info call relies on the current session.
-                    string dataToPost = "email=" + email + "&password=" + password + "&lang=english&userLogin=" + email;
+                    string dataToPost = "email=" + HttpUtility.UrlEncode(email) + "&password=" + HttpUtility.UrlEncode(password) + "&lang=english&userLogin=" + HttpUtility.UrlEncode(email);
                     jsonResponse = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL") + "modules/api/users/login/", dataToPost);
                 }
                 else
@@ -382,7 +382,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         user = Email;
                         // Only the email goes into this request. The password is checked for
                         // presence but not posted here.
-                        dataToPost = "email=" + user + "&userLogin=" + user;
+                        dataToPost = "email=" + HttpUtility.UrlEncode(user) + "&userLogin=" + HttpUtility.UrlEncode(user);
 
                         // The worker reads dataToPost and writes its reply into CloudApiValue, so
                         // both fields carry the request across WaitWindow. The return value of

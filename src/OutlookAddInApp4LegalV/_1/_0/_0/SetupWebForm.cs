@@ -583,7 +583,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 string pwd = XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "Password", true);
                 string login = XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "Email", true);
-                string post = "email=" + login + "&password=" + pwd + "&lang=english&userLogin=" + login;
+                string post = "email=" + WebUtility.UrlEncode(login) + "&password=" + WebUtility.UrlEncode(pwd) + "&lang=english&userLogin=" + WebUtility.UrlEncode(login);
                 string value = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/users/login/", post);
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 string error = string.Empty;
@@ -732,7 +732,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                         string valLogin = string.Empty;
                         valLogin = login;
-                        dataToPost = "email=" + valLogin + "&userLogin=" + valLogin;
+                        dataToPost = "email=" + WebUtility.UrlEncode(valLogin) + "&userLogin=" + WebUtility.UrlEncode(valLogin);
 
                         Jacksonsoft.WaitWindow.Show(WorkerMethodbtnSave_Cloud, "Please wait.....");
                         JavaScriptSerializer serializer = new JavaScriptSerializer();
@@ -836,7 +836,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     if (!pswd.Equals(""))
                     {
-                        dataToPost = "email=" + Email + "&password=" + pswd + "&lang=english&userLogin=" + Email;
+                        dataToPost = "email=" + WebUtility.UrlEncode(Email) + "&password=" + WebUtility.UrlEncode(pswd) + "&lang=english&userLogin=" + WebUtility.UrlEncode(Email);
 
                         // The response is read right after Show returns, so this relies on Show
                         // not returning until the worker has set valueReturnLogin. dataToPost is a

@@ -33,7 +33,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
-        /// Multipart POST: one "files[]" part per file in dir and one text part per k=v of fields.
+        /// Multipart POST: one "files[]" part per file in dir and one text part per k=v of fields,
+        /// which are URL-encoded form data: each value is decoded into its part.
         /// </summary>
         public static string sentRequestToPostFormDataANDMultipleFiles(string url, string dir, string fields)
         {
@@ -44,7 +45,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     int equals = field.IndexOf('=');
                     string name = equals < 0 ? field : field.Substring(0, equals);
-                    string value = equals < 0 ? string.Empty : field.Substring(equals + 1);
+                    string value = equals < 0 ? string.Empty : WebUtility.UrlDecode(field.Substring(equals + 1));
                     WriteText(body, "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + name + "\"\r\n\r\n" + value + "\r\n");
                 }
                 if (Directory.Exists(dir))

@@ -8,6 +8,7 @@ using System.IO;
 using App4legal.Model.Classes;
 using System.Linq;
 using System.ComponentModel;
+using System.Web;
 using System.Web.Script.Serialization;
 using Jacksonsoft;
 using Microsoft.Win32;
@@ -375,27 +376,27 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     string address1 = string.Empty;
                     if (!string.IsNullOrEmpty(contactData.street))
-                        address1 = "&address1=" + contactData.street;
+                        address1 = "&address1=" + HttpUtility.UrlEncode(contactData.street);
 
                     string city = string.Empty;
                     if (!string.IsNullOrEmpty(contactData.city))
-                        city = "&city=" + contactData.city;
+                        city = "&city=" + HttpUtility.UrlEncode(contactData.city);
 
                     string zip = string.Empty;
                     if (!string.IsNullOrEmpty(contactData.zip))
-                        zip = "&zip=" + contactData.zip;
+                        zip = "&zip=" + HttpUtility.UrlEncode(contactData.zip);
 
                     string comments = string.Empty;
                     if (!string.IsNullOrEmpty(contactData.notes))
-                        comments = "&comments=" + contactData.notes;
+                        comments = "&comments=" + HttpUtility.UrlEncode(contactData.notes);
 
                     string fax = string.Empty;
                     if (!string.IsNullOrEmpty(contactData.fax))
-                        fax = "&fax=" + contactData.fax;
+                        fax = "&fax=" + HttpUtility.UrlEncode(contactData.fax);
 
                     string state = string.Empty;
                     if (!string.IsNullOrEmpty(contactData.state))
-                        state = "&state=" + contactData.state;
+                        state = "&state=" + HttpUtility.UrlEncode(contactData.state);
 
                     string country_id = string.Empty;
                     if (!string.IsNullOrEmpty(contactData.country))
@@ -428,16 +429,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     // firstName through website are always sent, even when empty. The optional
                     // fields above are added only when they have a value.
-                    string dataToPost = "firstName=" + contactData.FirstName +
+                    string dataToPost = "firstName=" + HttpUtility.UrlEncode(contactData.FirstName) +
                        contactCat +
-                       "&lastName="   + contactData.LastName +
-                       "&father="     + contactData.FatherName +
+                       "&lastName="   + HttpUtility.UrlEncode(contactData.LastName) +
+                       "&father="     + HttpUtility.UrlEncode(contactData.FatherName) +
                        "&dateOfBirth=" + contactData.Birthday +
-                       "&phone="       + contactData.BusinessTelephoneNumber +
-                       "&jobTitle="   + contactData.JobTitle +
-                       "&email="      + contactData.Email1Address +
-                       "&mobile="     + contactData.MobileTelephoneNumber +
-                       "&website="    + contactData.WebPage +
+                       "&phone="       + HttpUtility.UrlEncode(contactData.BusinessTelephoneNumber) +
+                       "&jobTitle="   + HttpUtility.UrlEncode(contactData.JobTitle) +
+                       "&email="      + HttpUtility.UrlEncode(contactData.Email1Address) +
+                       "&mobile="     + HttpUtility.UrlEncode(contactData.MobileTelephoneNumber) +
+                       "&website="    + HttpUtility.UrlEncode(contactData.WebPage) +
                        address1 +
                        city +
                        zip +

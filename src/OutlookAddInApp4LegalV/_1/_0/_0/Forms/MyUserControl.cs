@@ -561,10 +561,10 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 				{
 					string email = XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "Email", true);
 
-					var postData = "email=" + email;
-					postData += "&password=" + password;
+					var postData = "email=" + System.Web.HttpUtility.UrlEncode(email);
+					postData += "&password=" + System.Web.HttpUtility.UrlEncode(password);
 					postData += "&lang=english";
-					postData += "&userLogin=" + email;
+					postData += "&userLogin=" + System.Web.HttpUtility.UrlEncode(email);
 
 					response = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/users/login/", postData);
 				}
