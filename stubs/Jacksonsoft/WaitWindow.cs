@@ -57,7 +57,8 @@ namespace Jacksonsoft
                 if (closed)
                     return;
                 closed = true;
-                box.BeginInvoke((Action)box.Close);
+                // Setting the result also ends a wait box whose modal loop is under a later one.
+                box.BeginInvoke((Action)(() => box.DialogResult = DialogResult.OK));
             }
         }
     }

@@ -72,6 +72,10 @@ public class AddInFixture : IDisposable
 
     public void Dispose()
     {
+        // While the test domain unloads, the add-in's start-up update check finds no update URL, and the UI
+        // thread is idle: a call it runs finds no modal form (a wait box of a window posted to it) under way.
+        XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "OTAUpdateUrl", "", false);
+        Wait(() => (bool)HttpUpdate.UiThread.Invoke((Func<bool>)(() => !System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Any(w => w.Modal))));
         try { server.Kill(); } catch { }
         try { Directory.Delete(Data, true); } catch { }
     }

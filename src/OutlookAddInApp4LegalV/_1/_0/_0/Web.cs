@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace OutlookAddInApp4LegalV._1._0._0
@@ -70,10 +71,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
-        /// GET when body is null, else POST of body.
+        /// GET when body is null, else POST of body. The request runs without the caller's
+        /// synchronization context: under Mono a failed request made on a UI thread would wait for
+        /// that thread for ever.
         /// </summary>
         private static string Send(string url, string contentType, byte[] body)
         {
+            SynchronizationContext caller = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
@@ -118,6 +123,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     return "The remote name could not be resolved: '" + new Uri(url).Host + "'";
                 }
                 return ex.Message;
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(caller);
             }
         }
 
