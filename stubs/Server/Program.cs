@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 
@@ -28,10 +29,11 @@ namespace ServerStandIn
         static string dataDir = Path.Combine(Path.GetTempPath(), "a4l-data"), webApp = "8.2.0", api = "7.0", outlook = "5.8", latest = "5.9.0.0";
         static readonly List<User> users = new List<User>();
         static readonly Dictionary<string, User> keys = new Dictionary<string, User>();
+        static readonly Dictionary<string, string> instances = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         static readonly Dictionary<string, JArray> records = new Dictionary<string, JArray>();
         static readonly Dictionary<string, int> counters = new Dictionary<string, int>();
         static readonly object gate = new object();
-        static readonly string[] open = { "modules/api/users/login", "modules/api/outlook/versions", "modules/outlook/updates/latest", "modules/outlook/updates/download" };
+        static readonly string[] open = { "modules/api/users/login", "modules/api/outlook/versions", "modules/outlook/updates/latest", "modules/outlook/updates/download", "public/api/appSignin" };
 
         static readonly JObject countries = D("1", "Lebanon", "2", "United Arab Emirates", "3", "Saudi Arabia", "4", "United Kingdom", "5", "United States", "6", "France");
         static readonly JObject currencies = D("1", "USD", "2", "EUR", "3", "GBP", "4", "AED", "5", "LBP");
@@ -67,6 +69,10 @@ namespace ServerStandIn
                     case "--api": api = v; break;
                     case "--outlook": outlook = v; break;
                     case "--latest": latest = v; break;
+                    case "--instances":
+                        string[] e = v.Split(new[] { ':' }, 2);
+                        instances[e[0]] = e[1];
+                        break;
                     case "--user":
                         string[] p = v.Split(new[] { ':' }, 3);
                         string name = p.Length > 2 ? p[2] : p[0].Split('@')[0];
@@ -74,7 +80,7 @@ namespace ServerStandIn
                         users.Add(new User { Id = users.Count + 1, Email = p[0], Password = p.Length > 1 ? p[1] : "", UserName = name, First = us < 0 ? name : name.Substring(0, us), Last = us < 0 ? "" : name.Substring(us + 1).Replace('_', ' ') });
                         break;
                     default:
-                        Console.Error.WriteLine("usage: Server.exe --port N --data DIR --user email:password:First_Last ... --webapp V --api V --outlook V --latest V");
+                        Console.Error.WriteLine("usage: Server.exe --port N --data DIR --user email:password:First_Last ... --webapp V --api V --outlook V --latest V --instances email:id,id...");
                         return 2;
                 }
             }
@@ -131,7 +137,8 @@ namespace ServerStandIn
 
         static Request Read(HttpListenerRequest r)
         {
-            var rq = new Request { Method = r.HttpMethod, Path = r.Url.AbsolutePath.Trim('/') };
+            // A cloud instance's routes, cloud/<id>/..., are served as at the root.
+            var rq = new Request { Method = r.HttpMethod, Path = Regex.Replace(r.Url.AbsolutePath.Trim('/'), "^cloud/[^/]+/?", "") };
             byte[] raw;
             using (var ms = new MemoryStream()) { r.InputStream.CopyTo(ms); raw = ms.ToArray(); }
             string ct = r.ContentType ?? "";
@@ -217,6 +224,13 @@ namespace ServerStandIn
                     string key = BitConverter.ToString(kb).Replace("-", "").ToLowerInvariant();
                     keys[key] = u;
                     return Ok("Logged in successfully.", new JObject { ["key"] = key, ["userId"] = u.Id.ToString(), ["profilePicture"] = Picture(u) });
+                case "public/api/appSignin" when post:
+                    User c = users.FirstOrDefault(x => x.Email.Equals(S(rq, "email"), StringComparison.OrdinalIgnoreCase));
+                    if (c == null) return new JObject { ["error"] = "No cloud account uses this e-mail address." };
+                    var list = new JObject();
+                    foreach (string id in (instances.TryGetValue(c.Email, out string ids) ? ids : c.Id.ToString()).Split(','))
+                        list[id] = "Instance " + id;
+                    return new JObject { ["goToURL"] = "http://127.0.0.1:" + port + "/cloud", ["instances"] = list };
                 case "outlook/versions" when get:
                     return Ok("", new JObject { ["webAppVersion"] = webApp, ["apiVersion"] = api, ["outlookVersion"] = outlook });
                 case "modules/outlook/updates/latest" when get:

@@ -108,6 +108,28 @@ public class AccountSignInTests : AccountTestBase
     }
 
     [Fact]
+    public void CloudSignInLooksUpTheInstancesThenSignsIn()
+    {
+        XMLParser.ChangeXmlNode(Cfg, "CloudSignInURL", f.Url);
+        string reply = null;
+        Modal(() => reply = new SetupWebForm.ScriptManager(new SetupWebForm()).MethodScriptSaveData("cloud", "", "nobody@example.com", "x"));
+        Assert.Equal("No cloud account uses this e-mail address.", reply);
+
+        ThisAddIn.Stat = false;
+        Assert.Equal(T("alert_signed_in"), new SetupWebForm.ScriptManager(new SetupWebForm()).MethodScriptSaveData("cloud", "", AddInFixture.Email, AddInFixture.Password));
+        Assert.True(ThisAddIn.Stat);
+        Assert.Equal(f.Url + "cloud/1/", XMLParser.ReadTextNode(Cfg, "App4LegalURL"));
+
+        ThisAddIn.Stat = false;
+        var page = new SetupWebForm.ScriptManager(new SetupWebForm());
+        Assert.Equal("", page.MethodScriptSaveData("cloud", "", "bob@example.com", "pw"));
+        Assert.False(ThisAddIn.Stat);
+        page.MethodScriptLoginCloud("8");
+        Assert.True(ThisAddIn.Stat);
+        Assert.Equal(f.Url + "cloud/8/", XMLParser.ReadTextNode(Cfg, "App4LegalURL"));
+    }
+
+    [Fact]
     public void SignOutFromRibbonToggleAndSettingsLastsAfterRestart()
     {
         SignIn();
@@ -326,6 +348,7 @@ public class AccountRuleTests : AccountTestBase
             Helpers.UpdateXMlpathConfigFile();
             Assert.Equal("0", XMLParser.ReadTextNode(Cfg, "OTAStatus"));
             Assert.Equal("", XMLParser.ReadTextNode(Cfg, "SelectedLanguage"));
+            Assert.Equal("", XMLParser.ReadTextNode(Cfg, "CloudSignInURL"));
         }
         finally { File.WriteAllText(Cfg, saved); }
     }

@@ -32,7 +32,7 @@ public class AddInFixture : IDisposable
         int port = ((IPEndPoint)socket.LocalEndpoint).Port;
         socket.Stop();
         Url = "http://127.0.0.1:" + port + "/";
-        server = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Bin, "Server.exe")}\" --port {port} --data \"{Data}\" --user {Email}:{Password}:Alice_Smith --user bob@example.com:pw:Bob_Jones")
+        server = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Bin, "Server.exe")}\" --port {port} --data \"{Data}\" --user {Email}:{Password}:Alice_Smith --user bob@example.com:pw:Bob_Jones --instances bob@example.com:7,8")
         { UseShellExecute = false, RedirectStandardOutput = true });
         server.StandardOutput.ReadLine();
         string work = Path.Combine(Bin, "Outlook_To_App4Legal");

@@ -150,7 +150,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     new[] { "includeEmailHeaderAndTimeStamp", "no" }, new[] { "includeEmailAttachmentInAutomatedRules", "no" },
                     new[] { "outlookTheme", "light" }, new[] { "themeVersion", "" }, new[] { "themeObj", "" },
                     new[] { "saved-timer", "" }, new[] { "SelectedLanguage", "" }, new[] { "webView2Rendering", "no" },
-                    new[] { "HostedAppURL", "" }, new[] { "ImageFormat", "" }
+                    new[] { "HostedAppURL", "" }, new[] { "ImageFormat", "" }, new[] { "CloudSignInURL", "" }
                 };
                 foreach (string[] node in defaults)
                 {
@@ -176,6 +176,15 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 parent.AppendChild(node);
             }
             return node;
+        }
+
+        /// <summary>
+        /// Base address of the cloud sign-in service: Config's CloudSignInURL, else the given one.
+        /// </summary>
+        public static string CloudSignInURL(string defaultURL)
+        {
+            string url = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "CloudSignInURL", false);
+            return string.IsNullOrEmpty(url) ? defaultURL : url;
         }
 
         public static void UpdateXMLogesPath()

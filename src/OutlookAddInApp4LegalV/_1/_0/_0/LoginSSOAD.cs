@@ -322,7 +322,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         private void WorkerMethodSSOLoginRequest(object sender, Jacksonsoft.WaitWindowEventArgs e)
         {
-            ssoAPIResponse = Web.sendRequestToPostData("https://cc.legal-portal.example/public/api/appSignin/", dataToPost);
+            ssoAPIResponse = Web.sendRequestToPostData(Helpers.CloudSignInURL("https://cc.legal-portal.example/") + "public/api/appSignin/", dataToPost);
         }
 
         protected override void Dispose(bool disposing)

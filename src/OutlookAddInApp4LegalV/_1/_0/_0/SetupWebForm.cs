@@ -732,6 +732,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                         string valLogin = string.Empty;
                         valLogin = login;
+                        GLtxtEmail = login;
+                        GLtxtPwd = pwd;
                         dataToPost = "email=" + WebUtility.UrlEncode(valLogin) + "&userLogin=" + WebUtility.UrlEncode(valLogin);
 
                         Jacksonsoft.WaitWindow.Show(WorkerMethodbtnSave_Cloud, "Please wait.....");
@@ -777,12 +779,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                     string keyLiteral = WebUtility.HtmlEncode(serializer.Serialize(itemInstance.Key));
                                     instantList = instantList + "<li class=\"list-group-item\"  role=\"presentation\"><a href=\"javascript:;\" id=\"" + WebUtility.HtmlEncode(itemInstance.Key) + "\" onclick=\"loginApp4Legal(" + keyLiteral + ");\">" + WebUtility.HtmlEncode(itemInstance.Value) + "</a></li>";
                                 }
-                                HtmlElement head2 = webBrowser1.Document.GetElementById("instances-list");
+                                HtmlElement head2 = webBrowser1.Document?.GetElementById("instances-list");
                                 if (head2 != null)
                                 {
                                     head2.InnerHtml = instantList;
                                 }
-                                webBrowser1.Document.InvokeScript("openModal");
+                                webBrowser1.Document?.InvokeScript("openModal");
                             }
                         }
                     }
@@ -805,7 +807,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
         private void WorkerMethodbtnSave_Cloud(object sender, Jacksonsoft.WaitWindowEventArgs e)
         {
-            CloudApiValue = Web.sendRequestToPostData("https://cc.legalcloud.example/public/api/appSignin/", dataToPost);
+            CloudApiValue = Web.sendRequestToPostData(Helpers.CloudSignInURL("https://cc.legalcloud.example/") + "public/api/appSignin/", dataToPost);
         }
         private void Login(string Emailhtml, string pswdhtml)
         {
@@ -1329,10 +1331,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             string _Url = string.Empty;
             string login = string.Empty;
             string pswd = string.Empty;
-            var UserElement = webBrowser1.Document.GetElementById("inputUsername");
-            var PassElement = webBrowser1.Document.GetElementById("inputPassword");
-            login = UserElement.GetAttribute("value");
-            pswd = PassElement.GetAttribute("value");
+            var UserElement = webBrowser1.Document?.GetElementById("inputUsername");
+            var PassElement = webBrowser1.Document?.GetElementById("inputPassword");
+            // Without a rendered page, the values the cloud sign-in started with.
+            login = UserElement?.GetAttribute("value") ?? GLtxtEmail;
+            pswd = PassElement?.GetAttribute("value") ?? GLtxtPwd;
             // With goToURL ending in "cloud" and id "42", this gives "cloud/42/". The trailing
             // slash means BtnSave_Server appends nothing more.
             _Url = GoToUrl + "/" + cloudid + "/";

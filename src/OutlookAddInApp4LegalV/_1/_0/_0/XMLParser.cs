@@ -137,6 +137,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 ImageFormat.AppendChild(xmlDoc.CreateTextNode(""));
                 angularSetupNode.AppendChild(ImageFormat);
 
+                XmlNode CloudSignInURL = xmlDoc.CreateElement("CloudSignInURL");
+                CloudSignInURL.AppendChild(xmlDoc.CreateTextNode(""));
+                angularSetupNode.AppendChild(CloudSignInURL);
+
 
                 //Finally save it
                 xmlDoc.Save(pathConfigFile);
