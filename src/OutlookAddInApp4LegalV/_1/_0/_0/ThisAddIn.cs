@@ -486,28 +486,28 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     btnLegalMatterLink = (Office.CommandBarButton)(btnLinks.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 5, true));
                     btnLegalMatterLink.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnLegalMatterLink.Caption = "Legal Matters";
-                    btnLegalMatterLink.Tag = "links4";
+                    btnLegalMatterLink.Tag = "links5";
                     btnLegalMatterLink.TooltipText = "Legal Matters";
 
                     //btnLinks -> Intellectual Property
                     btnIPLink = (Office.CommandBarButton)(btnLinks.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 6, true));
                     btnIPLink.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnIPLink.Caption = "Intellectual Property";
-                    btnIPLink.Tag = "links4";
+                    btnIPLink.Tag = "links6";
                     btnIPLink.TooltipText = "Intellectual Property";
 
                     //btnLinks -> Task
                     btnTaskLink = (Office.CommandBarButton)(btnLinks.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 7, true));
                     btnTaskLink.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnTaskLink.Caption = "My Tasks";
-                    btnTaskLink.Tag = "links4";
+                    btnTaskLink.Tag = "links7";
                     btnTaskLink.TooltipText = "My Tasks";
 
                     //btnLinks -> Reminder
                     btnReminder = (Office.CommandBarButton)(btnLinks.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 8, true));
                     btnReminder.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnReminder.Caption = "Reminder";
-                    btnReminder.Tag = "links4";
+                    btnReminder.Tag = "links8";
                     btnReminder.TooltipText = "Reminder";
 
                     //Setup Form
