@@ -27,8 +27,10 @@ namespace Host
         public bool Enabled, Visible, Pressed, InContextMenu;
     }
 
-    public class Ribbon : IRibbonUI
+    /// <summary>Office keeps one ribbon UI per add-in: Invalidate refreshes the ribbon of every open window, until its window disposes it.</summary>
+    public class Ribbon : IRibbonUI, IDisposable
     {
+        private static event Action Invalidated;
         private static readonly string[] Kinds = { "button", "toggleButton", "checkBox", "menu" };
         private readonly object callbacks;
         private readonly object context;
@@ -45,6 +47,7 @@ namespace Host
             if (Document.Root.Attribute("onLoad") is XAttribute onLoad)
                 Call(onLoad.Value, this);
             Refresh();
+            Invalidated += Post;
         }
 
         public XDocument Document { get; }
@@ -79,7 +82,11 @@ namespace Host
             Call((string)i.Element.Attribute("onAction"), Control(i), i.Pressed);
         }
 
-        public void Invalidate()
+        public void Invalidate() => Invalidated?.Invoke();
+
+        public void Dispose() => Invalidated -= Post;
+
+        private void Post()
         {
             if (ui == null || ui == SynchronizationContext.Current)
                 Refresh();

@@ -94,16 +94,23 @@ namespace Microsoft.Office.Core
 
     public class CommandBarButton : CommandBarControl
     {
+        private static readonly List<CommandBarButton> all = new List<CommandBarButton>();
+
+        public CommandBarButton() { lock (all) all.Add(this); }
+
         public override MsoControlType Type => MsoControlType.msoControlButton;
         public MsoButtonStyle Style { get; set; }
         public IPictureDisp Picture { get; set; }
         public event _CommandBarButtonEvents_ClickEventHandler Click;
 
-        /// <summary>Clicks the button: raises Click.</summary>
+        /// <summary>Clicks the button: as in Office, raises Click on every button with its Tag (on itself alone when it has none).</summary>
         public void Execute()
         {
             bool cancelDefault = false;
-            Click?.Invoke(this, ref cancelDefault);
+            List<CommandBarButton> sharing;
+            lock (all) sharing = all.Where(b => b == this || (Tag != "" && b.Tag == Tag)).ToList();
+            foreach (CommandBarButton b in sharing)
+                b.Click?.Invoke(this, ref cancelDefault);
         }
     }
 

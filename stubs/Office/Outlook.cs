@@ -25,7 +25,7 @@ namespace Microsoft.Office.Interop.Outlook
     public class Application
     {
         private readonly Explorer explorer;
-        internal Inspector inspector;
+        internal Inspector inspector; // set by the host: its read or compose window in front
 
         public Application()
         {
@@ -95,7 +95,6 @@ namespace Microsoft.Office.Interop.Outlook
         }
 
         public NameSpace Session { get; }
-        public Application Application => Session?.Application;
         public string Name { get; set; }
         public Items Items { get; }
         public Store Store { get; } = new Store();
@@ -228,7 +227,6 @@ namespace Microsoft.Office.Interop.Outlook
             }
         }
 
-        public Application Application => (Parent as MAPIFolder)?.Application;
         public string Subject { get; set; } = "";
         public string HTMLBody
         {
@@ -264,12 +262,6 @@ namespace Microsoft.Office.Interop.Outlook
                 case "0x5D01": return SenderEmailType == "SMTP" ? SenderEmailAddress : null;
                 default: return null;
             }
-        }
-
-        public void Display(object Modal = null)
-        {
-            if (Application != null)
-                Application.inspector = GetInspector;
         }
 
         public Conversation GetConversation() => new Conversation(this);

@@ -279,17 +279,21 @@ public class AccountWindowTests : AccountTestBase
         try
         {
             Assert.Equal("2007", new Helpers().GetOfficeVersion());
-            ThisAddIn.RemoveMenubar();
-            ThisAddIn.AddMenuBar();
             var menu = (CommandBarPopup)f.Host.Application.ActiveExplorer().CommandBars.ActiveMenuBar.FindControl(MsoControlType.msoControlPopup, null, ThisAddIn.menuTag, true, true);
             Assert.Equal(new[] { "Add New", "Log E-mail as", "Quick Links", "Setup", "Check for Updates", "About OTA" }, menu.Controls.Cast<CommandBarControl>().Select(c => c.Caption));
-            ThisAddIn.btnSetup.Click += ThisAddIn.btnSetup_Click;
-            ThisAddIn.btnSetup.Execute();
+            ((CommandBarButton)menu.Controls[4]).Execute();
             Assert.True(IsOpen<SetupWebForm>());
+
+            SignIn();
+            f.Host.Application.ActiveExplorer().Select(f.Mail("Context menu mail"));
+            var contextMenu = new CommandBar("Context Menu");
+            Modal(() => f.Host.Application.ShowContextMenu(contextMenu));
+            int notes = Application.OpenForms.OfType<AddNoteToCaseWebForm>().Count();
+            ((CommandBarButton)contextMenu.Controls[1]).Execute();
+            Assert.Equal(notes + 1, Application.OpenForms.OfType<AddNoteToCaseWebForm>().Count());
         }
         finally
         {
-            ThisAddIn.RemoveMenubar();
             f.Host.Application.Version = officeVersion;
         }
     }

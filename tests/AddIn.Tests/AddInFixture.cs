@@ -38,11 +38,16 @@ public class AddInFixture : IDisposable
         string work = Path.Combine(Bin, "Outlook_To_App4Legal");
         if (Directory.Exists(work))
             Directory.Delete(work, true);
+        // The add-in starts as under Outlook 2007, so its own start-up builds and wires the classic menu
+        // (AccountWindowTests); the other tests then see the stand-in's current version.
+        string version = Host.Application.Version;
+        Host.Application.Version = "12.0.0.0";
         var loaded = new ManualResetEventSlim();
         UiThread = new Thread(() => { Host.Load(); loaded.Set(); System.Windows.Forms.Application.Run(); }) { IsBackground = true };
         UiThread.SetApartmentState(ApartmentState.STA);
         UiThread.Start();
         loaded.Wait();
+        Host.Application.Version = version;
         Wait(() => XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "OTAStatus", false) == "1", 60);
         XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", Url, false);
     }

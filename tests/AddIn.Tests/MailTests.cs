@@ -63,6 +63,22 @@ public class MailRecordTests : IDisposable
     }
 
     [Fact]
+    public void MailOpenedInItsReadWindowLoggedFromTheReadRibbon()
+    {
+        string caseId = MailSignIn.NewCase(f, "Read window target");
+        var mail = f.Mail("Read window mail");
+        using (var window = new Host.MailWindow(f.Host, mail))
+        {
+            window.Show();
+            window.Ribbon.Click("UploadToApp4LegalMailReadID");
+            var form = Application.OpenForms.OfType<AddNoteToCaseWebForm>().Last();
+            new AddNoteToCaseWebForm.ScriptManager(form).MethodScriptSaveData(caseId, "M" + caseId + ": Read window target", "Read window note");
+        }
+        Assert.Equal(caseId, (string)f.Records("notes").Last()["case_id"]);
+        AssertTagged(mail, caseId);
+    }
+
+    [Fact]
     public void MailLoggedAsCorporateMatter()
     {
         var mail = f.Mail("Corporate mail", "carol@client.example", "deal.docx");
