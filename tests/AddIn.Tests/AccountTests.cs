@@ -342,13 +342,15 @@ public class AccountRuleTests : AccountTestBase
     }
 
     [Fact]
-    public void ConfigRepairAddsNodesTheFtpUpdateDropped()
+    public void FtpUpdateKeepsTheSettingsAndConfigRepairAddsMissingNodes()
     {
         string saved = File.ReadAllText(Cfg);
         try
         {
+            XMLParser.ChangeXmlNode(Cfg, "SelectedLanguage", "French");
             XMLParser.UpdateXMLConfig();
-            Assert.Null(XMLParser.ReadTextNode(Cfg, "OTAStatus"));
+            Assert.Equal(new[] { "1", "French", f.Url }, new[] { "OTAStatus", "SelectedLanguage", "App4LegalURL" }.Select(n => XMLParser.ReadTextNode(Cfg, n)));
+            File.WriteAllText(Cfg, "<App4LegalSetup><App4LegalURL>" + f.Url + "</App4LegalURL></App4LegalSetup>");
             Helpers.UpdateXMlpathConfigFile();
             Assert.Equal("0", XMLParser.ReadTextNode(Cfg, "OTAStatus"));
             Assert.Equal("", XMLParser.ReadTextNode(Cfg, "SelectedLanguage"));

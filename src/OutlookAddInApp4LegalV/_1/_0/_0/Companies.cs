@@ -266,8 +266,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     return;
                 byte[] data2 = Convert.FromBase64String(contentI);
                 System.Drawing.ImageConverter imageConVar = new System.Drawing.ImageConverter();
-                System.Drawing.Image image = (System.Drawing.Image)imageConVar.ConvertFrom(data2);
-                image.Save(targetFileI);
+                using (System.Drawing.Image image = (System.Drawing.Image)imageConVar.ConvertFrom(data2))
+                    image.Save(targetFileI);
             }
             catch (Exception)
             {
@@ -431,10 +431,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                // Only ProfileImage.png is removed here, while SaveProfileImage names the file
-                // after the returned type.
-                string Filename = ThisAddIn.WebResourcePath.Replace("\\", "/") + @"/aui/images/ProfileImage.png";
-                if (File.Exists(Filename))
+                // SaveProfileImage names the file after the returned type, so each stored type is
+                // removed.
+                foreach (string Filename in Directory.GetFiles(ThisAddIn.WebResourcePath + "/aui/images", "ProfileImage.*"))
                     File.Delete(Filename);
             }
             catch (Exception)

@@ -590,7 +590,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         private static string CreateLogsZip(string clientLogs)
         {
             Directory.CreateDirectory(ThisAddIn.DebuggerFolderPath);
-            string zipName = Path.Combine(ThisAddIn.DebuggerFolderPath, "OTA-Loggers-" + DateTime.Now.ToString("dd-MM-yyyy-hh-mm") + ".zip");
+            string zipName = Path.Combine(ThisAddIn.DebuggerFolderPath, "OTA-Loggers-" + DateTime.Now.ToString("dd-MM-yyyy-HH-mm") + ".zip");
             using (ZipFile zip = new ZipFile())
             {
                 if (Directory.Exists(ThisAddIn.logFolderpath))

@@ -40,6 +40,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }catch (Exception ex)
             {
                 CLogger.WriteLog(ELogLevel.ERROR, "Progress form-error " + ex.Message);
+                Close();
+                new OTAMessageBoxWebForm(new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage")).get("Alert_Something_went_wrong_refer__logs_details"), MessageTypeEnum.error).Show();
             }
         }
 

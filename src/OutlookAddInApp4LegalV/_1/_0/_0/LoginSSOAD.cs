@@ -100,7 +100,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             String convertedUrl = Base64Encode(redirectUrl);
 
-            return "http://site.legal-portal.example/" + instanceId + "/users/login_sso_external?redirect_url=" + convertedUrl;
+            return "https://site.legal-portal.example/" + instanceId + "/users/login_sso_external?redirect_url=" + convertedUrl;
         }
 
         private static string Base64Encode(string plainText)
@@ -164,7 +164,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 //Validate E-mail
-                if (!String.IsNullOrEmpty(email) || !String.IsNullOrWhiteSpace(email))
+                if (!String.IsNullOrEmpty(email) && !String.IsNullOrWhiteSpace(email))
                 {
                     dataToPost = "email=" + HttpUtility.UrlEncode(email) + "&userLogin=" + HttpUtility.UrlEncode(email);
                     Jacksonsoft.WaitWindow.Show(WorkerMethodSSOLoginRequest, "Please wait.....");
@@ -260,7 +260,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                             string email = dynObj.success.data.email;
 
-                            XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", username, true);
+                            XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", email, true);
 
                             XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", token, true);
 

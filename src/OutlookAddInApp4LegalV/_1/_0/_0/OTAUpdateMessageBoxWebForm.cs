@@ -176,7 +176,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // The page is written to disk and opened as a file. Relative references in it then
                 // resolve against the forms folder.
                 System.IO.File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\otaCheckForUpdateAlert.html", msg);
-                webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\otaCheckForUpdateAlert.html");
+                this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\otaCheckForUpdateAlert.html")));
             }
             catch (Exception ex)
             {

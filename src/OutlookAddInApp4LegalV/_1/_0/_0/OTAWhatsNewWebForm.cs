@@ -46,7 +46,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             string DrawHtmlFirstPart1 = DrawHtmlFirstPart();
             string DrawHtmlSecondPart = Resources.OTAWhatsNew;
-            webBrowser1.DocumentText = DrawHtmlFirstPart1 + DrawHtmlSecondPart;
+            this.Invoke(new Action(() => webBrowser1.DocumentText = DrawHtmlFirstPart1 + DrawHtmlSecondPart));
         }
 
         private string DrawHtmlFirstPart()

@@ -694,11 +694,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                // Only the .png file is deleted. The catch also absorbs a null Document, so hiding
-                // may silently not happen.
-                string imgURL = ThisAddIn.WebResourcePath.Replace("\\", "/") + "/aui/images/ProfileImage.png";
-
-                if (System.IO.File.Exists(imgURL))
+                // The picture is deleted whatever its type. The catch also absorbs a null Document,
+                // so hiding may silently not happen.
+                foreach (string imgURL in System.IO.Directory.GetFiles(ThisAddIn.WebResourcePath + "/aui/images", "ProfileImage.*"))
                     System.IO.File.Delete(imgURL);
                 HtmlElement imgProfileDiv = webBrowser1.Document.GetElementById("ProfileImageDiv");
                 if (imgProfileDiv != null)
@@ -1091,11 +1089,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 // The folder path is joined without a separator, so DebuggerFolderPath must
-                // already end with one. The format uses 12-hour "hh" with no AM/PM, so 14:07 and
-                // 02:07 on the same day both end in "-02-07". Two saves that fall in the same
-                // minute write to the same name.
+                // already end with one. The format uses the 24-hour "HH", so 14:07 ends in
+                // "-14-07". Two saves that fall in the same minute write to the same name.
                 string zipName = ThisAddIn.DebuggerFolderPath + "OTA-Loggers-" +
-                               DateTime.Now.ToString("dd-MM-yyyy-hh-mm") + ".zip";
+                               DateTime.Now.ToString("dd-MM-yyyy-HH-mm") + ".zip";
 
                 using (ZipFile zip = new ZipFile())
                 {

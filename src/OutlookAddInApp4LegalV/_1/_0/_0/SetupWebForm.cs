@@ -148,7 +148,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // on disk do not persist.
             System.IO.File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\login.html", view);
 
-            webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\login.html");
+            this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\login.html")));
         }
         private void WorkerMethodCheckLicence(object sender, Jacksonsoft.WaitWindowEventArgs e)
         {
@@ -978,9 +978,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                var profileImagepath = ThisAddIn.WebResourcePath.Replace(@"\", "/") + "/aui/images/ProfileImage.png";
-                //Delete Image file path
-                if (File.Exists(profileImagepath))
+                //Delete Image file path, whatever its type
+                foreach (string profileImagepath in Directory.GetFiles(ThisAddIn.WebResourcePath + "/aui/images", "ProfileImage.*"))
                     File.Delete(profileImagepath);
 
                 //Hide ProfileImage element

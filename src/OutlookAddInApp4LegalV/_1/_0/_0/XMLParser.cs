@@ -152,10 +152,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
             CLogger.WriteLog(ELogLevel.INFO, "CreateXMLConfig method (XMLParser Class) - End");
         }
         /// <summary>
-        /// Rebuilds the setup file from scratch, carrying over only the URL, the attachments path,
-        /// the log file path and the four FTP values. Every other element that CreateXMLConfig
-        /// writes, such as OTAUpdateUrl, OTAStatus, reactApp, the theme, language and rendering
-        /// values, is absent from the new file. There is no try/catch here, so a directory or save
+        /// Rebuilds the setup file from scratch, carrying over the URL, the attachments path, the
+        /// log file path, the four FTP values and every other element that CreateXMLConfig writes
+        /// and the old file holds. An element the old file lacks stays absent, so the config repair
+        /// at start adds it with its default. There is no try/catch here, so a directory or save
         /// failure reaches the caller.
         /// </summary>
         public static void UpdateXMLConfig()
@@ -212,6 +212,15 @@ namespace OutlookAddInApp4LegalV._1._0._0
             XmlNode FTPPNode = xmlDoc.CreateElement("FTPP");
             FTPPNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "FTPP", false)));
             angularSetupNode.AppendChild(FTPPNode);
+            //Carry over the other settings
+            foreach (string name in new[] { "OTAUpdateUrl", "OTAStatus", "reactApp", "includeEmailHeaderAndTimeStamp", "includeEmailAttachmentInAutomatedRules", "outlookTheme", "themeVersion", "themeObj", "saved-timer", "SelectedLanguage", "webView2Rendering", "HostedAppURL", "ImageFormat", "CloudSignInURL" })
+            {
+                string text = ReadTextNode(ThisAddIn.pathConfigFile, name, false);
+                if (text == null) continue;
+                XmlNode node = xmlDoc.CreateElement(name);
+                node.AppendChild(xmlDoc.CreateTextNode(text));
+                angularSetupNode.AppendChild(node);
+            }
 
             //Finally save it
             xmlDoc.Save(ThisAddIn.pathConfigFile);

@@ -483,7 +483,7 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 				Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "App4LegalSoftware");
 				// Browser profile data goes under LocalApplicationData\App4LegalSoftware, shared
 				// by every instance of the pane.
-				var webView2Environment = CoreWebView2Environment.CreateAsync(null, userDataFolder).Result;
+				var webView2Environment = await CoreWebView2Environment.CreateAsync(null, userDataFolder);
 
 				var options = new CoreWebView2EnvironmentOptions("--disk-cache-size=1 ", null, null, false);
 				var environment = CoreWebView2Environment.CreateAsync(null, userDataFolder);
@@ -886,20 +886,20 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 
 				if (!string.IsNullOrEmpty(url) && url != "http://" && url != "https://")
 				{
-					webView21.ExecuteScriptAsync("localStorage.setItem('url', '" + url + "')");
+					webView21.ExecuteScriptAsync("localStorage.setItem('url', " + JsonConvert.ToString(url, '\'') + ")");
 				}
 				else
 				{
 					webView21.ExecuteScriptAsync("localStorage.removeItem('url')");
 				}
-				webView21.ExecuteScriptAsync("localStorage.setItem('username', '" + email + "')");
-				webView21.ExecuteScriptAsync("localStorage.setItem('serverSelected', '" + instanceType + "')");
-				webView21.ExecuteScriptAsync("localStorage.setItem('language', '" + language + "')");
-				webView21.ExecuteScriptAsync("localStorage.setItem('auto-language', '" + language + "')");
-				webView21.ExecuteScriptAsync("localStorage.setItem('appTheme', '" + outlookTheme + "')");
-				webView21.ExecuteScriptAsync("localStorage.setItem('themeVersion', '" + themeVersion + "')");
-				webView21.ExecuteScriptAsync("localStorage.setItem('themeObj', '" + themeObj + "')");
-				webView21.ExecuteScriptAsync("localStorage.setItem('saved-timer', '" + savedTimer + "')");
+				webView21.ExecuteScriptAsync("localStorage.setItem('username', " + JsonConvert.ToString(email, '\'') + ")");
+				webView21.ExecuteScriptAsync("localStorage.setItem('serverSelected', " + JsonConvert.ToString(instanceType, '\'') + ")");
+				webView21.ExecuteScriptAsync("localStorage.setItem('language', " + JsonConvert.ToString(language, '\'') + ")");
+				webView21.ExecuteScriptAsync("localStorage.setItem('auto-language', " + JsonConvert.ToString(language, '\'') + ")");
+				webView21.ExecuteScriptAsync("localStorage.setItem('appTheme', " + JsonConvert.ToString(outlookTheme, '\'') + ")");
+				webView21.ExecuteScriptAsync("localStorage.setItem('themeVersion', " + JsonConvert.ToString(themeVersion, '\'') + ")");
+				webView21.ExecuteScriptAsync("localStorage.setItem('themeObj', " + JsonConvert.ToString(themeObj, '\'') + ")");
+				webView21.ExecuteScriptAsync("localStorage.setItem('saved-timer', " + JsonConvert.ToString(savedTimer, '\'') + ")");
 
 
 
@@ -916,10 +916,10 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 						// base64String. Until then this key is not written.
 						webView21.ExecuteScriptAsync("localStorage.setItem('userImagebase64', 'data:image/png;base64," + base64String + "')");
 					}
-					webView21.ExecuteScriptAsync("localStorage.setItem('userKey', '" + ThisAddIn.userKey + "')");
-					webView21.ExecuteScriptAsync("localStorage.setItem('userId', '" + ThisAddIn.userId + "')");
-					webView21.ExecuteScriptAsync("localStorage.setItem('includeEmailHeaderAndTimeStamp', '" + includeEmailHeaderAndTimeStamp + "')");
-					webView21.ExecuteScriptAsync("localStorage.setItem('includeEmailAttachmentInAutomatedRules', '" + includeEmailAttachmentInAutomatedRules + "')");
+					webView21.ExecuteScriptAsync("localStorage.setItem('userKey', " + JsonConvert.ToString(ThisAddIn.userKey, '\'') + ")");
+					webView21.ExecuteScriptAsync("localStorage.setItem('userId', " + JsonConvert.ToString(ThisAddIn.userId, '\'') + ")");
+					webView21.ExecuteScriptAsync("localStorage.setItem('includeEmailHeaderAndTimeStamp', " + JsonConvert.ToString(includeEmailHeaderAndTimeStamp, '\'') + ")");
+					webView21.ExecuteScriptAsync("localStorage.setItem('includeEmailAttachmentInAutomatedRules', " + JsonConvert.ToString(includeEmailAttachmentInAutomatedRules, '\'') + ")");
 					webView21.ExecuteScriptAsync("localStorage.setItem('licenseType', 'both')");
 				}
 
@@ -1054,26 +1054,26 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 			string url = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false);
 			if (!string.IsNullOrEmpty(url) && url != "http://" && url != "https://")
 			{
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('url', '" + url + "')", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('url', " + JsonConvert.ToString(url, '\'') + ")", "JavaScript" });
 			}
 			else
 			{
 				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.removeItem('url')", "JavaScript" });
 			}
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('username', '" + email + "')", "JavaScript" });
-			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('serverSelected', '" + instanceType + "')", "JavaScript" });
-			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('language', '" + language + "')", "JavaScript" });
-			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('auto-language', '" + language + "')", "JavaScript" });
-			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('appTheme', '" + outlookTheme + "')", "JavaScript" });
-			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('themeVersion', '" + themeVersion + "')", "JavaScript" });
-			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('themeObj', '" + themeObj + "')", "JavaScript" });
-			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('saved-timer', '" + savedTimer + "')", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('username', " + JsonConvert.ToString(email, '\'') + ")", "JavaScript" });
+			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('serverSelected', " + JsonConvert.ToString(instanceType, '\'') + ")", "JavaScript" });
+			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('language', " + JsonConvert.ToString(language, '\'') + ")", "JavaScript" });
+			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('auto-language', " + JsonConvert.ToString(language, '\'') + ")", "JavaScript" });
+			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('appTheme', " + JsonConvert.ToString(outlookTheme, '\'') + ")", "JavaScript" });
+			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('themeVersion', " + JsonConvert.ToString(themeVersion, '\'') + ")", "JavaScript" });
+			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('themeObj', " + JsonConvert.ToString(themeObj, '\'') + ")", "JavaScript" });
+			webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('saved-timer', " + JsonConvert.ToString(savedTimer, '\'') + ")", "JavaScript" });
 			if (ThisAddIn.Stat)
 			{
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('userKey', '" + ThisAddIn.userKey + "')", "JavaScript" });
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('userId', '" + ThisAddIn.userId + "')", "JavaScript" });
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('includeEmailHeaderAndTimeStamp', '" + includeEmailHeaderAndTimeStamp + "')", "JavaScript" });
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('includeEmailAttachmentInAutomatedRules', '" + includeEmailAttachmentInAutomatedRules + "')", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('userKey', " + JsonConvert.ToString(ThisAddIn.userKey, '\'') + ")", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('userId', " + JsonConvert.ToString(ThisAddIn.userId, '\'') + ")", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('includeEmailHeaderAndTimeStamp', " + JsonConvert.ToString(includeEmailHeaderAndTimeStamp, '\'') + ")", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('includeEmailAttachmentInAutomatedRules', " + JsonConvert.ToString(includeEmailAttachmentInAutomatedRules, '\'') + ")", "JavaScript" });
 				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('licenseType', 'both')", "JavaScript" });
 			}
 			else
@@ -1119,26 +1119,26 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 				string url = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false);
 				if (!string.IsNullOrEmpty(url) && url != "http://" && url != "https://")
 				{
-					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('url', '" + url + "')", "JavaScript" });
+					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('url', " + JsonConvert.ToString(url, '\'') + ")", "JavaScript" });
 				}
 				else
 				{
 					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.removeItem('url')", "JavaScript" });
 				}
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('username', '" + email + "')", "JavaScript" });
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('serverSelected', '" + instanceType + "')", "JavaScript" });
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('language', '" + language + "')", "JavaScript" });
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('auto-language', '" + language + "')", "JavaScript" });
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('appTheme', '" + outlookTheme + "')", "JavaScript" });
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('themeVersion', '" + themeVersion + "')", "JavaScript" });
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('themeObj', '" + themeObj + "')", "JavaScript" });
-				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('saved-timer', '" + savedTimer + "')", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('username', " + JsonConvert.ToString(email, '\'') + ")", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('serverSelected', " + JsonConvert.ToString(instanceType, '\'') + ")", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('language', " + JsonConvert.ToString(language, '\'') + ")", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('auto-language', " + JsonConvert.ToString(language, '\'') + ")", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('appTheme', " + JsonConvert.ToString(outlookTheme, '\'') + ")", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('themeVersion', " + JsonConvert.ToString(themeVersion, '\'') + ")", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('themeObj', " + JsonConvert.ToString(themeObj, '\'') + ")", "JavaScript" });
+				webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('saved-timer', " + JsonConvert.ToString(savedTimer, '\'') + ")", "JavaScript" });
 				if (ThisAddIn.Stat)
 				{
-					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('userKey', '" + ThisAddIn.userKey + "')", "JavaScript" });
-					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('userId', '" + ThisAddIn.userId + "')", "JavaScript" });
-					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('includeEmailHeaderAndTimeStamp', '" + includeEmailHeaderAndTimeStamp + "')", "JavaScript" });
-					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('includeEmailAttachmentInAutomatedRules', '" + includeEmailAttachmentInAutomatedRules + "')", "JavaScript" });
+					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('userKey', " + JsonConvert.ToString(ThisAddIn.userKey, '\'') + ")", "JavaScript" });
+					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('userId', " + JsonConvert.ToString(ThisAddIn.userId, '\'') + ")", "JavaScript" });
+					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('includeEmailHeaderAndTimeStamp', " + JsonConvert.ToString(includeEmailHeaderAndTimeStamp, '\'') + ")", "JavaScript" });
+					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('includeEmailAttachmentInAutomatedRules', " + JsonConvert.ToString(includeEmailAttachmentInAutomatedRules, '\'') + ")", "JavaScript" });
 					webBrowser1.Document.InvokeScript("execScript", new Object[] { "localStorage.setItem('licenseType', 'both')", "JavaScript" });
 				}
 				else
@@ -1169,6 +1169,15 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 		private void webBrowser1_Navigating(object sender, WebBrowserNavigatingEventArgs e)
 		{
 			try {
+				// As in the WebView2 view, http and https pages away from the host never load
+				// inside the pane, so only the hosted page reaches the script bridge. They open in
+				// the default browser instead.
+				if ((e.Url.Scheme == Uri.UriSchemeHttp || e.Url.Scheme == Uri.UriSchemeHttps) && !IsHostPage(e.Url.AbsoluteUri))
+				{
+					e.Cancel = true;
+					new DomManipulationDotnetInterop().openUrlInDefaultBrowser(e.Url.AbsoluteUri);
+					return;
+				}
 				if (webBrowser1.Document != null)
 				{
 					if (!isLocalStorageFilled)
