@@ -109,10 +109,13 @@ public class RecordFormTests : RecordTestBase
     [Fact]
     public void CompanyRibbonButtonOpensTheOlderFormForApiVersion6()
     {
+        Web.sendRequestToPostData(f.Url + "modules/api/companies/add/", "name=" + Uri.EscapeDataString("Acme \"Best\" Ltd"));
         ThisAddIn.isReactSupported = false;
         XMLParser.ChangeXmlNode(ThisAddIn.Versions, "apiVersion", "6.0", false);
         f.Host.Ribbon.Click("CompanyForm");
-        Assert.IsType<AddCompanySupportMultiAddress>(Application.OpenForms.Cast<Form>().Last());
+        var form = Assert.IsType<AddCompanySupportMultiAddress>(Application.OpenForms.Cast<Form>().Last());
+        JObject lists = JObject.Parse(new AddCompanySupportMultiAddress.ScriptManager(form).MethodScriptGetJsonData());
+        Assert.Contains("Acme \"Best\" Ltd", lists["Companies"].Select(c => (string)c["text"]));
     }
 
     [Fact]

@@ -126,8 +126,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // Set before the worker navigates, so the page can reach the bridge as soon as its
             // scripts run.
             webBrowser1.ObjectForScripting = new ScriptManager(this);
-            // The server data is fetched while the wait window is shown. Page loading and
-            // navigation also happen inside the worker.
+            // The server data is fetched while the wait window is shown. The page is also written
+            // inside the worker, which passes the navigation to this form's thread.
             var worker = Jacksonsoft.WaitWindow.Show(WorkerMethodGetCompanyData, "Please wait.....");
         }
         private void WorkerMethodGetCompanyData(object sender, Jacksonsoft.WaitWindowEventArgs e)
@@ -169,18 +169,20 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     return;
                 }
                 Fill_Data();
+                // Fill_Data's error branch has closed the form.
+                if (IsDisposed) return;
             }
             catch (Exception ex)
             {
                 CLogger.WriteLog(ELogLevel.ERROR, "AddCompanySupportMultiAddress.cs - WorkerMethodGetCompanyData - Error:" + ex.Message.ToString());
             }
-            // Also reached after an exception was logged above. Only the two early returns skip
+            // Also reached after an exception was logged above. Only the early returns skip
             // writing and loading the page.
             string html = OutlookAddInApp4LegalV._1._0._0.Properties.Resources.AddCompanySupportMultiAddress;
             // The embedded page is written under the web resource folder and overwritten on every
             // load, so its relative script and style paths resolve.
             File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\Company.html", html);
-            webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\Company.html");
+            this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\Company.html")));
         }
         private void webBrowser1_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
@@ -240,7 +242,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // Entries with an empty or null display value are left out of the list.
                     // Backslashes are removed from the text.
                     if (!string.IsNullOrEmpty(item.Value))
-                        LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                        LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": " + JsonConvert.ToString(item.Value.Replace("\\", "")) + " },";
                 }
                 // Removes the comma after the last entry. With no entries, or only empty values,
                 // the array stays as "[]".
@@ -250,7 +252,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 foreach (var item in caseResult.data.Companies)
                 {
                     if (!string.IsNullOrEmpty(item.Value))
-                        LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                        LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": " + JsonConvert.ToString(item.Value.Replace("\\", "")) + " },";
                 }
                 LoadJsonData = LoadJsonData.TrimEnd(',');
                 LoadJsonData += "],";
@@ -259,7 +261,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 foreach (var item in caseResult.data.Countries)
                 {
                     if (!string.IsNullOrEmpty(item.Value))
-                        LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                        LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": " + JsonConvert.ToString(item.Value.Replace("\\", "")) + " },";
                 }
                 LoadJsonData = LoadJsonData.TrimEnd(',');
                 LoadJsonData += "],";
@@ -268,7 +270,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 foreach (var item in caseResult.data.Currencies)
                 {
                     if (!string.IsNullOrEmpty(item.Value))
-                        LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                        LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": " + JsonConvert.ToString(item.Value.Replace("\\", "")) + " },";
                 }
                 LoadJsonData = LoadJsonData.TrimEnd(',');
                 LoadJsonData += "]";

@@ -131,6 +131,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 }
 
                 Fill_Data();
+                // Fill_Data's error branch has closed the form.
+                if (IsDisposed) return;
             }
             catch (Exception exception)
             {
@@ -143,7 +145,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // embedded page is written to disk again on every open and then opened from that file.
             string readText = Properties.Resources.AddCompanyV8;
             File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\Companyv8.html", readText);
-            webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\Companyv8.html");
+            this.Invoke(new System.Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\Companyv8.html")));
         }
         #region fill data to combox
         private void webBrowser1_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
@@ -218,11 +220,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         if (!string.IsNullOrEmpty(item.Value))
                             LoadJsonData = LoadJsonData + JsonIdText(item.Key, item.Value);
                     }
-                    // TrimEnd only strips the comma left by the last entry. A list whose values
-                    // are all empty stays as an empty array.
-                    LoadJsonData = LoadJsonData.TrimEnd(',');
-                    LoadJsonData += "],";
                 }
+                // TrimEnd only strips the comma left by the last entry. A list whose values are
+                // all empty, or a reply without legal types, stays as an empty array.
+                LoadJsonData = LoadJsonData.TrimEnd(',');
+                LoadJsonData += "],";
 
                 if (addCompany.data.Companies != null)
                 {

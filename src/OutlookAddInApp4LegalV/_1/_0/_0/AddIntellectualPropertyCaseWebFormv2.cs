@@ -257,7 +257,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                var items = from r in ExtAttach where r.val == val select r;
+                var items = (from r in ExtAttach where r.val == val select r).ToList();
                 foreach (VA item in items)
                 {
                     ExtAttach.Remove(item);
@@ -342,7 +342,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             var resourceName = OutlookAddInApp4LegalV._1._0._0.Properties.Resources.AddIntellectualPropertyCaseWebFormv2;
 
             File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\IntellectualProperty.html", resourceName);
-            webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\IntellectualProperty.html");
+            this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\IntellectualProperty.html")));
         }
 
         private void FillEmailAttach()
@@ -398,7 +398,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                         foreach (var item in wishdone.success.data.IPR)
                         {
-                            if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + item.name.Replace("\\", "") + "\" },";
+                            if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                         }
                         JsonFormat = JsonFormat.TrimEnd(',');
                         JsonFormat += "],";
@@ -409,7 +409,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                         foreach (var item in wishdone.success.data.ip_classes)
                         {
-                            if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + item.name.Replace("\\", "") + "\" },";
+                            if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                         }
                         JsonFormat = JsonFormat.TrimEnd(',');
                         JsonFormat += "],";
@@ -418,7 +418,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         JsonFormat += "{ \"id\":\"" + "" + "\", \"text\": \"" + none + "\" },";
                         foreach (var item in wishdone.success.data.ip_subcategories)
                         {
-                            if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + item.name.Replace("\\", "") + "\" },";
+                            if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                         }
                         JsonFormat = JsonFormat.TrimEnd(',');
                         JsonFormat += "],";
@@ -428,7 +428,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                         foreach (var item in wishdone.success.data.ip_statuses)
                         {
-                            if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + item.name.Replace("\\", "") + "\" },";
+                            if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                         }
                         JsonFormat = JsonFormat.TrimEnd(',');
                         JsonFormat += "],";
@@ -443,7 +443,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         string val = string.Empty;
                         foreach (var item in clientType)
                         {
-                            if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + item.name.Replace("\\", "") + "\" },";
+                            if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                         }
                         JsonFormat = JsonFormat.TrimEnd(',');
                         JsonFormat += "],";
@@ -460,7 +460,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     foreach (var item in assignedTeam)
                     {
-                        JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + item.name.Replace("\\", "") + "\" },";
+                        JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                     }
                     JsonFormat = JsonFormat.TrimEnd(',');
                     JsonFormat += "],";
@@ -470,7 +470,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     JsonFormat += "{ \"id\":\"" + "" + "\", \"text\": \"" + none + "\" },";
                     foreach (var item in wishdone.success.data.ip_names)
                     {
-                        if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + item.name.Replace("\\", "") + "\" },";
+                        if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                     }
                     JsonFormat = JsonFormat.TrimEnd(',');
                     JsonFormat += "],";
@@ -479,7 +479,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     foreach (KeyValuePair<String, String> item in wishdone.success.data.countries)
                     {
-                        if (!string.IsNullOrEmpty(item.Value)) JsonFormat += "{ \"id\":\"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                        if (!string.IsNullOrEmpty(item.Value)) JsonFormat += "{ \"id\":\"" + item.Key + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.Value.Replace("\\", "")) + "\" },";
                     }
                     JsonFormat = JsonFormat.TrimEnd(',');
                     JsonFormat += "]}";
@@ -854,8 +854,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 Language language = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage", false));
                 CLogger.WriteLog(ELogLevel.ERROR, ex.Message);
-                OTAMessageBoxWebForm c = new OTAMessageBoxWebForm(language.get("Alert_Something_went_wrong_refer__logs_details"), MessageTypeEnum.error);
-                c.Show();
+                this.Invoke(new Action(() =>
+                {
+                    OTAMessageBoxWebForm c = new OTAMessageBoxWebForm(language.get("Alert_Something_went_wrong_refer__logs_details"), MessageTypeEnum.error);
+                    c.Show();
+                }));
             }
             return result;
         }

@@ -597,7 +597,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // The embedded page is written to disk on every load so that its relative script
                 // and style paths resolve against WebResourcePath.
                 File.WriteAllText(ThisAddIn.WebResourcePath + @"\forms\Matter.html", html);
-                webBrowser1.Navigate(ThisAddIn.WebResourcePath + @"\forms\Matter.html");
+                this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + @"\forms\Matter.html")));
             }
             catch (Exception ex)
             {

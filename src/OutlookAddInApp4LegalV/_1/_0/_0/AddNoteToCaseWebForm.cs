@@ -213,7 +213,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                IEnumerable<VA> tmpVA = ExtAttach.Where(r => r.val == val);
+                IEnumerable<VA> tmpVA = ExtAttach.Where(r => r.val == val).ToList();
                 foreach (VA va in tmpVA)
                 {
                     ExtAttach.Remove(va);

@@ -141,7 +141,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // The embedded page is written to disk on every load, overwriting any earlier copy.
             // Rendering then continues in DocumentCompleted once navigation finishes.
             System.IO.File.WriteAllText(ThisAddIn.WebResourcePath + @"\forms\addAccounts.html", content);
-            webBrowser1.Navigate(ThisAddIn.WebResourcePath + @"\forms\addAccounts.html");
+            this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + @"\forms\addAccounts.html")));
         }
 
         private void webBrowser1_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)

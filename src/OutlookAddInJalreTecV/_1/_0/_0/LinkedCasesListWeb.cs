@@ -263,7 +263,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // injected only later, in DocumentCompleted, so ListOfCases must be complete before
             // this navigation.
             System.IO.File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\Linked Cases.html", aspxFile);
-            webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\Linked Cases.html");
+            this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\Linked Cases.html")));
         }
 
         private void MoveWindow()
