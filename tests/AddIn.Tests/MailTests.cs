@@ -270,6 +270,7 @@ public class MailRuleTests : IDisposable
         Assert.Equal("[file] Supply deal", (string)f.Records("contracts").Last["name"]);
         f.Host.Application.Deliver(new Outlook.MailItem { Subject = "Hearing notice", Body = "b", SenderEmailAddress = "court@client.example" });
         Assert.Equal("Hearing notice", (string)f.Records("cases").Last["subject"]);
+        Assert.Equal("1", (string)f.Records("cases").Last["provider_group_id"]);
         Assert.Contains("\"type\":\"contract\"", Helpers.GetUserProperty(sent, "OTACases"));
 
         f.Host.Application.Send(new Outlook.MailItem { Subject = "Supply deal", SenderEmailAddress = "rules@client.example" });

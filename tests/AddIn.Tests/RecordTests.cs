@@ -232,6 +232,8 @@ public class RecordContactAndLinkTests : RecordTestBase
         Contacts.Add(new Outlook.ContactItem { FirstName = "Rita", LastName = "Haddad", Email1Address = "rita@client.example", JobTitle = "CFO", MobileTelephoneNumber = "+961 71 222 333" });
         Contacts.Add(new Outlook.MailItem { Subject = "Distribution list" });
         Contacts.Add(new Outlook.ContactItem { FirstName = "Omar", LastName = "Khoury", BusinessAddressCity = "Tyre" });
+        // A second contact with the same full name: the first one is synced, and the batch goes on.
+        Contacts.Add(new Outlook.ContactItem { FirstName = "Rita", LastName = "Haddad", Email1Address = "rita@home.example" });
         ThisAddIn.isReactSupported = false;
         f.Host.Ribbon.Click("contactMenu");
         var page = new syncContacts.ScriptManager(Opened<syncContacts>());
@@ -239,7 +241,8 @@ public class RecordContactAndLinkTests : RecordTestBase
         page.MethodScriptSyncContacts("Rita Haddad,Omar Khoury");
         Pump(() => f.Records("contacts").Count(c => (string)c["fullName"] == "Omar Khoury") == 1);
         AssertFields(f.Records("contacts").OfType<JObject>().Single(c => (string)c["fullName"] == "Rita Haddad"), "email", "rita@client.example", "jobTitle", "CFO", "mobile", "+961 71 222 333");
-        AssertFields(Last("contacts"), "firstName", "Omar", "city", "Tyre");
+        // Omar has Outlook's "no birthday" date, whatever the culture's short date shows.
+        AssertFields(Last("contacts"), "firstName", "Omar", "city", "Tyre", "dateOfBirth", "");
     }
 
     [Fact]
@@ -270,16 +273,23 @@ public class RecordContactAndLinkTests : RecordTestBase
     [Fact]
     public void TypeAheadBoxListsTheServersMatches()
     {
-        var box = new AutoCompleter("modules/api/auth_users/autocomplete");
         var host = new Form();
-        host.Controls.Add(box);
         host.Show();
-        var combo = (ComboBox)box.Controls[0];
-        combo.Text = "smith";
-        typeof(ComboBox).GetMethod("OnTextUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(combo, new object[] { EventArgs.Empty });
-        Pump(() => combo.Items.Count > 0);
-        object only = Assert.Single(combo.Items.Cast<object>());
+        ComboBox Search(string term)
+        {
+            var box = new AutoCompleter("modules/api/auth_users/autocomplete");
+            host.Controls.Add(box);
+            var combo = (ComboBox)box.Controls[0];
+            combo.Text = term;
+            typeof(ComboBox).GetMethod("OnTextUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(combo, new object[] { EventArgs.Empty });
+            return combo;
+        }
+        // Two boxes search at once; the typed text reaches the server whole ("&" included).
+        ComboBox smith = Search("smith"), other = Search("Smith&Co");
+        Pump(() => smith.Items.Count > 0 && other.Items.Count > 0);
+        object only = Assert.Single(smith.Items.Cast<object>());
         Assert.Equal(ThisAddIn.userId, only.GetType().GetProperty("id").GetValue(only));
-        Assert.Equal("Alice Smith", combo.GetItemText(only));
+        Assert.Equal("Alice Smith", smith.GetItemText(only));
+        Assert.Equal("no matching results", other.GetItemText(Assert.Single(other.Items.Cast<object>())));
     }
 }

@@ -39,9 +39,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
-        /// Static, so every AutoComplete instance shares and overwrites this one result list.
+        /// Each AutoComplete instance has its own result list. A search fills a new one, which the
+        /// box is bound to when the search ends.
         /// </summary>
-        private static List<IdName> dataSource = new List<IdName>();
+        private List<IdName> dataSource = new List<IdName>();
 
 
         public void setURL(String url)
@@ -180,7 +181,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                 // Clear the list
                                 if (dataSource.Count > 0)
                                 {
-                                    dataSource.Clear();
+                                    dataSource = new List<IdName>();
                                 }
 
                                 // Add the new items
@@ -198,7 +199,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             // Clear the list
                             if (dataSource.Count > 0)
                             {
-                                dataSource.Clear();
+                                dataSource = new List<IdName>();
                             }
                         }
                     }
@@ -219,8 +220,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // Saved because rebinding the data source resets the typed text.
                 var str = this.Text.ToString();
                 this.DroppedDown = false;
-                // Unbinding first makes the combo rebind, because the same list object is assigned
-                // again below.
+                // Unbinding first makes the combo rebind when the same list object is assigned again
+                // below.
                 this.DataSource = null;
                 this.Refresh();
                 if (dataSource.Count == 0)

@@ -17,7 +17,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         int timerTicks;
         string word;
         int waitUntill = 3;
-        static List<IdName> dataSource = new List<IdName>();
+        List<IdName> dataSource = new List<IdName>();
 
         private ComboBox comboBox1;
         private Timer timer1;
@@ -134,7 +134,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     try
                     {
-                        string strEncrypt = "&isOutlookAddIn=1&term=" + word + "&litigationFlag=" + _litigationFlag + "&clientType=" + _clientType + "&opponentType=" + _opponentType;
+                        string strEncrypt = "&isOutlookAddIn=1&term=" + System.Web.HttpUtility.UrlEncode(word) + "&litigationFlag=" + _litigationFlag + "&clientType=" + _clientType + "&opponentType=" + _opponentType;
                         response = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL") + _url, strEncrypt);
 
                         JavaScriptSerializer ser = new JavaScriptSerializer();
@@ -147,7 +147,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             getClients deserializedData = ser.Deserialize<getClients>(json);
                             if (dataSource.Count > 0)
                             {
-                                dataSource.Clear();
+                                // A new list: the combo box stays bound to the old one until the search ends.
+                                dataSource = new List<IdName>();
                             }
                             if (deserializedData.data.Count > 0)
                             {

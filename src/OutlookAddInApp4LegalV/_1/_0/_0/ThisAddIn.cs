@@ -782,7 +782,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                 matter.caseArrivalDate = DateTime.Now.ToString("yyyy-MM-dd");
                                 matter.externalizeLawyers = "no";
                                 matter.assignedTo = temporaryRule[i].assignee != null ? (string)temporaryRule[i].assignee?["id"] : "";
-                                matter.provider_group_id = temporaryRule[i].assignedTeam != null ? (string)temporaryRule[i].assignedTeam["value"]?["id"] : "";
+                                matter.provider_group_id = temporaryRule[i].assignedTeam != null ? (string)temporaryRule[i].assignedTeam["value"]?["id"] : provider_group_id1;
                                 LitigationMatter litigationmatter = new LitigationMatter(matter, mailItem);
                                 litigationmatter.CreateNewMatter();
                                 break;
@@ -804,7 +804,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                 matter2.caseArrivalDate = DateTime.Now.ToString("yyyy-MM-dd");
                                 matter2.externalizeLawyers = "no";
                                 matter2.assignedTo = temporaryRule[i].assignee != null ? (string)temporaryRule[i].assignee?["id"] : "";
-                                matter2.provider_group_id = temporaryRule[i].assignedTeam != null ? (string)temporaryRule[i].assignedTeam["value"]?["id"] : "";
+                                matter2.provider_group_id = temporaryRule[i].assignedTeam != null ? (string)temporaryRule[i].assignedTeam["value"]?["id"] : provider_group_id2;
                                 CorporateMatter corporatematter = new CorporateMatter(matter2, mailItem);
                                 corporatematter.CreateNewMatter();
                                 break;

@@ -271,7 +271,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // The page is written to disk from the resources on every run, then opened from that
             // path.
             File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\synContacts.html", htmlContent);
-            webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\synContacts.html");
+            this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\synContacts.html")));
 
         }
 
@@ -297,10 +297,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         for (int i = 0; i < arrOfContact.Length; i++)
                         {
-                            // Single throws when no entry or more than one entry in dataSource has
-                            // this full name. The catch below then ends the whole batch, so the
-                            // page gets only the rows gathered so far, without the table wrapper.
-                            var contactData = dataSource.Single(x=>x.FullName == arrOfContact[i]);
+                            // The first entry with this full name is synced. A name with no entry
+                            // gives null, which addContactToAPI skips.
+                            var contactData = dataSource.FirstOrDefault(x=>x.FullName == arrOfContact[i]);
                             returnedValue += addContactToAPI(contactData);
                         }
                         
@@ -350,10 +349,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     DateTime dt;
                     if (DateTime.TryParse(contactData.Birthday, out dt))
                     {
-                        // Outlook stores an unset birthday as 1/1/4501. The check matches the text
-                        // made by ToShortDateString, so it only works where the short date format
-                        // shows it in that form.
-                        if (contactData.Birthday.Contains("1/1/4501"))
+                        // Outlook stores an unset birthday as 1/1/4501. The parsed date is checked,
+                        // so the short date format of the culture does not matter.
+                        if (dt == new DateTime(4501, 1, 1))
                         {
                             contactData.Birthday = "";
                         }
