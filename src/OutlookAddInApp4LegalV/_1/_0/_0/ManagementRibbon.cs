@@ -257,7 +257,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 this.ribbon = ribbonUI;
-                ThisAddIn.r = ribbon as IRibbonUI;
+                ThisAddIn.r = ribbon;
             }
             catch (Exception ex)
             {
@@ -276,7 +276,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             CLogger.WriteLog(ELogLevel.INFO,"GetCustomImage (ManagementRibbon class) - begin");
             try
             {
-                return (Bitmap)Properties.Resources.favicon;
+                return Properties.Resources.favicon;
             }
             catch (Exception ex)
             {
@@ -847,7 +847,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 CLogger.WriteLog(ELogLevel.INFO,
                      "GetAction (Office.IRibbonControl control) (ManagementRibbon class) - Begin");
-                IRibbonControl c = control;
                 try
                 {
                     // Ids are matched exactly, and an Id with no case does nothing. Most cases
@@ -1000,8 +999,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             break;
 
                         case "test":
-                            OTAWhatsNewWebForm pName2 = new OTAWhatsNewWebForm();
-                            pName2.Show();
+                            OTAWhatsNewWebForm whatsNewForm = new OTAWhatsNewWebForm();
+                            whatsNewForm.Show();
                             break;
 
                         case "upload_mail":
@@ -1794,8 +1793,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                     {
                                         MailItem mail = selectedObj as MailItem;
 
-                                        // IsNewWebApp chooses the form version for a single mail.
-                                        // Several mails always use the v2 form.
+                                        // Both IsNewWebApp branches open the v2 form, as several mails do.
                                         if (ThisAddIn.IsNewWebApp)
                                         {
                                             AddIntellectualPropertyCaseWebFormv2 addF =
@@ -2351,10 +2349,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         object selectedObj = curExplorer.Selection[1];
                         if (selectedObj is MailItem)
                         {
-                            MailItem mail = selectedObj as MailItem;
-
-                            AddNewHearingV710 addLM = new AddNewHearingV710();
-                            Helpers.OpenForm(addLM);
+                            AddNewHearingV710 addH = new AddNewHearingV710();
+                            Helpers.OpenForm(addH);
                         }
                         else
                         {
@@ -2413,8 +2409,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                 {
                                     MailItem mail = selectedObj as MailItem;
 
-                                    AddNoteToCaseWebForm addLM = new AddNoteToCaseWebForm(mail, IsContextMenu);
-                                    Helpers.OpenForm(addLM);
+                                    AddNoteToCaseWebForm addCN = new AddNoteToCaseWebForm(mail, IsContextMenu);
+                                    Helpers.OpenForm(addCN);
                                 }
                                 else
                                 {
@@ -2427,8 +2423,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             else
                             {
                                 List<MailItem> mails = MailItemHelper.GetSelectedEmails();
-                                AddNoteToCaseWebForm addLM = new AddNoteToCaseWebForm(mails, IsContextMenu);
-                                Helpers.OpenForm(addLM);
+                                AddNoteToCaseWebForm addCN = new AddNoteToCaseWebForm(mails, IsContextMenu);
+                                Helpers.OpenForm(addCN);
                             }
                         }
                         else
@@ -2470,8 +2466,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 if (ThisAddIn.Stat)
                 {
-                    syncContacts addLM = new syncContacts();
-                    Helpers.OpenForm(addLM);
+                    syncContacts syncContactsForm = new syncContacts();
+                    Helpers.OpenForm(syncContactsForm);
                 }
                 else
                 {
@@ -2572,7 +2568,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
-        /// IsApiVersionAbove2 chooses between the V2 and original meeting forms.
+        /// IsApiVersionAbove2 is checked, but both branches open AddMeetingWebFormV2.
         /// </summary>
         public static void MeetingID_click()
         {
@@ -2606,7 +2602,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
-        /// IsNewWebApp chooses between the v2 and original IP forms.
+        /// IsNewWebApp is checked, but both branches open AddIntellectualPropertyCaseWebFormv2.
         /// </summary>
         public static void IPID_click()
         {
@@ -2641,8 +2637,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
-        /// Picks the hearing form by version, newest first. Versions come from ThisAddIn.Versions,
-        /// not the config file.
+        /// Checks the version, newest first, but every branch opens AddNewHearingV710. Versions come
+        /// from ThisAddIn.Versions, not the config file.
         /// </summary>
         public static void HearingID_click()
         {
@@ -2997,14 +2993,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             {
                                 // The stored text passes through Helpers.serializeJson before
                                 // JavaScriptSerializer reads it into Cases.
-                                dynamic des = Helpers.serializeJson(serailizedcaselist);
+                                string casesJson = Helpers.serializeJson(serailizedcaselist);
 
                                 JavaScriptSerializer js = new JavaScriptSerializer();
-                                var jarr = js.Deserialize<App4legal.Model.Classes.Cases>(des);
+                                var linkedCases = js.Deserialize<App4legal.Model.Classes.Cases>(casesJson);
 
-                                if (jarr.data.Count > 0)
+                                if (linkedCases.data.Count > 0)
                                 {
-                                    LinkedCasesListWeb lcf = new LinkedCasesListWeb(jarr);
+                                    LinkedCasesListWeb lcf = new LinkedCasesListWeb(linkedCases);
                                     Helpers.OpenForm(lcf);
                                 }
                             }
@@ -3035,7 +3031,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 string apiVersion = XMLParser.ReadTextNode(ThisAddIn.Versions, "apiVersion");
 
-                if (Helpers. IsNewerVersion("6.0", apiVersion))
+                if (Helpers.IsNewerVersion("6.0", apiVersion))
                 {
                     AddCompanyV8 addF = new AddCompanyV8();
                  
@@ -3057,7 +3053,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
-        /// This gate uses the app version against "7.20.2", not the API version. There is no Stat
+        /// Checks the app version against "7.20.2", but both branches open AddContactV8. There is no Stat
         /// check here either.
         /// </summary>
         public static void ContactForm_click()
@@ -3545,27 +3541,27 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public static bool IsMailItemSelected()
         {
             CLogger.WriteLog(ELogLevel.INFO, "IsMailItemSelected (ManagementRibbon class) - Begin");
-            bool boo = true;
+            bool isSelected = true;
             Explorer curExplorer = Globals.ThisAddIn.Application.ActiveExplorer();
             MAPIFolder curFolder = Globals.ThisAddIn.Application.ActiveExplorer().CurrentFolder;
             try
             {
                 if (curExplorer != null && curExplorer.Selection != null && curExplorer.Selection.Count > 0)
                 {
-                    boo = true;
+                    isSelected = true;
                 }
                 else
                 {
-                    boo = false;
+                    isSelected = false;
                 }
             }
             catch (Exception exc)
             {
-                boo = true;
+                isSelected = true;
                 CLogger.WriteLog(ELogLevel.ERROR, "IsMailItemSelected (ManagementRibbon class) - Exception:" + exc.Message);
             }
             CLogger.WriteLog(ELogLevel.INFO, "IsMailItemSelected (ManagementRibbon class) - End");
-            return boo;
+            return isSelected;
         }
         /// <summary>
         /// Clears the stored user id and key, in the XML file and in memory, then sets Stat false.
@@ -3578,7 +3574,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
             CLogger.WriteLog(ELogLevel.INFO, "Logout_click (ManagementRibbon class) - Begin");
             try
             {
-                string pathXMLFile = string.Empty;
                 if (!ThisAddIn.userKey.Equals(""))
                 {
                     if (File.Exists(ThisAddIn.pathXMLFile))
@@ -3750,21 +3745,21 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             string serailizedcaselist = Helpers.GetUserProperty(mail, "OTACases");
                             if (!serailizedcaselist.Equals(string.Empty))
                             {
-                                dynamic des = Helpers.serializeJson(serailizedcaselist);
+                                string casesJson = Helpers.serializeJson(serailizedcaselist);
 
                                 JavaScriptSerializer js = new JavaScriptSerializer();
-                                var jarr = js.Deserialize<App4legal.Model.Classes.Cases>(des);
+                                var linkedCases = js.Deserialize<App4legal.Model.Classes.Cases>(casesJson);
 
                                 // More than one case gives an empty type. With an empty data list,
                                 // [0] throws and the catch also returns an empty string.
-                                if (jarr.data.Count > 1)
+                                if (linkedCases.data.Count > 1)
                                 {
                                     caseType = "";
                                 }
                                 else
                                 {
-                                    var obj = jarr.data[0];
-                                    caseType = obj.type;
+                                    var linkedCase = linkedCases.data[0];
+                                    caseType = linkedCase.type;
                                 }
                             }
                             else
@@ -3844,7 +3839,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// </summary>
         private string OpenCaseSuperTip()
         {
-            string caseType = string.Empty;
+            string superTip = string.Empty;
             try
             {
                 Explorer curExplorer = Globals.ThisAddIn.Application.ActiveExplorer();
@@ -3860,23 +3855,23 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             string serailizedcaselist = Helpers.GetUserProperty(mail, "OTACases");
                             if (!serailizedcaselist.Equals(string.Empty))
                             {
-                                dynamic des = Helpers.serializeJson(serailizedcaselist);
+                                string casesJson = Helpers.serializeJson(serailizedcaselist);
 
                                 JavaScriptSerializer js = new JavaScriptSerializer();
-                                var jarr = js.Deserialize<App4legal.Model.Classes.Cases>(des);
+                                var linkedCases = js.Deserialize<App4legal.Model.Classes.Cases>(casesJson);
 
-                                if (jarr.data.Count > 1)
+                                if (linkedCases.data.Count > 1)
                                 {
                                 }
                                 else
                                 {
-                                    var obj = jarr.data[0];
-                                    caseType = obj.name;
+                                    var linkedCase = linkedCases.data[0];
+                                    superTip = linkedCase.name;
                                 }
                             }
                             else
                             {
-                                caseType = "View Logged Case";
+                                superTip = "View Logged Case";
                             }
                         }
                     }
@@ -3887,7 +3882,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 CLogger.WriteLog(ELogLevel.ERROR, "Error in loading mail message " + exc.Message);
             }
 
-            return caseType;
+            return superTip;
         }
 
         /// <summary>
@@ -3899,7 +3894,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// </summary>
         private string OpenCaseLabel()
         {
-            string caseType = string.Empty;
+            string label = string.Empty;
             try
             {
                 Explorer curExplorer = Globals.ThisAddIn.Application.ActiveExplorer();
@@ -3915,36 +3910,36 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             string serailizedcaselist = Helpers.GetUserProperty(mail, "OTACases");
                             if (!serailizedcaselist.Equals(string.Empty))
                             {
-                                string des = Helpers.serializeJson(serailizedcaselist);
+                                string casesJson = Helpers.serializeJson(serailizedcaselist);
 
                                 JavaScriptSerializer js = new JavaScriptSerializer();
-                                var jarr = js.Deserialize<App4legal.Model.Classes.Cases>(des);
+                                var linkedCases = js.Deserialize<App4legal.Model.Classes.Cases>(casesJson);
 
                                 // With more than one linked case the text stays empty. With an
                                 // empty data list, [0] below throws, the catch logs it, and the
                                 // text also stays empty.
-                                if (jarr.data.Count > 1)
+                                if (linkedCases.data.Count > 1)
                                 {
                                 }
                                 else
                                 {
-                                    var obj = jarr.data[0];
-                                    caseType = "View Logged Case C" + obj.url.Split('/').Last();
+                                    var linkedCase = linkedCases.data[0];
+                                    label = "View Logged Case C" + linkedCase.url.Split('/').Last();
                                 }
                             }
                             else
                             {
-                                caseType = "View Logged Case";
+                                label = "View Logged Case";
                             }
                         }
                         else
                         {
-                            caseType = "View Logged Case";
+                            label = "View Logged Case";
                         }
                     }
                     else
                     {
-                        caseType = "View Logged Case";
+                        label = "View Logged Case";
                     }
                 }
             }
@@ -3953,7 +3948,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 CLogger.WriteLog(ELogLevel.ERROR, "Error in loading mail message " + exc.Message);
             }
 
-            return caseType;
+            return label;
         }
 
         /// <summary>
@@ -3978,12 +3973,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             string serailizedcaselist = Helpers.GetUserProperty(mail, "OTACases");
                             if (!serailizedcaselist.Equals(string.Empty))
                             {
-                                dynamic des = Helpers.serializeJson(serailizedcaselist);
+                                string casesJson = Helpers.serializeJson(serailizedcaselist);
 
                                 JavaScriptSerializer js = new JavaScriptSerializer();
-                                var jarr = js.Deserialize<App4legal.Model.Classes.Cases>(des);
+                                var linkedCases = js.Deserialize<App4legal.Model.Classes.Cases>(casesJson);
 
-                                if (jarr.data.Count > 0)
+                                if (linkedCases.data.Count > 0)
                                 {
                                     isButtonEnabled = true;
                                 }
