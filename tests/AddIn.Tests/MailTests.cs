@@ -179,7 +179,7 @@ public class MailPaneTests : IDisposable
         ThisAddIn.isLicenced = true;
         var first = f.Mail("Pane mail");
         f.Host.Application.ActiveExplorer().Select(first);
-        AddInFixture.Wait(() => ThisAddIn.previousEmailEntryId == first.EntryID, 5);
+        AddInFixture.Wait(() => ThisAddIn.selectedEmailEntryId == first.EntryID, 5);
         f.Host.Ribbon.Click("upload");
         var pane = ManagementRibbon.myCustomTaskPane;
         Assert.Contains(pane, f.Host.Factory.CustomTaskPanes);

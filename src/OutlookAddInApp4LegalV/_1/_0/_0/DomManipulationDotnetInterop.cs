@@ -219,7 +219,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 Outlook.Recipient user = Globals.ThisAddIn.Application.Session.CurrentUser;
-                string email = user.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E") as string;
+                string email = user.PropertyAccessor.GetProperty(Helpers.PR_SMTP_ADDRESS) as string;
                 return new JObject { ["name"] = user.Name, ["email"] = email ?? user.Address }.ToString(Formatting.None);
             }
             catch (Exception ex)

@@ -15,7 +15,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 {
     public partial class Helpers
     {
-        private const string PR_SMTP_ADDRESS = "http://schemas.microsoft.com/mapi/proptag/0x39FE001E";
+        internal const string PR_SMTP_ADDRESS = "http://schemas.microsoft.com/mapi/proptag/0x39FE001E";
         private const string PR_ATTACH_CONTENT_ID = "http://schemas.microsoft.com/mapi/proptag/0x3712001F";
         private const string MailCategory = "App4Legal";
 

@@ -359,7 +359,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         private void BtnSave_Cloud(string urlhtml, string Emailhtml, string pswdhtml)
         {
-            string url = urlhtml;
             string Email = Emailhtml;
             string pswd = pswdhtml;
             CLogger.WriteLog(ELogLevel.INFO, "BtnSave_Cloud() (SetupForm Form) - Begin");
@@ -387,7 +386,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         // The worker reads dataToPost and writes its reply into CloudApiValue, so
                         // both fields carry the request across WaitWindow. The return value of
                         // Show is not used.
-                        object result = WaitWindow.Show(WorkerMethodbtnSave_Cloud, "Please wait.....");
+                        WaitWindow.Show(WorkerMethodbtnSave_Cloud, "Please wait.....");
 
                         JavaScriptSerializer js = new JavaScriptSerializer();
 
@@ -396,17 +395,15 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         if (CloudApiValue.Contains("error"))
                         {
                             errors err = js.Deserialize<errors>(CloudApiValue);
-                            PostError((err.error.ToString()));
+                            PostError(err.error.ToString());
 
                         }
                         else
                         {
-                            string GoToUrl = string.Empty;
                             var data = JsonConvert.DeserializeObject<dynamic>(CloudApiValue);
                             JObject instances = (JObject)data["instances"];
                             Instances = js.Deserialize<Dictionary<string, string>>(instances.ToString());
                             GoToUrl = (data["goToURL"]).ToString();
-                            this.GoToUrl = GoToUrl;
                             // With a single instance no choice is offered. For example, goToURL
                             // "X" with key "12" gives "X/12/".
                             if (Instances.Count == 1)
@@ -737,7 +734,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 inputUsername.SetAttribute("value", XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "Email", true));
             if (inputPassword != null)
                 inputPassword.SetAttribute("value", XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "Password", true));
-            HtmlElement ServerChoice = webBrowser1.Document.GetElementById("ServerChoice");
             string instanceType = XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "InstanceType", true);
 
         }
@@ -799,7 +795,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     if (CloudUrl != null)
                     {
 
-                        CloudUrl.InnerText = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL"); ;
+                        CloudUrl.InnerText = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL");
 
                     }
                 }
@@ -960,7 +956,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     objs[0] = url;
                     objs[1] = username;
                     objs[2] = password;
-                    object o = doc.InvokeScript("PlaceHolderTranslation", objs);
+                    doc.InvokeScript("PlaceHolderTranslation", objs);
 
                 }
             }
@@ -997,10 +993,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             }
 
-            HtmlElement zipfile = webBrowser1.Document.GetElementById("getLoggers");
-            if (zipfile != null)
+            HtmlElement getLoggers = webBrowser1.Document.GetElementById("getLoggers");
+            if (getLoggers != null)
             {
-                zipfile.AttachEventHandler("onclick", (se, ar) =>
+                getLoggers.AttachEventHandler("onclick", (se, ar) =>
                 {
                     zipLoggersFile();
                 });
@@ -1146,12 +1142,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
             List<FileList> Files = new List<FileList>();
             try
             {
-                var dir = Directory.GetFiles(ThisAddIn.logFolderpath);
-                for (int i = 0; i < dir.Length; i++)
+                var logFiles = Directory.GetFiles(ThisAddIn.logFolderpath);
+                for (int i = 0; i < logFiles.Length; i++)
                 {
-                    var fileinfo = File.GetLastWriteTime(dir[i]);
+                    var lastWriteTime = File.GetLastWriteTime(logFiles[i]);
 
-                    Files.Add(new FileList { FilePath = dir[i], ModifiedDate = fileinfo });
+                    Files.Add(new FileList { FilePath = logFiles[i], ModifiedDate = lastWriteTime });
                 }
                 // The five newest logs are kept: the loop adds index 0 through 4 and breaks after
                 // the fifth file. OrderByDescending is stable, so files with equal timestamps stay

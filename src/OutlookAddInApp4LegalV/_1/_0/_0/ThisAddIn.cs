@@ -64,8 +64,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// Both IDs are rotated on every tracked selection change, and their inequality decides
         /// when the task pane is dropped.
         /// </summary>
-        public static string previousEmailEntryId = null;
-        public static string currentEmailEntryId = null;
+        public static string selectedEmailEntryId = null;
+        public static string priorEmailEntryId = null;
         public static Boolean isReactSupported = true;
         /// <summary>
         /// While this is null or empty, selection changes never remove the task pane.
@@ -101,7 +101,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         Office.CommandBarButton RCbuttonOne;
         Outlook.Items inboxItems;
 
-        Helpers h = new Helpers();
+        Helpers helpers = new Helpers();
         Outlook.Explorer currentExplorer = null;
         public static Office.CommandBar menuBar;
         public static Office.CommandBarPopup newMenuBar;
@@ -343,21 +343,21 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     btnAddNew.Tag = "main2";
 
                     //Add New -> Company
-                    btnCompanyForm = (Office.CommandBarButton)(object)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 1, true);
+                    btnCompanyForm = (Office.CommandBarButton)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 1, true);
                     btnCompanyForm.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnCompanyForm.Caption = "Company";
                     btnCompanyForm.Tag = "CompanyForm"; //A similar tag for click
                     btnCompanyForm.Enabled = GetEnabled();
 
                     //Add New -> Contact
-                    btnContactForm = (Office.CommandBarButton)(object)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 2, true);
+                    btnContactForm = (Office.CommandBarButton)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 2, true);
                     btnContactForm.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnContactForm.Caption = "Contact";
                     btnContactForm.Tag = "ContactForm"; //A similar tag for click
                     btnContactForm.Enabled = GetEnabled();
 
                     //Add New -> LegalMatter
-                    btnAddNewLegal = (Office.CommandBarButton)(object)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 3, true);
+                    btnAddNewLegal = (Office.CommandBarButton)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 3, true);
                     btnAddNewLegal.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnAddNewLegal.Caption = "Legal Matter";
                     btnAddNewLegal.Tag = "addnew2"; //A similar tag for click
@@ -365,21 +365,21 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     btnAddNewLegal.Enabled = GetEnabled();
 
                     //Add New -> Contract
-                    btnContractForm = (Office.CommandBarButton)(object)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 1, true);
+                    btnContractForm = (Office.CommandBarButton)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 1, true);
                     btnContractForm.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnContractForm.Caption = "Contract";
                     btnContractForm.Tag = "ContractForm"; //A similar tag for click
                     btnContractForm.Enabled = GetEnabled();
 
                     //Add New -> Intellectual Property
-                    btnAddIP = (Office.CommandBarButton)(object)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 4, true);
+                    btnAddIP = (Office.CommandBarButton)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 4, true);
                     btnAddIP.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnAddIP.Caption = "Intellectual Property";
                     btnAddIP.TooltipText = "Add Intellectual Property";
                     btnAddIP.Enabled = GetEnabled();
 
                     //Add New -> Litigation Case
-                    btnAddNewLitigation = (Office.CommandBarButton)(object)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 5, true);
+                    btnAddNewLitigation = (Office.CommandBarButton)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 5, true);
                     btnAddNewLitigation.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnAddNewLitigation.Caption = "Litigation Case";
                     btnAddNewLitigation.Tag = "addnew1"; //A similar tag for click
@@ -387,7 +387,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     btnAddNewLitigation.Enabled = GetEnabled();
 
                     //Add New -> Hearing
-                    btnAddNewHearing = (Office.CommandBarButton)(object)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 6, true);
+                    btnAddNewHearing = (Office.CommandBarButton)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 6, true);
                     btnAddNewHearing.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnAddNewHearing.Caption = "Hearing";
                     btnAddNewHearing.Tag = "addnew3"; //A similar tag for click
@@ -395,7 +395,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     btnAddNewHearing.Enabled = GetEnabled();
 
                     //Add New -> Task
-                    btnAddNewTask = (Office.CommandBarButton)(object)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 7, true);
+                    btnAddNewTask = (Office.CommandBarButton)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 7, true);
                     btnAddNewTask.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnAddNewTask.Caption = "Task";
                     btnAddNewTask.Tag = "addnew4"; //A similar tag for click
@@ -403,7 +403,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     btnAddNewTask.Enabled = GetEnabled();
 
                     //Add New -> Meeting
-                    btnAddNewMeeting = (Office.CommandBarButton)(object)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 8, true);
+                    btnAddNewMeeting = (Office.CommandBarButton)btnAddNew.Controls.Add(Office.MsoControlType.msoControlButton, Globals.ThisAddIn.missing, Globals.ThisAddIn.missing, 8, true);
                     btnAddNewMeeting.Style = Office.MsoButtonStyle.msoButtonIconAndCaption;
                     btnAddNewMeeting.Caption = "Meeting";
                     btnAddNewMeeting.TooltipText = "Add Meeting";
@@ -555,7 +555,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 inboxItems = this.Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderInbox).Items;
                 inboxItems.ItemAdd += items_ItemAdd;
                 this.Application.ItemContextMenuDisplay += Application_ItemContextMenuDisplay;
-                if (h.GetOfficeVersion() == "2007")
+                if (helpers.GetOfficeVersion() == "2007")
                 {
                     RemoveMenubar();
                     AddMenuBar();
@@ -585,10 +585,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     btncheckupdates.Click += btnUpdates_Click;
                     btnAboutOTA.Click += btnAboutOTA_Click;
                 }
-                BackgroundWorker tryout = new BackgroundWorker();
-                tryout.DoWork += lp;
-                if (!tryout.IsBusy)
-                    tryout.RunWorkerAsync();
+                BackgroundWorker startupWorker = new BackgroundWorker();
+                startupWorker.DoWork += lp;
+                if (!startupWorker.IsBusy)
+                    startupWorker.RunWorkerAsync();
             }
             catch(Exception ex)
             {
@@ -634,7 +634,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// </summary>
         private void validateAutomatedRules(Object Item, Boolean isReply = false)
         {
-            Helpers h = new Helpers();
+            Helpers helpers = new Helpers();
             string rules = XMLParser.ReadTextNode(pathXMLSettingsApp, "rules", false);
             List<AutomationRule> temporaryRule = Newtonsoft.Json.JsonConvert.DeserializeObject<List<AutomationRule>>(rules);
             List<AutomationRule> AppliedRules = new List<AutomationRule>();
@@ -673,12 +673,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     var chkCheckRecipientsShow = false;
                     var chkCheckSubjectShow = false;
 
-                    string mailItemBody = string.Empty;
-                    if (!string.IsNullOrEmpty(temporaryRule[i]?.body?.ToString()))
-                    {
-                        mailItemBody = temporaryRule[i].body.ToString();
-                    }
-                    string test = mailItem.Recipients.ToString();
                     Outlook.Recipients mailRecipients = mailItem.Recipients;
                     string itemRecipients = string.Empty;
 
@@ -690,7 +684,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         chkCheckSenderNameShow = true;
                         for (int k = 0; k < temporaryRule[i]?.sender.Length; k++)
                         {
-                            if (!string.IsNullOrEmpty(temporaryRule[i].sender[k]) && h.GetSenderSMTPAddress(mailItem)?.ToLower().Contains(temporaryRule[i].sender[k].ToLower()) == true)
+                            if (!string.IsNullOrEmpty(temporaryRule[i].sender[k]) && helpers.GetSenderSMTPAddress(mailItem)?.ToLower().Contains(temporaryRule[i].sender[k].ToLower()) == true)
                             {
                                 chkSenderNameFlag = true;
                             }
@@ -707,10 +701,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             Outlook.PropertyAccessor accesor = recipient.PropertyAccessor;
                             // The recipient's address comes from a MAPI property read through
                             // PropertyAccessor rather than Recipient.Address.
-                            string email2 = accesor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E").ToString();
+                            string recipientAddress = accesor.GetProperty(Helpers.PR_SMTP_ADDRESS).ToString();
                             for (int k = 0; k < temporaryRule[i]?.recipients.Length; k++)
                             {
-                                if (!string.IsNullOrEmpty(temporaryRule[i].recipients[k]) && email2.ToLower().Contains(temporaryRule[i].recipients[k].ToLower()))
+                                if (!string.IsNullOrEmpty(temporaryRule[i].recipients[k]) && recipientAddress.ToLower().Contains(temporaryRule[i].recipients[k].ToLower()))
                                 {
                                     chkReceipientsFlag = true;
                                 }
@@ -828,8 +822,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 CLogger.WriteLog(ELogLevel.INFO, $"Start - ThisApplication_SelectionChange . ");
                 BackgroundWorker BkWorker = new BackgroundWorker();
                 System.Timers.Timer t = new System.Timers.Timer();
-
-                BkWorker = new BackgroundWorker();
                 BkWorker.DoWork += new DoWorkEventHandler(delegate (object s, DoWorkEventArgs o)
                 {
                     t.Stop();
@@ -848,12 +840,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                     if (SelObject is Outlook.MailItem)
                                     {
                                         selectionCount = currentExplorer.Selection.Count;
-                                        Outlook.MailItem previousSelectedMailItem = SelObject as Outlook.MailItem;
-                                        // The IDs shift by one. After this, previousEmailEntryId
-                                        // holds the newly selected mail and currentEmailEntryId
+                                        Outlook.MailItem selectedMailItem = SelObject as Outlook.MailItem;
+                                        // The IDs shift by one. After this, selectedEmailEntryId
+                                        // holds the newly selected mail and priorEmailEntryId
                                         // holds the one selected before it.
-                                        currentEmailEntryId = previousEmailEntryId;
-                                        previousEmailEntryId = previousSelectedMailItem?.EntryID;
+                                        priorEmailEntryId = selectedEmailEntryId;
+                                        selectedEmailEntryId = selectedMailItem?.EntryID;
                                     }
                                 }
                                 else
@@ -862,9 +854,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                     // non-mail item yields a null EntryID through the as-cast.
                                     object SelObject = currentExplorer.Selection[currentExplorer.Selection.Count];
                                     selectionCount = currentExplorer.Selection.Count;
-                                    Outlook.MailItem previousSelectedMailItem = SelObject as Outlook.MailItem;
-                                    currentEmailEntryId = previousEmailEntryId;
-                                    previousEmailEntryId = previousSelectedMailItem?.EntryID;
+                                    Outlook.MailItem selectedMailItem = SelObject as Outlook.MailItem;
+                                    priorEmailEntryId = selectedEmailEntryId;
+                                    selectedEmailEntryId = selectedMailItem?.EntryID;
                                 }
                             }
                         }
@@ -875,8 +867,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         // The task pane is dropped only after some page has been visited and the
                         // selection moved to a different item. The very first tracked selection
-                        // leaves currentEmailEntryId null, so the pane stays.
-                        if (previousEmailEntryId != currentEmailEntryId && currentEmailEntryId != null)
+                        // leaves priorEmailEntryId null, so the pane stays.
+                        if (selectedEmailEntryId != priorEmailEntryId && priorEmailEntryId != null)
                         {
                             //Remove the Flyout on every email change irespective of the page
                             if (ManagementRibbon.myCustomTaskPane != null)
@@ -1009,10 +1001,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                         Outlook.Inspector insp = mailitem.GetInspector;
 
-                        Word.Document document = (Word.Document)insp.WordEditor;
-
-
-                        Word.Document wordDoc = document;
+                        Word.Document wordDoc = (Word.Document)insp.WordEditor;
 
                         if (wordDoc.Bookmarks.Exists("_MailOriginal"))
                         {
@@ -1077,8 +1066,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // get messageID value
 
             Outlook.PropertyAccessor pa = mailItem.PropertyAccessor;
-            string messageId = (string)pa.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x1035001F");
-            return messageId;
+            return (string)pa.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x1035001F");
         }
         private static void GetItemfromMessageId(string _messageId)
         {
@@ -1097,8 +1085,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             string filter2 = AddSingleQuote(_messageId?.Replace("'", "''"));
             filter2 = filter2.Replace("<", "").Replace(">", "");
             string filter = "@SQL=" + filter1 + "=" + filter2;
-            object obj = mItems.Find(filter);
-            Outlook.MailItem mail = (Outlook.MailItem)obj;
+            Outlook.MailItem mail = (Outlook.MailItem)mItems.Find(filter);
             if (mail != null)
             {
                 Console.WriteLine(mail.Subject);
@@ -1144,14 +1131,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // C:\a\assembly\b\AddIn.dll gives C:\a\assembly, and C:\a\b\AddIn.dll gives
                     // C:\a\b.
                     String AssemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                    String[] separators = AssemblyPath.Split('\\', '/');
+                    String[] segments = AssemblyPath.Split('\\', '/');
 
-                    userPath = separators[0];
+                    userPath = segments[0];
 
-                    for (int i = 1; i < separators.Length - 1; i++)
+                    for (int i = 1; i < segments.Length - 1; i++)
                     {
-                        userPath = userPath + "\\" + separators[i];
-                        if (separators[i].Equals("assembly"))
+                        userPath = userPath + "\\" + segments[i];
+                        if (segments[i].Equals("assembly"))
                         {
                             break;
                         }
@@ -1178,7 +1165,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     // size ends as "500KB" and is passed to CreateXMLConfig when a new config is
                     // made.
-                    size = string.Empty;
                     update = "no";
                     size = "500KB";
                    
@@ -1367,17 +1353,17 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                Helpers version = new Helpers();
+                Helpers helpers = new Helpers();
 
-                if (version.GetOfficeVersion() == "2007")
+                if (helpers.GetOfficeVersion() == "2007")
                 {
                 }
                 else
                 {
                     r.Invalidate();
                 }
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
 
@@ -1389,17 +1375,17 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                Helpers version = new Helpers();
+                Helpers helpers = new Helpers();
 
-                if (version.GetOfficeVersion() == "2007")
+                if (helpers.GetOfficeVersion() == "2007")
                 {
                 }
                 else
                 {
                 }
 
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         public static void btnLogAsEmailContract_Click(CommandBarButton ctrl, ref bool cancel)
@@ -1410,17 +1396,17 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                Helpers version = new Helpers();
+                Helpers helpers = new Helpers();
 
-                if (version.GetOfficeVersion() == "2007")
+                if (helpers.GetOfficeVersion() == "2007")
                 {
                 }
                 else
                 {
                 }
 
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         public static void btnLogAsEmailLitigationCase_Click(CommandBarButton ctrl, ref bool cancel)
@@ -1431,16 +1417,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                Helpers version = new Helpers();
+                Helpers helpers = new Helpers();
 
-                if (version.GetOfficeVersion() == "2007")
+                if (helpers.GetOfficeVersion() == "2007")
                 {
                 }
                 else
                 {
                 }
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         public static void btnEamilAsCaseNote_Click(CommandBarButton ctrl, ref bool cancel)
@@ -1451,17 +1437,17 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                Helpers version = new Helpers();
+                Helpers helpers = new Helpers();
 
-                if (version.GetOfficeVersion() == "2007")
+                if (helpers.GetOfficeVersion() == "2007")
                 {
                 }
                 else
                 {
                 }
 
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         /// <summary>
@@ -1475,8 +1461,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         public static void btnAddNewLitigation_Click(CommandBarButton ctrl, ref bool cancel)
@@ -1487,17 +1473,17 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                Helpers version = new Helpers();
+                Helpers helpers = new Helpers();
 
-                if (version.GetOfficeVersion() == "2007")
+                if (helpers.GetOfficeVersion() == "2007")
                 {
                 }
                 else
                 {
                 }
 
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         public static void btnAddNewLegal_Click(CommandBarButton ctrl, ref bool cancel)
@@ -1508,8 +1494,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         public static void btnAddIP_Click(CommandBarButton ctrl, ref bool cancel)
@@ -1520,8 +1506,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         public static void btnAddNewHearing_Click(CommandBarButton ctrl, ref bool cancel)
@@ -1532,8 +1518,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         public static void btnAddNewTask_Click(CommandBarButton ctrl, ref bool cancel)
@@ -1544,8 +1530,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         public static void btnAddNewMeeting_Click(CommandBarButton ctrl, ref bool cancel)
@@ -1556,8 +1542,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
 
@@ -1569,8 +1555,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
         public static void btnContactForm_Click(CommandBarButton ctrl, ref bool cancel)
@@ -1581,8 +1567,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                SetupWebForm k = new SetupWebForm();
-                k.Show();
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
             }
         }
 
@@ -1644,8 +1630,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 if (Stat == true)
                 {
-                    string userID = string.Empty;
-                    
                     if (!userKey.Equals(""))
                     {
                         if (File.Exists(pathXMLFile))
@@ -1658,9 +1642,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                            
                             MessageBox.Show("Sign Out Successfully", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             Stat = false;
-                            Helpers version = new Helpers();
+                            Helpers helpers = new Helpers();
 
-                            if (version.GetOfficeVersion() == "2007")
+                            if (helpers.GetOfficeVersion() == "2007")
                             {
                             }
                             else
@@ -1672,8 +1656,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 }
                 else
                 { 
-                    SetupWebForm k = new SetupWebForm();
-                    k.Show();
+                    SetupWebForm setupForm = new SetupWebForm();
+                    setupForm.Show();
                 }
             }
             catch (Exception ex)
@@ -1710,8 +1694,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 }
                 else
                 {
-                    SetupWebForm k = new SetupWebForm();
-                    k.Show();
+                    SetupWebForm setupForm = new SetupWebForm();
+                    setupForm.Show();
                 }
             }
             catch (Exception ex)
@@ -1776,7 +1760,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
        public bool GetVisible(IRibbonControl control)
         {
-            var myElement = control;
             return true;
         }
        

@@ -43,13 +43,13 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 xmlDoc.AppendChild(declarationNode);
 
                 //Create and insert Root node
-                XmlNode angularSetupNode = xmlDoc.CreateElement("App4LegalSetup");
-                xmlDoc.AppendChild(angularSetupNode);
+                XmlNode rootNode = xmlDoc.CreateElement("App4LegalSetup");
+                xmlDoc.AppendChild(rootNode);
 
                 //Create and insert App4LegalURL node
                 XmlNode UrlNode = xmlDoc.CreateElement("App4LegalURL");
                 UrlNode.AppendChild(xmlDoc.CreateTextNode(urlApp4Legal));
-                angularSetupNode.AppendChild(UrlNode);
+                rootNode.AppendChild(UrlNode);
 
                 // for updation in the ota  add the new node 
                 XmlNode otaUpdateUrl = xmlDoc.CreateElement("OTAUpdateUrl");
@@ -57,11 +57,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // elements that already exist. An element left out here cannot be set later
                 // through ChangeXmlNode.
                 otaUpdateUrl.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(otaUpdateUrl);
+                rootNode.AppendChild(otaUpdateUrl);
                 //Create and insert AttachmentsTemporaryDirectoryPath node
                 XmlNode attachmentsTemporaryDirectoryPathNode = xmlDoc.CreateElement("AttachmentsTemporaryDirectoryPath");
                 attachmentsTemporaryDirectoryPathNode.AppendChild(xmlDoc.CreateTextNode(pathAttachmentsTemporaryDirectory));
-                angularSetupNode.AppendChild(attachmentsTemporaryDirectoryPathNode);
+                rootNode.AppendChild(attachmentsTemporaryDirectoryPathNode);
 
                 //Create and insert App4LegalLogfile node
                 XmlNode app4LegalLogFile = xmlDoc.CreateElement("App4LegalLogFile");
@@ -69,77 +69,77 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 XmlNode app4LegalLogFileNode = xmlDoc.CreateElement("App4LegalLogFilePath");
                 app4LegalLogFileNode.AppendChild(xmlDoc.CreateTextNode(pathLogFile));
                 app4LegalLogFile.AppendChild(app4LegalLogFileNode);
-                angularSetupNode.AppendChild(app4LegalLogFile);
+                rootNode.AppendChild(app4LegalLogFile);
                 //Create and insert FTP node
                 XmlNode FTPNode = xmlDoc.CreateElement("FTP");
                 FTPNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(FTPNode);
+                rootNode.AppendChild(FTPNode);
                 //Create and insert FTPU node
                 XmlNode FTPU = xmlDoc.CreateElement("FTPU");
                 FTPU.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(FTPU);
+                rootNode.AppendChild(FTPU);
                 //Create and insert FTPState node
                 XmlNode FTPStateNode = xmlDoc.CreateElement("FTPState");
                 FTPStateNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(FTPStateNode);
+                rootNode.AppendChild(FTPStateNode);
                 //Create and insert FTPPNode
                 XmlNode FTPPNode = xmlDoc.CreateElement("FTPP");
                 FTPPNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(FTPPNode);
+                rootNode.AppendChild(FTPPNode);
                 //Create and insert OTANode
                 XmlNode OTAStatusNode = xmlDoc.CreateElement("OTAStatus");
                 // Values are kept as text, so these defaults are the literal strings "0", "no" and
                 // "light"; ReadTextNode hands them back unchanged.
                 OTAStatusNode.AppendChild(xmlDoc.CreateTextNode("0"));
-                angularSetupNode.AppendChild(OTAStatusNode);
+                rootNode.AppendChild(OTAStatusNode);
                 //Create and insert reactApp
                 XmlNode reactApp = xmlDoc.CreateElement("reactApp");
                 reactApp.AppendChild(xmlDoc.CreateTextNode("0"));
-                angularSetupNode.AppendChild(reactApp);
+                rootNode.AppendChild(reactApp);
                 //Create and insert includeEmailHeaderAndTimeStamp
                 XmlNode includeEmailHeaderAndTimeStamp = xmlDoc.CreateElement("includeEmailHeaderAndTimeStamp");
                 includeEmailHeaderAndTimeStamp.AppendChild(xmlDoc.CreateTextNode("no"));
-                angularSetupNode.AppendChild(includeEmailHeaderAndTimeStamp);
+                rootNode.AppendChild(includeEmailHeaderAndTimeStamp);
                 //includeEmailAttachmentInAutomatedRules
                 XmlNode includeEmailAttachmentInAutomatedRules = xmlDoc.CreateElement("includeEmailAttachmentInAutomatedRules");
                 includeEmailAttachmentInAutomatedRules.AppendChild(xmlDoc.CreateTextNode("no"));
-                angularSetupNode.AppendChild(includeEmailAttachmentInAutomatedRules);
+                rootNode.AppendChild(includeEmailAttachmentInAutomatedRules);
                 ////outlookTheme
                 XmlNode outlookTheme = xmlDoc.CreateElement("outlookTheme");
                 outlookTheme.AppendChild(xmlDoc.CreateTextNode("light"));
-                angularSetupNode.AppendChild(outlookTheme);
+                rootNode.AppendChild(outlookTheme);
                 ////themeVersion
                 XmlNode themeVersion = xmlDoc.CreateElement("themeVersion");
                 themeVersion.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(themeVersion);
+                rootNode.AppendChild(themeVersion);
                 ////themeObj
                 XmlNode themeObj = xmlDoc.CreateElement("themeObj");
                 themeObj.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(themeObj);
+                rootNode.AppendChild(themeObj);
                 //Create and insert saved-timer node
                 XmlNode savedTimer = xmlDoc.CreateElement("saved-timer");
                 savedTimer.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(savedTimer);
+                rootNode.AppendChild(savedTimer);
                 //Create and insert SelectedLanguage node
                 XmlNode SelectedLanguage = xmlDoc.CreateElement("SelectedLanguage");
                 SelectedLanguage.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(SelectedLanguage);
+                rootNode.AppendChild(SelectedLanguage);
 
                 XmlNode webView2Rendering = xmlDoc.CreateElement("webView2Rendering");
                 webView2Rendering.AppendChild(xmlDoc.CreateTextNode("no"));
-                angularSetupNode.AppendChild(webView2Rendering);
+                rootNode.AppendChild(webView2Rendering);
 
                 XmlNode HostedAppURLNode = xmlDoc.CreateElement("HostedAppURL");
                 HostedAppURLNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(HostedAppURLNode);
+                rootNode.AppendChild(HostedAppURLNode);
 
                 XmlNode ImageFormat = xmlDoc.CreateElement("ImageFormat");
                 ImageFormat.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(ImageFormat);
+                rootNode.AppendChild(ImageFormat);
 
                 XmlNode CloudSignInURL = xmlDoc.CreateElement("CloudSignInURL");
                 CloudSignInURL.AppendChild(xmlDoc.CreateTextNode(""));
-                angularSetupNode.AppendChild(CloudSignInURL);
+                rootNode.AppendChild(CloudSignInURL);
 
 
                 //Finally save it
@@ -172,8 +172,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             xmlDoc.AppendChild(declarationNode);
 
             //Create and insert Root node
-            XmlNode angularSetupNode = xmlDoc.CreateElement("App4LegalSetup");
-            xmlDoc.AppendChild(angularSetupNode);
+            XmlNode rootNode = xmlDoc.CreateElement("App4LegalSetup");
+            xmlDoc.AppendChild(rootNode);
 
             //Create and insert App4LegalURL node
             XmlNode UrlNode = xmlDoc.CreateElement("App4LegalURL");
@@ -181,11 +181,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // before the Save at the end overwrites it. If the file does not exist yet, each read
             // gives an empty string and the new file holds empty values.
             UrlNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false)));
-            angularSetupNode.AppendChild(UrlNode);
+            rootNode.AppendChild(UrlNode);
             //Create and insert AttachmentsTemporaryDirectoryPath node
             XmlNode attachmentsTemporaryDirectoryPathNode = xmlDoc.CreateElement("AttachmentsTemporaryDirectoryPath");
             attachmentsTemporaryDirectoryPathNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false)));
-            angularSetupNode.AppendChild(attachmentsTemporaryDirectoryPathNode);
+            rootNode.AppendChild(attachmentsTemporaryDirectoryPathNode);
 
             //Create and insert App4LegalLogfile node
             XmlNode app4LegalLogFile = xmlDoc.CreateElement("App4LegalLogFile");
@@ -195,23 +195,23 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // without naming its App4LegalLogFile parent.
             app4LegalLogFileNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalLogFilePath", false)));
             app4LegalLogFile.AppendChild(app4LegalLogFileNode);
-            angularSetupNode.AppendChild(app4LegalLogFile);
+            rootNode.AppendChild(app4LegalLogFile);
             //Create and insert FTP node
             XmlNode FTPNode = xmlDoc.CreateElement("FTP");
             FTPNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "FTP", false)));
-            angularSetupNode.AppendChild(FTPNode);
+            rootNode.AppendChild(FTPNode);
             //Create and insert FTPU node
             XmlNode FTPU = xmlDoc.CreateElement("FTPU");
             FTPU.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "FTPU", false)));
-            angularSetupNode.AppendChild(FTPU);
+            rootNode.AppendChild(FTPU);
             //Create and insert FTPState node
             XmlNode FTPStateNode = xmlDoc.CreateElement("FTPState");
             FTPStateNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "FTPState", false)));
-            angularSetupNode.AppendChild(FTPStateNode);
+            rootNode.AppendChild(FTPStateNode);
             //Create and insert FTPPNode
             XmlNode FTPPNode = xmlDoc.CreateElement("FTPP");
             FTPPNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "FTPP", false)));
-            angularSetupNode.AppendChild(FTPPNode);
+            rootNode.AppendChild(FTPPNode);
             //Carry over the other settings
             foreach (string name in new[] { "OTAUpdateUrl", "OTAStatus", "reactApp", "includeEmailHeaderAndTimeStamp", "includeEmailAttachmentInAutomatedRules", "outlookTheme", "themeVersion", "themeObj", "saved-timer", "SelectedLanguage", "webView2Rendering", "HostedAppURL", "ImageFormat", "CloudSignInURL" })
             {
@@ -219,7 +219,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 if (text == null) continue;
                 XmlNode node = xmlDoc.CreateElement(name);
                 node.AppendChild(xmlDoc.CreateTextNode(text));
-                angularSetupNode.AppendChild(node);
+                rootNode.AppendChild(node);
             }
 
             //Finally save it
@@ -246,17 +246,17 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 xmlDoc.AppendChild(declarationNode);
 
                 //Create and insert Root node
-                XmlNode angularLoginNode = xmlDoc.CreateElement("App4LegalLogin");
-                xmlDoc.AppendChild(angularLoginNode);
+                XmlNode rootNode = xmlDoc.CreateElement("App4LegalLogin");
+                xmlDoc.AppendChild(rootNode);
 
                 //Create and insert App4LegalLoginUserID node
                 XmlNode App4LegalLoginUserIDNode = xmlDoc.CreateElement("App4LegalLoginUserID");
                 App4LegalLoginUserIDNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularLoginNode.AppendChild(App4LegalLoginUserIDNode);
+                rootNode.AppendChild(App4LegalLoginUserIDNode);
                 //Create and insert App4LegalKey node
                 XmlNode App4LegalKeyNode = xmlDoc.CreateElement("App4LegalKey");
                 App4LegalKeyNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularLoginNode.AppendChild(App4LegalKeyNode);
+                rootNode.AppendChild(App4LegalKeyNode);
                 //Finally save it
                 xmlDoc.Save(pathXMLFile);
             }
@@ -292,20 +292,20 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 xmlDoc.AppendChild(declarationNode);
 
                 //Create and insert Root node
-                XmlNode angularLoginNode = xmlDoc.CreateElement("OTA");
-                xmlDoc.AppendChild(angularLoginNode);
+                XmlNode rootNode = xmlDoc.CreateElement("OTA");
+                xmlDoc.AppendChild(rootNode);
 
                 //Create and insert OutlookVersion node
                 XmlNode OutlookVersionNode = xmlDoc.CreateElement("OutlookVersion");
                 OutlookVersionNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularLoginNode.AppendChild(OutlookVersionNode);
+                rootNode.AppendChild(OutlookVersionNode);
 
                 // Save replaces the whole file, so a version stored earlier is cleared to empty.
                 xmlDoc.Save(ThisAddIn.OutlookVerPath);
             }
             catch (Exception ex)
             {
-                CLogger.WriteLog(ELogLevel.ERROR, "AdvConfig-File failed to load" + ex?.ToString());
+                CLogger.WriteLog(ELogLevel.ERROR, "AdvConfig-File failed to load" + ex.ToString());
             }
         }
 
@@ -330,34 +330,34 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 
 
                 //Create and insert Root node
-                XmlNode angularLoginNode = xmlDoc.CreateElement("OTA");
-                xmlDoc.AppendChild(angularLoginNode);
+                XmlNode rootNode = xmlDoc.CreateElement("OTA");
+                xmlDoc.AppendChild(rootNode);
 
                 //Create and insert OrganizationName node
-                XmlNode OutlookVersionNode = xmlDoc.CreateElement("OrganizationName");
-                OutlookVersionNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularLoginNode.AppendChild(OutlookVersionNode);
+                XmlNode organizationNameNode = xmlDoc.CreateElement("OrganizationName");
+                organizationNameNode.AppendChild(xmlDoc.CreateTextNode(""));
+                rootNode.AppendChild(organizationNameNode);
                 
                
                 XmlNode app4LegalversionNode = xmlDoc.CreateElement("App4legalVersion");
                 app4LegalversionNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularLoginNode.AppendChild(app4LegalversionNode);
+                rootNode.AppendChild(app4LegalversionNode);
                
 
                 XmlNode otaVersionNode = xmlDoc.CreateElement("OTAVersion");
                 otaVersionNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularLoginNode.AppendChild(otaVersionNode);
+                rootNode.AppendChild(otaVersionNode);
 
 
                 XmlNode apiVersionNode = xmlDoc.CreateElement("apiVersion");
                 apiVersionNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularLoginNode.AppendChild(apiVersionNode);
+                rootNode.AppendChild(apiVersionNode);
 
                 xmlDoc.Save(ThisAddIn.Versions);
             }
             catch (Exception ex)
             {
-                CLogger.WriteLog(ELogLevel.ERROR, "AdvConfig-File failed to load" + ex?.ToString());
+                CLogger.WriteLog(ELogLevel.ERROR, "AdvConfig-File failed to load" + ex.ToString());
             }
         }
         #endregion
@@ -382,21 +382,21 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 xmlDoc.AppendChild(declarationNode);
 
                 //Create and insert Root node
-                XmlNode angularLoginNode = xmlDoc.CreateElement("App4LegalCredentails");
-                xmlDoc.AppendChild(angularLoginNode);
+                XmlNode rootNode = xmlDoc.CreateElement("App4LegalCredentails");
+                xmlDoc.AppendChild(rootNode);
 
                 //Create and insert Email node
                 XmlNode EmailNode = xmlDoc.CreateElement("Email");
                 EmailNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularLoginNode.AppendChild(EmailNode);
+                rootNode.AppendChild(EmailNode);
                 //Create and insert Password node
                 XmlNode PasswordNode = xmlDoc.CreateElement("Password");
                 PasswordNode.AppendChild(xmlDoc.CreateTextNode(""));
-                angularLoginNode.AppendChild(PasswordNode);
-                //Create and insert isOffice365Node node
-                XmlNode isOffice365Node = xmlDoc.CreateElement("InstanceType");
-                isOffice365Node.AppendChild(xmlDoc.CreateTextNode("1"));
-                angularLoginNode.AppendChild(isOffice365Node);
+                rootNode.AppendChild(PasswordNode);
+                //Create and insert InstanceType node
+                XmlNode instanceTypeNode = xmlDoc.CreateElement("InstanceType");
+                instanceTypeNode.AppendChild(xmlDoc.CreateTextNode("1"));
+                rootNode.AppendChild(instanceTypeNode);
                 //Finally save it
                 xmlDoc.Save(pathXMLCredentails);
             }
@@ -428,13 +428,13 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 xmlDoc.AppendChild(declarationNode);
 
                 //Create and insert Root node
-                XmlNode angularLoginNode = xmlDoc.CreateElement("rules");
-                xmlDoc.AppendChild(angularLoginNode);
+                XmlNode rootNode = xmlDoc.CreateElement("rules");
+                xmlDoc.AppendChild(rootNode);
 
                 //Create and insert rule1 node
                 XmlNode rule1Node = xmlDoc.CreateElement("rule1");
                 rule1Node.AppendChild(xmlDoc.CreateTextNode(""));
-                angularLoginNode.AppendChild(rule1Node);
+                rootNode.AppendChild(rule1Node);
                 //Finally save it
                 xmlDoc.Save(pathXMLSettingsApp);
             }
