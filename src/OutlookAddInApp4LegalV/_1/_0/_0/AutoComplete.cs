@@ -79,11 +79,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         private void SubscribeEvents()
         {
-            TextUpdate += new EventHandler(PlaceholderTextBox_TextUpdate);
-            this.Click += new EventHandler(PlaceholderTextBox_Click);
+            TextUpdate += new EventHandler(AutoComplete_TextUpdate);
+            this.Click += new EventHandler(AutoComplete_Click);
         }
 
-        private void PlaceholderTextBox_Click(object sender, EventArgs e)
+        private void AutoComplete_Click(object sender, EventArgs e)
         {
             this.ForeColor = Color.Black;
             // Opens the list only when there are results and some text.
@@ -93,7 +93,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
         }
 
-        void PlaceholderTextBox_TextUpdate(object sender, EventArgs e)
+        void AutoComplete_TextUpdate(object sender, EventArgs e)
         {
 
             if (!timer1.Enabled) timer1.Start();
@@ -175,8 +175,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             // kept.
                             if (sError.error == "")
                             {
-                                var str1 = Web.serializeJson(response);
-                                getClients ac = ser.Deserialize<getClients>(str1);
+                                var json = Web.serializeJson(response);
+                                getClients deserializedData = ser.Deserialize<getClients>(json);
 
                                 // Clear the list
                                 if (dataSource.Count > 0)
@@ -185,9 +185,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                 }
 
                                 // Add the new items
-                                if (ac.data.Count > 0)
+                                if (deserializedData.data.Count > 0)
                                 {
-                                    foreach (IdName client in ac.data)
+                                    foreach (IdName client in deserializedData.data)
                                     {
                                         dataSource.Add(new IdName { id = client.id, name = client.name });
                                     }
@@ -218,7 +218,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             this.Invoke(new Action(() =>
             {
                 // Saved because rebinding the data source resets the typed text.
-                var str = this.Text.ToString();
+                var typedText = this.Text.ToString();
                 this.DroppedDown = false;
                 // Unbinding first makes the combo rebind when the same list object is assigned again
                 // below.
@@ -237,9 +237,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // Leaves no row selected so the restored text is not replaced by the first match.
                 this.SelectedIndex = -1;
                 this.DroppedDown = true;
-                this.Text = str;
+                this.Text = typedText;
                 // Puts the caret at the end so the user can keep typing.
-                this.Select(str.Length, 0);
+                this.Select(typedText.Length, 0);
 
 
 
@@ -254,8 +254,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             // Expects a selected item.
             IdName itemValue = this.SelectedItem as IdName;
-            string selectedId = itemValue.id;
-            return selectedId;
+            return itemValue.id;
         }
 
         public string SelectedText()
@@ -264,8 +263,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
 
             IdName itemValue = this.SelectedItem as IdName;
-            string selectedName = itemValue.name;
-            return selectedName;
+            return itemValue.name;
         }
 
         private class IdName

@@ -134,8 +134,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     try
                     {
-                        string strEncrypt = "&isOutlookAddIn=1&term=" + System.Web.HttpUtility.UrlEncode(word) + "&litigationFlag=" + _litigationFlag + "&clientType=" + _clientType + "&opponentType=" + _opponentType;
-                        response = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL") + _url, strEncrypt);
+                        string dataToPost = "&isOutlookAddIn=1&term=" + System.Web.HttpUtility.UrlEncode(word) + "&litigationFlag=" + _litigationFlag + "&clientType=" + _clientType + "&opponentType=" + _opponentType;
+                        response = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL") + _url, dataToPost);
 
                         JavaScriptSerializer ser = new JavaScriptSerializer();
 

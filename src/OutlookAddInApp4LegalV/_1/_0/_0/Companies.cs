@@ -42,10 +42,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
         private System.Windows.Forms.PictureBox pictureBox1;
         private System.Windows.Forms.Label label1;
 
-        public Companies(Dictionary<string, string> Instantlst, string Url, string UserName, string password)
+        public Companies(Dictionary<string, string> instances, string Url, string UserName, string password)
         {
             InitializeComponent();
-            InstancesData = Instantlst;
+            InstancesData = instances;
             GoToUrl = Url;
             usrname = UserName;
             pwd = password;
@@ -92,9 +92,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 setupform.Hide();
                 this.Hide();
 
-                bool Callforsetcred = true;
-
-                Helpers hep = new Helpers();
+                Helpers helper = new Helpers();
 
                 string OfficeVersion = string.Empty;
 
@@ -102,21 +100,17 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 url = UrlInstance;
 
-                OfficeVersion = hep.GetOfficeVersion();
+                OfficeVersion = helper.GetOfficeVersion();
 
                 // On a change of organization, the new URL is stored and the saved id, key and
                 // picture are cleared before signing in. A failed login then leaves nothing from
                 // the previous organization behind.
                 if (!XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false).Equals(url))
                 {
-                    Callforsetcred = false;
                     ThisAddIn.Stat = false;
                     XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", url, false);
                     SaveCredentials("1");
                 }
-
-                string webUsername = String.Empty;
-                string webPassword = String.Empty;
 
                 if (OfficeVersion == "2007")
                 {
@@ -191,21 +185,21 @@ namespace OutlookAddInApp4LegalV._1._0._0
             string UserID = null;
             string key = null;
 
-            bool ExceptionCondition;
+            bool cipher;
             // The flag passed for Email and Password is true only when at least one of them was
             // supplied.
             if (UserEmail == null && Password == null)
             {
-                ExceptionCondition = false;
+                cipher = false;
             }
             else
             {
-                ExceptionCondition = true;
+                cipher = true;
             }
             try
             {
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", UserEmail, ExceptionCondition);
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Password", Password ?? "", ExceptionCondition);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", UserEmail, cipher);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Password", Password ?? "", cipher);
 
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "InstanceType", InstanceType, false);
                 if (res != null)
@@ -213,10 +207,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     UserID = res.data.userId;
                     key = res.data.key;
                 }
-                Helpers hep = new Helpers();
+                Helpers helper = new Helpers();
 
                 string OfficeVersion = string.Empty;
-                OfficeVersion = hep.GetOfficeVersion();
+                OfficeVersion = helper.GetOfficeVersion();
 
 
                 // Id and key are written both to the XML file and to the static ThisAddIn fields.
@@ -243,9 +237,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     ThisAddIn.r.Invalidate();
                 }
             }
-            catch (Exception ba)
+            catch (Exception ex)
             {
-                CLogger.WriteLog(ELogLevel.ERROR, "SaveCredentials Error " + (ba.InnerException != null ? ba.InnerException.ToString() : ba.Message));
+                CLogger.WriteLog(ELogLevel.ERROR, "SaveCredentials Error " + (ex.InnerException != null ? ex.InnerException.ToString() : ex.Message));
             }
 
         }
@@ -254,20 +248,20 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                string contentI = res.data.profilePicture.content;
-                string typeI = res.data.profilePicture.type;
-                string targetDirI = ThisAddIn.WebResourcePath + "/aui/images";
-                string targetFileI = Path.GetFullPath(Path.Combine(targetDirI, "ProfileImage." + typeI));
-                string fullDirI = Path.GetFullPath(targetDirI).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                string content = res.data.profilePicture.content;
+                string type = res.data.profilePicture.type;
+                string targetDir = ThisAddIn.WebResourcePath + "/aui/images";
+                string targetFile = Path.GetFullPath(Path.Combine(targetDir, "ProfileImage." + type));
+                string fullDir = Path.GetFullPath(targetDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                 // The picture is written only when the resolved target sits directly in the images
                 // folder. A type value that resolves elsewhere, for example one containing
                 // directory separators or "..", makes this return without writing anything.
-                if (!string.Equals(Path.GetDirectoryName(targetFileI), fullDirI, StringComparison.OrdinalIgnoreCase))
+                if (!string.Equals(Path.GetDirectoryName(targetFile), fullDir, StringComparison.OrdinalIgnoreCase))
                     return;
-                byte[] data2 = Convert.FromBase64String(contentI);
-                System.Drawing.ImageConverter imageConVar = new System.Drawing.ImageConverter();
-                using (System.Drawing.Image image = (System.Drawing.Image)imageConVar.ConvertFrom(data2))
-                    image.Save(targetFileI);
+                byte[] bytes = Convert.FromBase64String(content);
+                System.Drawing.ImageConverter imageConverter = new System.Drawing.ImageConverter();
+                using (System.Drawing.Image image = (System.Drawing.Image)imageConverter.ConvertFrom(bytes))
+                    image.Save(targetFile);
             }
             catch (Exception)
             {
@@ -295,14 +289,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             try
             {
-                string id = string.Empty;
+                string email = string.Empty;
                 string password = string.Empty;
-                id = usrname;
+                email = usrname;
                 password = pwd;
-                dataToPost = "email=" + HttpUtility.UrlEncode(id) + "&password=" + HttpUtility.UrlEncode(password) + "&lang=english&userLogin=" + HttpUtility.UrlEncode(id);
+                dataToPost = "email=" + HttpUtility.UrlEncode(email) + "&password=" + HttpUtility.UrlEncode(password) + "&lang=english&userLogin=" + HttpUtility.UrlEncode(email);
                 // WaitWindow runs WorkerMethodCloudLogin, which fills valueReturnLogin. The
-                // response is read from that field, not from result.
-                object result = Jacksonsoft.WaitWindow.Show(WorkerMethodCloudLogin, "Please wait.....");
+                // response is read from that field.
+                Jacksonsoft.WaitWindow.Show(WorkerMethodCloudLogin, "Please wait.....");
                 errors err;
                 JavaScriptSerializer ser = new JavaScriptSerializer();
                 err = ser.Deserialize<errors>(valueReturnLogin);
@@ -322,31 +316,31 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // empties it again when the login fails.
                     XMLParser.ChangeXmlNode(ThisAddIn.Versions, "OrganizationName", listBox1.GetItemText(listBox1.SelectedItem), false);
 
-                    string Res;
-                    Res = Helpers.CheckVersionCompatibility(ThisAddIn.version);
+                    string versionStatus;
+                    versionStatus = Helpers.CheckVersionCompatibility(ThisAddIn.version);
 
                     // Only "equal" saves credentials and sets LoginSuccess. "outlook", "webapp"
                     // and "error" each choose a message, and any other value leaves ErrorMsg
                     // unchanged. Every non-equal result still runs the update check.
-                    if (Res == "equal")
+                    if (versionStatus == "equal")
                     {
-                        SaveCredentials("1", SucessRes, id, password);
-                        OTAMessageBoxWebForm btn = new OTAMessageBoxWebForm(lang.get("Alert_Successfully_signed_in"), MessageTypeEnum.success);
-                        btn.ShowDialog();
+                        SaveCredentials("1", SucessRes, email, password);
+                        OTAMessageBoxWebForm messageBox = new OTAMessageBoxWebForm(lang.get("Alert_Successfully_signed_in"), MessageTypeEnum.success);
+                        messageBox.ShowDialog();
                         LoginSuccess = true;
                     }
                     else
                     {
-                        if (Res == "outlook")
+                        if (versionStatus == "outlook")
                         {
                             ErrorMsg = lang.get("Alert_OTA_NotCompatible_WithApp4legal_app_ver");
                         }
-                        if (Res == "webapp")
+                        if (versionStatus == "webapp")
                         {
                             ErrorMsg = lang.get("Alert_OTA_Update_Add-in_toLatest_ver");
                         }
 
-                        if (Res == "error")
+                        if (versionStatus == "error")
                         {
                             ErrorMsg = lang.get("Alert_OTA_NotCompatible_WithApp4legalApp_AskAdmin_ToUpgrade");
                         }

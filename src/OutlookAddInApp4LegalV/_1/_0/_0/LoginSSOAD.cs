@@ -37,8 +37,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 webBrowser1.ObjectForScripting = new ScriptManager(this);
 
-                string a = Resources.ssoLogin;
-                System.IO.File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\" + "ssoLogin.html", a);
+                string html = Resources.ssoLogin;
+                System.IO.File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\" + "ssoLogin.html", html);
 
                 string pathFileName = ThisAddIn.WebResourcePath + "\\forms\\" + "ssoLogin.html";
                 webBrowser1.Navigate(pathFileName);
@@ -186,22 +186,22 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", email, true);
 
                         String goToURL = String.Empty;
-                        dynamic caribe = Newtonsoft.Json.JsonConvert.DeserializeObject<object>(ssoAPIResponse);
+                        dynamic cloudResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<object>(ssoAPIResponse);
 
-                        Newtonsoft.Json.Linq.JObject dd = caribe["instances"];
-                        Instances = serializer.Deserialize<Dictionary<string, string>>(dd.ToString());
+                        Newtonsoft.Json.Linq.JObject instancesJson = cloudResponse["instances"];
+                        Instances = serializer.Deserialize<Dictionary<string, string>>(instancesJson.ToString());
 
-                        goToURL = caribe["goToURL"];
+                        goToURL = cloudResponse["goToURL"];
                         GoToUrl = goToURL;
 
                         if (Instances.Count == 1)
                         {
-                            string keysSSo = Instances.Keys.First();
-                            string newGoToUrl = goToURL + "/" + keysSSo + "/";
+                            string instanceId = Instances.Keys.First();
+                            string newGoToUrl = goToURL + "/" + instanceId + "/";
                             XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", newGoToUrl, false);
-                            string url2 = setSSOUrl(keysSSo);
+                            string ssoUrl = setSSOUrl(instanceId);
 
-                            webBrowser1.Navigate(url2);
+                            webBrowser1.Navigate(ssoUrl);
                         }
                         else
                         {
@@ -212,10 +212,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                 instancesList = instancesList + "<li class=\"list-group-item\"  role=\"presentation\"><a href=\"javascript:;\" id=\"" + item.Key + "\" onclick=\"loginApp4LegalSSO(" + item.Key + ");\">" + item.Value + "</a></li>";
                             }
 
-                            HtmlElement elemt = webBrowser1.Document.GetElementById("instances-list");
-                            if (elemt != null)
+                            HtmlElement instancesListElement = webBrowser1.Document.GetElementById("instances-list");
+                            if (instancesListElement != null)
                             {
-                                elemt.InnerHtml = instancesList;
+                                instancesListElement.InnerHtml = instancesList;
                             }
 
                             webBrowser1.Document.InvokeScript("openModal");
@@ -240,12 +240,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 }
 
                 NameValueCollection queryParameters = HttpUtility.ParseQueryString(webBrowser1.Url.AbsoluteUri);
-                foreach (string a in queryParameters)
+                foreach (string parameterName in queryParameters)
                 {
-                    if (a == "sso_response")
+                    if (parameterName == "sso_response")
                     {
-                        string position = queryParameters[a];
-                        byte[] encodedDataAsBytes = System.Convert.FromBase64String(position);
+                        string encodedResponse = queryParameters[parameterName];
+                        byte[] encodedDataAsBytes = System.Convert.FromBase64String(encodedResponse);
                         string returnValue = System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
 
                         dynamic dynObj = Newtonsoft.Json.JsonConvert.DeserializeObject(returnValue);

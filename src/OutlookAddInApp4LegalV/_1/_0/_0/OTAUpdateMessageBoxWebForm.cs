@@ -45,9 +45,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 Thread messageThread = new Thread(() =>
                 {
-                    using (httpDownloadingProgressbar am = new httpDownloadingProgressbar())
+                    using (httpDownloadingProgressbar progressForm = new httpDownloadingProgressbar())
                     {
-                        Application.Run(am);
+                        Application.Run(progressForm);
                     }
                 });
 
@@ -107,12 +107,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         private void worker_DoWork(object sender, DoWorkEventArgs e)
         {
-            Process[] p = Process.GetProcessesByName("VSTOInstaller");
-            if (p.Length != 0)
+            Process[] installers = Process.GetProcessesByName("VSTOInstaller");
+            if (installers.Length != 0)
             {
                 // Blocks this worker thread until the first running VSTOInstaller exits. Any other
                 // installer processes found are not waited on.
-                p[0].WaitForExit();
+                installers[0].WaitForExit();
                 string showmessageText = string.Empty;
                 showmessageText = "In order to complete Cybedex Connect for Outlook update, you should restart Outlook. Do you like to restart now?";
                 // This runs off the UI thread with no owner window, so the prompt goes through
@@ -129,12 +129,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     }
                     File.WriteAllText(tempfile, Resources.RestartOutlook);
 
-                    Process p1 = new Process();
-                    p1.StartInfo.UseShellExecute = false;
-                    p1.StartInfo.CreateNoWindow = true;
-                    p1.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                    p1.StartInfo.FileName = tempfile;
-                    p1.Start();
+                    Process restartProcess = new Process();
+                    restartProcess.StartInfo.UseShellExecute = false;
+                    restartProcess.StartInfo.CreateNoWindow = true;
+                    restartProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                    restartProcess.StartInfo.FileName = tempfile;
+                    restartProcess.Start();
                 }
                 // Stopping the timer happens only after an installer was found and finished. Until
                 // then every tick polls again.
@@ -142,12 +142,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
         }
 
-        private void AddContact_Load(object sender, EventArgs e)
+        private void OTAUpdateMessageBoxWebForm_Load(object sender, EventArgs e)
         {
             // Page script reaches ScriptManager through window.external. It is assigned before the
             // worker navigates, so it is in place when the page loads.
             webBrowser1.ObjectForScripting = new ScriptManager(this);
-            object data = Jacksonsoft.WaitWindow.Show(WorkerMethodGetContactData, "Please wait.....");
+            Jacksonsoft.WaitWindow.Show(WorkerMethodLoadPage, "Please wait.....");
             NewerVersionIs = Helpers.CheckVersionCompatibility(httpversion);
         }
 
@@ -166,7 +166,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
         }
 
-        private void WorkerMethodGetContactData(object sender, Jacksonsoft.WaitWindowEventArgs e)
+        private void WorkerMethodLoadPage(object sender, Jacksonsoft.WaitWindowEventArgs e)
         {
 
             CLogger.WriteLog(ELogLevel.INFO, "Worker Check for updates - Start");
@@ -250,12 +250,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // The usable height is 85% of the working area, e.g. 1000 px gives 850.
                 int screenHeight = Screen.PrimaryScreen.WorkingArea.Height - Convert.ToInt32(Screen.PrimaryScreen.WorkingArea.Height * 0.15);
                 int screenWidth = Screen.PrimaryScreen.WorkingArea.Width - Convert.ToInt32(Screen.PrimaryScreen.WorkingArea.Height * 0.30);
-                var ZooM = webBrowser1.Document.Body.ScrollRectangle;
                 // The content size gets an 80 px margin. MaximumSize then limits the width to 380,
                 // so content 500 wide gives 580, cut down to 380.
-                height = Convert.ToInt32(webBrowser1.Document.Body.ScrollRectangle.Height + 80);
+                height = webBrowser1.Document.Body.ScrollRectangle.Height + 80;
 
-                width = Convert.ToInt32(webBrowser1.Document.Body.ScrollRectangle.Width + 80);
+                width = webBrowser1.Document.Body.ScrollRectangle.Width + 80;
 
                 this.ClientSize = new System.Drawing.Size(width, height);
                 this.MaximumSize = new System.Drawing.Size(380, screenHeight);
@@ -271,7 +270,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
         }
 
-        private void About_KeyDown(object sender, KeyEventArgs e)
+        private void OTAUpdateMessageBoxWebForm_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {
@@ -345,9 +344,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             this.Name = "OTAUpdateMessageBoxWebForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Cybedex Information Message";
-            this.Load += new System.EventHandler(this.AddContact_Load);
+            this.Load += new System.EventHandler(this.OTAUpdateMessageBoxWebForm_Load);
             this.Shown += new System.EventHandler(this.OTAUpdateMessageBoxWebForm_Shown);
-            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.About_KeyDown);
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OTAUpdateMessageBoxWebForm_KeyDown);
             this.ResumeLayout(false);
         }
 

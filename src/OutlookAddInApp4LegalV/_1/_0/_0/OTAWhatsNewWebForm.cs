@@ -24,8 +24,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // Closes this form and opens a fresh one, whose constructor repoints mywebbrowser to
             // its own browser.
             this.Close();
-            OTAWhatsNewWebForm f1 = new OTAWhatsNewWebForm();
-            f1.Show();
+            OTAWhatsNewWebForm whatsNewForm = new OTAWhatsNewWebForm();
+            whatsNewForm.Show();
         }
 
         public OTAWhatsNewWebForm()
@@ -39,20 +39,20 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // Set before the page is loaded so its scripts can reach ScriptManager through
             // window.external from the start.
             this.webBrowser1.ObjectForScripting = new ScriptManager(this);
-            var retVal1 = Jacksonsoft.WaitWindow.Show(this.WorkerMethodGetContactData, "Please wait.....");
+            Jacksonsoft.WaitWindow.Show(this.WorkerMethodLoadPage, "Please wait.....");
         }
 
-        public void WorkerMethodGetContactData(object sender, Jacksonsoft.WaitWindowEventArgs e)
+        public void WorkerMethodLoadPage(object sender, Jacksonsoft.WaitWindowEventArgs e)
         {
-            string DrawHtmlFirstPart1 = DrawHtmlFirstPart();
-            string DrawHtmlSecondPart = Resources.OTAWhatsNew;
-            this.Invoke(new Action(() => webBrowser1.DocumentText = DrawHtmlFirstPart1 + DrawHtmlSecondPart));
+            string firstPart = DrawHtmlFirstPart();
+            string secondPart = Resources.OTAWhatsNew;
+            this.Invoke(new Action(() => webBrowser1.DocumentText = firstPart + secondPart));
         }
 
         private string DrawHtmlFirstPart()
         {
             //Html Stuf
-            string html_array = "<!DOCTYPE html>" + Environment.NewLine +
+            string headMarkup = "<!DOCTYPE html>" + Environment.NewLine +
                                 "<html>" + Environment.NewLine +
                                 "<head>" + Environment.NewLine +
                                 "<meta charset=\"UTF-8\">" + Environment.NewLine +
@@ -72,8 +72,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // The script and stylesheet URLs are built from a Windows path, so backslashes become
             // forward slashes for the browser. This rewrites every backslash in the head markup,
             // not only those in paths.
-            html_array = html_array.Replace(@"\", @"/");
-            return html_array;
+            headMarkup = headMarkup.Replace(@"\", @"/");
+            return headMarkup;
         }
 
         private void ResizeForm()
@@ -90,11 +90,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 var width_n = (Screen.PrimaryScreen.WorkingArea.Width) - Convert.ToInt32(Screen.PrimaryScreen.WorkingArea.Height * 0.30);
                 //Height
                 var WebBrwObj = webBrowser1.Document.Body.ScrollRectangle;
-                bool Heightyn = WebBrwObj != null;
-                if (Heightyn == true)
+                if (WebBrwObj != null)
                 {
                     // Adds 80 pixels of padding around the measured content.
-                    height = Convert.ToInt32(webBrowser1.Document.Body.ScrollRectangle.Height + 80);
+                    height = webBrowser1.Document.Body.ScrollRectangle.Height + 80;
                 }
                 else
                 {
@@ -102,10 +101,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 }
                 //Width
                 var WebBrwObj1 = webBrowser1.Document.Body.ScrollRectangle;
-                bool Widthyn = WebBrwObj1 != null;
-                if (Widthyn == true)
+                if (WebBrwObj1 != null)
                 {
-                    width = Convert.ToInt32(webBrowser1.Document.Body.ScrollRectangle.Width + 80);
+                    width = webBrowser1.Document.Body.ScrollRectangle.Width + 80;
                 }
                 else
                 {
@@ -206,8 +204,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             /// </summary>
             public string MethodScriptGetApi()
             {
-                string Api = ThisAddIn.userKey;
-                return Api;
+                return ThisAddIn.userKey;
             }
         }
     }

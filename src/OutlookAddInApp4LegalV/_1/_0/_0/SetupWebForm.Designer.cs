@@ -58,7 +58,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Login Form";
             this.Load += new System.EventHandler(this.SetupWebForm_Load);
-            this.Shown += new System.EventHandler(this.AddLitigationCaseWeb_Shown);
+            this.Shown += new System.EventHandler(this.SetupWebForm_Shown);
             this.panel1.ResumeLayout(false);
             this.ResumeLayout(false);
 

@@ -72,20 +72,20 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 if (ErroMsgForJS == Sucessmsg)
                 {
                     this.Close();
-                    OTAMessageBoxWebForm errorMessageBox = new OTAMessageBoxWebForm(ErroMsgForJS, MessageTypeEnum.success);
-                    errorMessageBox.Show();
+                    OTAMessageBoxWebForm messageBox = new OTAMessageBoxWebForm(ErroMsgForJS, MessageTypeEnum.success);
+                    messageBox.Show();
                     // Setting TopMost to true and then false brings the box to the front once
                     // without keeping it above other windows.
-                    errorMessageBox.TopMost = true;
-                    errorMessageBox.TopMost = false;
+                    messageBox.TopMost = true;
+                    messageBox.TopMost = false;
                 }
                 else if (ErroMsgForJS == "Successfully signed out")
                 {
                     this.Close();
-                    OTAMessageBoxWebForm errorMessageBox = new OTAMessageBoxWebForm(ErroMsgForJS, MessageTypeEnum.info);
-                    errorMessageBox.Show();
-                    errorMessageBox.TopMost = true;
-                    errorMessageBox.TopMost = false;
+                    OTAMessageBoxWebForm messageBox = new OTAMessageBoxWebForm(ErroMsgForJS, MessageTypeEnum.info);
+                    messageBox.Show();
+                    messageBox.TopMost = true;
+                    messageBox.TopMost = false;
                 }
                 else
                 {
@@ -398,7 +398,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 if (webBrowser1.Document != null)
                 {
                     HtmlDocument doc = webBrowser1.Document;
-                    Object results = doc.InvokeScript("PlaceHolderTranslation", new object[] { url, username, password });
+                    doc.InvokeScript("PlaceHolderTranslation", new object[] { url, username, password });
                 }
             }
             catch (Exception ex)
@@ -505,7 +505,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             CLogger.WriteLog(ELogLevel.INFO, "SaveData() (Setup Web Form) - End");
         }
-        private void AddLitigationCaseWeb_Shown(object sender, EventArgs e)
+        private void SetupWebForm_Shown(object sender, EventArgs e)
         {
             ResizeForm();
         }
@@ -591,8 +591,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 error = JsonConvert.DeserializeObject<dynamic>(value).error.ToString();
                 if (error.Equals(""))
                 {
-                    string u = Web.serializeJson(value);
-                    Success res = serializer.Deserialize<Success>(u);
+                    string successJson = Web.serializeJson(value);
+                    Success res = serializer.Deserialize<Success>(successJson);
 
                     if (res != null) Helpers.SaveProfileImage(res);
                     else
@@ -749,14 +749,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         else
                         {
                             string gotToUrl = string.Empty;
-                            dynamic obj = JsonConvert.DeserializeObject<dynamic>(CloudApiValue);
+                            dynamic cloudResponse = JsonConvert.DeserializeObject<dynamic>(CloudApiValue);
                             // Instances maps an instance id to its display name. With exactly one
                             // instance, sign-in continues at once. With none or several, the list
                             // is shown in the modal, and the page calls MethodScriptLoginCloud
                             // with the chosen id.
-                            Instances = serializer.Deserialize<Dictionary<string, string>>(((JObject)obj.instances).ToString());
+                            Instances = serializer.Deserialize<Dictionary<string, string>>(((JObject)cloudResponse.instances).ToString());
 
-                            gotToUrl = (string)obj.goToURL;
+                            gotToUrl = (string)cloudResponse.goToURL;
                             GoToUrl = gotToUrl;
 
                             if (Instances.Count == 1)
@@ -779,10 +779,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                     string keyLiteral = WebUtility.HtmlEncode(serializer.Serialize(itemInstance.Key));
                                     instantList = instantList + "<li class=\"list-group-item\"  role=\"presentation\"><a href=\"javascript:;\" id=\"" + WebUtility.HtmlEncode(itemInstance.Key) + "\" onclick=\"loginApp4Legal(" + keyLiteral + ");\">" + WebUtility.HtmlEncode(itemInstance.Value) + "</a></li>";
                                 }
-                                HtmlElement head2 = webBrowser1.Document?.GetElementById("instances-list");
-                                if (head2 != null)
+                                HtmlElement instancesListElement = webBrowser1.Document?.GetElementById("instances-list");
+                                if (instancesListElement != null)
                                 {
-                                    head2.InnerHtml = instantList;
+                                    instancesListElement.InnerHtml = instantList;
                                 }
                                 webBrowser1.Document?.InvokeScript("openModal");
                             }
@@ -851,8 +851,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         // leaving the field out.
                         if (error.Equals(""))
                         {
-                            string u = Web.serializeJson(valueReturnLogin);
-                            Success res = serializer.Deserialize<Success>(u);
+                            string successJson = Web.serializeJson(valueReturnLogin);
+                            Success res = serializer.Deserialize<Success>(successJson);
                             SucessRes = res;
                             string HttpUpdateUrl = string.Empty;
 
@@ -1349,9 +1349,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             var dllServerCloud = XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "InstanceType", false);
             if (dllServerCloud == "0")
             {
-                HtmlElement head = webBrowser1.Document.GetElementById("ServerChoice");
-                if (head != null)
-                    head.InvokeMember("click");
+                HtmlElement serverChoice = webBrowser1.Document.GetElementById("ServerChoice");
+                if (serverChoice != null)
+                    serverChoice.InvokeMember("click");
 
             }
 

@@ -70,7 +70,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             // The worker reads the Outlook contacts, loads the form data from the service and then
             // navigates to the page. GetCotactFormOutlook runs the same worker again.
-            var dialogResult = WaitWindow.Show(WorkerMethodFillContactInCombo, "Please wait.....");
+            WaitWindow.Show(WorkerMethodFillContactInCombo, "Please wait.....");
 
 
         }
@@ -155,7 +155,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         //callback Function call then the page load
         public void GetCotactFormOutlook()
         {
-            var dialogResult = WaitWindow.Show(WorkerMethodFillContactInCombo, "Please wait.....");
+            WaitWindow.Show(WorkerMethodFillContactInCombo, "Please wait.....");
         }
 
         private void WorkerMethodFillContactInCombo(object sender, WaitWindowEventArgs e)
@@ -521,7 +521,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 // A new worker is made on every call, so IsBusy is always false here. Two syncs
                 // started close together run at the same time.
-                worker = new BackgroundWorker();
                 worker.DoWork += (s, o) =>
                 {
                     synAllContact(contactToSync);
@@ -649,7 +648,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         #endregion
 
 
-        private void lm(object se, EventArgs ar)
+        private void CloseForm(object se, EventArgs ar)
         {
             this.Close();
         }
@@ -695,11 +694,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
 
             //Sync the selected contacts in the background
-            public void MethodScriptSyncContacts(string cont)
+            public void MethodScriptSyncContacts(string contactNames)
             {
                 // This returns at once. The report reaches the page later through its
                 // returnedResuls function.
-                mForm.bkGroundWorker(cont);
+                mForm.bkGroundWorker(contactNames);
             }
 
             #endregion
