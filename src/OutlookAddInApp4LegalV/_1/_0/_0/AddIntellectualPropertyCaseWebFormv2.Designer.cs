@@ -94,7 +94,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Add Intellectual Property";
             this.Load += new System.EventHandler(this.AddIntellectualPropertyCaseWebFormv2_Load);
-            this.Shown += new System.EventHandler(this.AddLegalMatterWeb_Shown);
+            this.Shown += new System.EventHandler(this.AddIntellectualPropertyCaseWebFormv2_Shown);
             this.ResumeLayout(false);
 
         }

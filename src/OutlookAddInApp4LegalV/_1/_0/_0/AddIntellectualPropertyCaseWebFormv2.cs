@@ -84,6 +84,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             MailItemsSelected = mailItem;
             IsContextMenu = IsAContextMenu;
         }
+        #endregion
 
 
         private void AddIntellectualPropertyCaseWebFormv2_Load(object sender, EventArgs e)
@@ -98,7 +99,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             Helpers.checkLicenceRequest(true);
 
             // Get the json get of the forms
-            var results = Jacksonsoft.WaitWindow.Show(WorkerMethodGetAddIntellectualPropertyWebForm_Data, "Please wait.....");
+            Jacksonsoft.WaitWindow.Show(WorkerMethodGetAddIntellectualPropertyWebForm_Data, "Please wait.....");
             if (Error != null)
             {
                 Close();
@@ -130,11 +131,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 if (itemGL.Subject != null)
                 {
                     HtmlElement txtSub = this.webBrowser1.Document.GetElementById("Subject");
-                    String subject = string.Empty;
                     if (txtSub != null)
                     {
-                        String DivInput = itemGL.Subject.Trim();
-                        txtSub.SetAttribute("value", DivInput);
+                        String trimmedSubject = itemGL.Subject.Trim();
+                        txtSub.SetAttribute("value", trimmedSubject);
                     }
                 }
                 else
@@ -145,7 +145,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 if (itemGL.Body != null && !(itemGL.Body.Trim().Equals("")))
                 {
                     HtmlElement txtbody = this.webBrowser1.Document.GetElementById("description");
-                    String sumDescription = string.Empty;
                     if (txtbody != null)
                     {
 
@@ -197,8 +196,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             string App4legalVersion = XMLParser.ReadTextNode(ThisAddIn.Versions, "App4legalVersion", false);
             if (Helpers.IsNewerVersion("6.0", App4legalVersion))
             {
-                HtmlElement checkLblact = this.webBrowser1.Document.GetElementById("IPStatusesDiv");
-                if (checkLblact != null) { checkLblact.Style = "display:none;"; }
+                HtmlElement ipStatusesDiv = this.webBrowser1.Document.GetElementById("IPStatusesDiv");
+                if (ipStatusesDiv != null) { ipStatusesDiv.Style = "display:none;"; }
             }
             if (IPID != null) Helpers.ShowPopUPMsg(webBrowser1, "IP", IPID);
             Helpers.ClearAUIIconClick(webBrowser1, "Clearselect2", "clear_IPSubcategory", "IPSubcategory");
@@ -237,14 +236,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public void DrawAttachFilesInHtml()
         {
             HtmlElement list = this.webBrowser1.Document.GetElementById("UploadAttachlist");
-            String test = string.Empty;
+            String listItems = string.Empty;
             foreach (var item in ExtAttach)
             {
-                test += "<li>" + HttpUtility.HtmlEncode(item.val) + "<img src=\"" + Helpers.removeIconSource() + "\" class=\"removeIcon\" name=\"" + HttpUtility.HtmlEncode(item.val) + "\"  onclick=\"RemoveElem(this);\" title=\"Remove attachment\"></li>";
+                listItems += "<li>" + HttpUtility.HtmlEncode(item.val) + "<img src=\"" + Helpers.removeIconSource() + "\" class=\"removeIcon\" name=\"" + HttpUtility.HtmlEncode(item.val) + "\"  onclick=\"RemoveElem(this);\" title=\"Remove attachment\"></li>";
             }
             if (list != null)
             {
-                list.InnerHtml = "<ul id=\"mylist\" style=\"padding-top:5px;\">" + test + "</ul>";
+                list.InnerHtml = "<ul id=\"mylist\" style=\"padding-top:5px;\">" + listItems + "</ul>";
             }
         }
         public void SaveNewAttachFiles(String filename, String filePath)
@@ -339,9 +338,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
             }
 
-            var resourceName = OutlookAddInApp4LegalV._1._0._0.Properties.Resources.AddIntellectualPropertyCaseWebFormv2;
+            var html = OutlookAddInApp4LegalV._1._0._0.Properties.Resources.AddIntellectualPropertyCaseWebFormv2;
 
-            File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\IntellectualProperty.html", resourceName);
+            File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\IntellectualProperty.html", html);
             this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\IntellectualProperty.html")));
         }
 
@@ -367,8 +366,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 }
                 else
                 {
-                    HtmlElement n = this.webBrowser1.Document.GetElementById("lblcbOne");
-                    if (n != null) n.Style = "display:none;";
+                    HtmlElement lblcbOne = this.webBrowser1.Document.GetElementById("lblcbOne");
+                    if (lblcbOne != null) lblcbOne.Style = "display:none;";
                 }
             }
             catch (Exception)
@@ -390,13 +389,13 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 if (obj.error == "")
                 {
 
-                    IPdata wishdone = js.Deserialize<IPdata>(jsondata);
-                    Gldata = wishdone;
-                    if (wishdone.error == "")
+                    IPdata ipData = js.Deserialize<IPdata>(jsondata);
+                    Gldata = ipData;
+                    if (ipData.error == "")
                     {
-                        JsonFormat += "{ \"id\":\"" + "" + "\", \"text\": \"" + none + "\" },";
+                        JsonFormat += "{ \"id\":\"\", \"text\": \"" + none + "\" },";
 
-                        foreach (var item in wishdone.success.data.IPR)
+                        foreach (var item in ipData.success.data.IPR)
                         {
                             if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                         }
@@ -405,9 +404,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
 
                         JsonFormat += "\"IPClasses\":[";
-                        JsonFormat += "{ \"id\":\"" + "" + "\", \"text\": \"" + none + "\" },";
+                        JsonFormat += "{ \"id\":\"\", \"text\": \"" + none + "\" },";
 
-                        foreach (var item in wishdone.success.data.ip_classes)
+                        foreach (var item in ipData.success.data.ip_classes)
                         {
                             if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                         }
@@ -415,8 +414,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         JsonFormat += "],";
 
                         JsonFormat += "\"IPSubcategory\":[";
-                        JsonFormat += "{ \"id\":\"" + "" + "\", \"text\": \"" + none + "\" },";
-                        foreach (var item in wishdone.success.data.ip_subcategories)
+                        JsonFormat += "{ \"id\":\"\", \"text\": \"" + none + "\" },";
+                        foreach (var item in ipData.success.data.ip_subcategories)
                         {
                             if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                         }
@@ -424,23 +423,22 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         JsonFormat += "],";
 
                         JsonFormat += "\"IPStatuses\":[";
-                        JsonFormat += "{ \"id\":\"" + "" + "\", \"text\": \"" + none + "\" },";
+                        JsonFormat += "{ \"id\":\"\", \"text\": \"" + none + "\" },";
 
-                        foreach (var item in wishdone.success.data.ip_statuses)
+                        foreach (var item in ipData.success.data.ip_statuses)
                         {
                             if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                         }
                         JsonFormat = JsonFormat.TrimEnd(',');
                         JsonFormat += "],";
                         JsonFormat += "\"SelectedProviderGroupID\":[";
-                        JsonFormat += "{ \"id\":\"" + wishdone.success.data.default_values.provider_group_id + "\", \"text\": \"" + wishdone.success.data.default_values.provider_group_id + "\" }";
+                        JsonFormat += "{ \"id\":\"" + ipData.success.data.default_values.provider_group_id + "\", \"text\": \"" + ipData.success.data.default_values.provider_group_id + "\" }";
                         JsonFormat += "],";
                         JsonFormat += "\"ContactCompany\":[";
                         List<IdName> clientType = new List<IdName>();
 
-                        clientType.Add(new IdName() { id = "company", name = wishdone.success.data.clientTypes.company });
-                        clientType.Add(new IdName() { id = "contact", name = wishdone.success.data.clientTypes.contact });
-                        string val = string.Empty;
+                        clientType.Add(new IdName() { id = "company", name = ipData.success.data.clientTypes.company });
+                        clientType.Add(new IdName() { id = "contact", name = ipData.success.data.clientTypes.contact });
                         foreach (var item in clientType)
                         {
                             if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
@@ -451,7 +449,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     }
                     JsonFormat += "\"AssignedTeam\":[";
                     List<IdName> assignedTeam = new List<IdName>();
-                    foreach (var item in wishdone.success.data.Provider_Groups)
+                    foreach (var item in ipData.success.data.Provider_Groups)
                     {
                         if (!string.IsNullOrEmpty(item.name)) assignedTeam.Add(new IdName() { id = item.id, name = item.name.Replace("\\", "") });
                     }
@@ -467,8 +465,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
 
                     JsonFormat += "\"IPName\":[";
-                    JsonFormat += "{ \"id\":\"" + "" + "\", \"text\": \"" + none + "\" },";
-                    foreach (var item in wishdone.success.data.ip_names)
+                    JsonFormat += "{ \"id\":\"\", \"text\": \"" + none + "\" },";
+                    foreach (var item in ipData.success.data.ip_names)
                     {
                         if (!string.IsNullOrEmpty(item.name)) JsonFormat += "{ \"id\":\"" + item.id + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.name.Replace("\\", "")) + "\" },";
                     }
@@ -477,7 +475,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     JsonFormat += "\"Country\":[";
 
-                    foreach (KeyValuePair<String, String> item in wishdone.success.data.countries)
+                    foreach (KeyValuePair<String, String> item in ipData.success.data.countries)
                     {
                         if (!string.IsNullOrEmpty(item.Value)) JsonFormat += "{ \"id\":\"" + item.Key + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.Value.Replace("\\", "")) + "\" },";
                     }
@@ -645,7 +643,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         AssignedTeamId + "&user_id=" + AssignedMemberId +
                         "&arrivalDate=" + FiledonId + "&registrationDate=" + RegistrationDateId + "&registrationReference=" + RegistrationRefId +
                         "&agentType=" + AgentVal + "&agentId=" + AgentNameId + "&filingNumber="+ FilingNbVal + "&expiryDate=" + ExpiryDateId;
-                    var results = Jacksonsoft.WaitWindow.Show(WorkerMethodbtnSave_Click, "Please wait.....");
+                    Jacksonsoft.WaitWindow.Show(WorkerMethodbtnSave_Click, "Please wait.....");
                 }
                 else
                 {
@@ -686,8 +684,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     dynamic resultObject = Newtonsoft.Json.JsonConvert.DeserializeObject(result);
 
-                    var categoryData = resultObject["error"];
-                    var jTokenData = (Newtonsoft.Json.Linq.JObject)categoryData;
+                    var errorData = resultObject["error"];
+                    var jTokenData = (Newtonsoft.Json.Linq.JObject)errorData;
                     foreach (var data in jTokenData.Children())
                     {
                         string jsonLine = "{" + data.ToString() + "}";
@@ -756,8 +754,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             else
             {
                 dynamic resultObject = Newtonsoft.Json.JsonConvert.DeserializeObject(responseText);
-                var categoryData = resultObject["error"];
-                var jTokenData = (Newtonsoft.Json.Linq.JObject)categoryData;
+                var errorData = resultObject["error"];
+                var jTokenData = (Newtonsoft.Json.Linq.JObject)errorData;
                 int i = 0;
                 foreach (var data in jTokenData.Children())
                 {
@@ -791,8 +789,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             String attachFilePath = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false);
             this.Invoke(new Action(() =>
             {
-                HtmlElement cb = this.webBrowser1.Document?.GetElementById("cbOne");
-                HtmlElement cb2 = this.webBrowser1.Document?.GetElementById("cbTwo");
+                HtmlElement emailAttachmentsCheckBox = this.webBrowser1.Document?.GetElementById("cbOne");
+                HtmlElement includeEmailCheckBox = this.webBrowser1.Document?.GetElementById("cbTwo");
                 HtmlElement list = this.webBrowser1.Document?.GetElementById("listAttach");
                 MailItemHelper.DeleteFilesInTempDirectory();
 
@@ -801,9 +799,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     if (itemGL != null)
                     {
-                        if (cb2 != null)
+                        if (includeEmailCheckBox != null)
                         {
-                            if ((cb2.GetAttribute("checked").ToLower() == "true"))
+                            if ((includeEmailCheckBox.GetAttribute("checked").ToLower() == "true"))
                             {
                                 DateTime d = itemGL.ReceivedTime;
 
@@ -831,9 +829,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
 
 
-                if (cb != null)
+                if (emailAttachmentsCheckBox != null)
                 {
-                    if (cb.GetAttribute("checked").ToLower() == "true")
+                    if (emailAttachmentsCheckBox.GetAttribute("checked").ToLower() == "true")
                     {
                         Helpers.SaveEmailAttachInTemporaryFileWeb(EmailAttachList, itemGL);
 
@@ -949,7 +947,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
         #endregion
 
-        private void AddLegalMatterWeb_Shown(object sender, EventArgs e)
+        private void AddIntellectualPropertyCaseWebFormv2_Shown(object sender, EventArgs e)
         {
 
            
@@ -1212,7 +1210,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     if (webBrowser1.Document != null)
                     {
 
-                        var result = webBrowser1.Document.InvokeScript("setAutoCompleteHint", new object[] {
+                        webBrowser1.Document.InvokeScript("setAutoCompleteHint", new object[] {
                          "select-statType",language.get("start_typing"), null
             });
 
@@ -1234,4 +1232,3 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
     }
 }
-#endregion

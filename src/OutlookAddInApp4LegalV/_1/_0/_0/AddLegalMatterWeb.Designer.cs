@@ -43,10 +43,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
             this.panel1.TabIndex = 1;
             this.panel1.Text = "A4O";
             this.panel1.AllowDrop = true;
-            this.panel1.DragDrop += new System.Windows.Forms.DragEventHandler(this.panel2_DragDrop);
-            this.panel1.DragEnter += new System.Windows.Forms.DragEventHandler(this.panel2_DragEnter);
-            this.panel1.DragLeave += new System.EventHandler(this.panel2_DragLeave);
-            this.panel1.MouseLeave += new System.EventHandler(this.panel2_MouseLeave);
+            this.panel1.DragDrop += new System.Windows.Forms.DragEventHandler(this.panel1_DragDrop);
+            this.panel1.DragEnter += new System.Windows.Forms.DragEventHandler(this.panel1_DragEnter);
+            this.panel1.DragLeave += new System.EventHandler(this.panel1_DragLeave);
+            this.panel1.MouseLeave += new System.EventHandler(this.panel1_MouseLeave);
             // 
             // webBrowser1
             // 

@@ -258,7 +258,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             Helpers.checkLicenceRequest(true);
             // The worker runs the load request and then starts navigation. The page is filled in
             // later in DocumentCompleted.
-            var result = Jacksonsoft.WaitWindow.Show(WorkerMethodGetAddLegalMatter_Data, "Please wait.....");
+            Jacksonsoft.WaitWindow.Show(WorkerMethodGetAddLegalMatter_Data, "Please wait.....");
             if (Error != null)
             {
                 this.Close();
@@ -291,7 +291,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     HtmlElement ctx = webBrowser1.Document.GetElementById("Subject");
 
-                    string txt = string.Empty;
                     if (ctx != null)
                     {
                         string msgsub = itemGL.Subject.Trim();
@@ -303,7 +302,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     HtmlElement ctx = webBrowser1.Document.GetElementById("description");
 
-                    string txt = string.Empty;
                     if (ctx != null)
                     {
                         // From the context menu only the selected text is used; otherwise the
@@ -330,18 +328,18 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 HtmlElement ctx = webBrowser1.Document.GetElementById("lblAttachName");
                 if (ctx != null)
                 {
-                    String mailItemSubject = getValidFileName(itemGL);
-                    ctx.InnerText = "(" + mailItemSubject + ")";
+                    String validFileName = getValidFileName(itemGL);
+                    ctx.InnerText = "(" + validFileName + ")";
                 }
             }
 
             // Without a single mail item, the email options row is hidden.
             if (itemGL == null)
             {
-                HtmlElement r25 = webBrowser1.Document.GetElementById("r-email");
-                if (r25 != null)
+                HtmlElement emailRow = webBrowser1.Document.GetElementById("r-email");
+                if (emailRow != null)
                 {
-                    r25.Style = "display:none;";
+                    emailRow.Style = "display:none;";
                 }
             }
 
@@ -768,7 +766,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // The order of the other parts does not matter to the form-encoded body.
                     dataToPostAddCaseGL += "subject=" + txtSubject + caseDescription + caseStatus + caseType + providegroup + casePriority + "&lawSuit=no&externalizeLawyers=no&archived=no" + caseStage + asignedto + caseArrivalDate + caseArrivalDateFile + Private + sharewith + FileRef + caseDue + ReferredBy + RequestedBy + TimeSelectorEstEffort + clientType + contactCompanyId + caseValue + caseCompanyId + caseContactId;
 
-                    var result = Jacksonsoft.WaitWindow.Show(WorkerMethodbtnSave_Click, "Please wait.....");
+                    Jacksonsoft.WaitWindow.Show(WorkerMethodbtnSave_Click, "Please wait.....");
                 }
                 else
                 {
@@ -852,16 +850,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
             else
             {
                 dynamic data = JsonConvert.DeserializeObject(jsondata);
-                JObject batchesEntries = data["error"];
+                JObject errorEntries = data["error"];
                 int i = 0;
-                foreach (JToken batchChildrens in batchesEntries.Children())
+                foreach (JToken errorEntry in errorEntries.Children())
                 {
                     // Each child of the "error" object is a "key": value pair. Wrapping it in
                     // braces makes a one-entry JSON object. For example,
                     // {"error":{"subject":"required","dueDate":"invalid"}} yields boxes "1.
                     // subject : required" and "2.   dueDate : invalid".
-                    string val1 = "{" + batchChildrens.ToString() + "}";
-                    var newVal = serializer.Deserialize<Dictionary<string, object>>(val1);
+                    string entryJson = "{" + errorEntry.ToString() + "}";
+                    var newVal = serializer.Deserialize<Dictionary<string, object>>(entryJson);
                     foreach (string k in newVal.Keys)
                     {
                         i++;
@@ -895,8 +893,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // runs on the calling worker thread.
             this.Invoke(new Action(() =>
             {
-                HtmlElement cbx1 = webBrowser1.Document?.GetElementById("cbOne");
-                HtmlElement cbx2 = webBrowser1.Document?.GetElementById("cbTwo");
+                HtmlElement emailAttachmentsCheckBox = webBrowser1.Document?.GetElementById("cbOne");
+                HtmlElement includeEmailCheckBox = webBrowser1.Document?.GetElementById("cbTwo");
                 HtmlElement listAttach = webBrowser1.Document?.GetElementById("listAttach");
 
                 // Temporary files are cleared first so the upload only carries what this save
@@ -907,11 +905,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     if (itemGL != null)
                     {
-                        if (cbx2 != null)
+                        if (includeEmailCheckBox != null)
                         {
                             // The cbTwo box saves the email itself as a file. The cbOne box,
                             // below, saves the email's own attachments.
-                            if (cbx2.GetAttribute("checked").ToLower() == "true")
+                            if (includeEmailCheckBox.GetAttribute("checked").ToLower() == "true")
                             {
                                 DateTime saveEmailasAttachFileTime = itemGL.ReceivedTime;
                                 Helpers.SaveEmailAsAttachmentWeb(itemGL);
@@ -934,9 +932,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     OTAMessageBoxWebForm f = new OTAMessageBoxWebForm("Error[attachmentsToSend] : " + noFiles, MessageTypeEnum.error);
                     f.Show();
                 }
-                if (cbx1 != null)
+                if (emailAttachmentsCheckBox != null)
                 {
-                    if (cbx1.GetAttribute("checked").ToLower() == "true")
+                    if (emailAttachmentsCheckBox.GetAttribute("checked").ToLower() == "true")
                     {
                         SaveEmailAttachInTemporaryFileWeb(EmailAttachList, itemGL);
                     }
@@ -984,14 +982,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
         }
 
-        private void panel2_DragDrop(object sender, DragEventArgs e)
+        private void panel1_DragDrop(object sender, DragEventArgs e)
         {
             panel1.SendToBack();
             // Only file drops get here, because DragEnter rejects other data.
             string[] DropPath = (string[])e.Data.GetData(DataFormats.FileDrop, false);
             for (int i = 0; i < DropPath.Length; i++)
             {
-                FileAttributes attr = File.GetAttributes(@Path.GetFullPath(DropPath[i]));
+                FileAttributes attr = File.GetAttributes(Path.GetFullPath(DropPath[i]));
                 // Folders are refused with one warning each; files are added by name and full
                 // path.
                 if (!((attr & FileAttributes.Directory) == FileAttributes.Directory))
@@ -1008,22 +1006,20 @@ namespace OutlookAddInApp4LegalV._1._0._0
             DrawAttachFilesInHtml();
         }
 
-        private void panel2_DragEnter(object sender, DragEventArgs e)
+        private void panel1_DragEnter(object sender, DragEventArgs e)
         {
-            if (e.Data.GetDataPresent(DataFormats.FileDrop)
-
-)
+            if (e.Data.GetDataPresent(DataFormats.FileDrop))
                 e.Effect = DragDropEffects.All;
             else
                 e.Effect = DragDropEffects.None;
         }
 
-        private void panel2_DragLeave(object sender, EventArgs e)
+        private void panel1_DragLeave(object sender, EventArgs e)
         {
             panel1.SendToBack();
         }
 
-        private void panel2_MouseLeave(object sender, EventArgs e)
+        private void panel1_MouseLeave(object sender, EventArgs e)
         {
             panel1.SendToBack();
         }

@@ -41,7 +41,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         private MailItem itemGL { get; set; }
         private List<VA> EmailAttachList { get; set; }
         private List<VA> ExtAttach { get; set; } = new List<VA>();
-        private string CaseSubject { get; set; } = string.Empty;
+        private string CaseId { get; set; } = string.Empty;
         private string Casetext { get; set; } = string.Empty;
         private string note { get; set; } = string.Empty;
         private string CaseNoteID { get; set; }
@@ -93,7 +93,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             panel1.SendToBack(); // used to enable for external resource drag-and-drop purpose
             webBrowser1.ObjectForScripting = new ScriptManager(this); // This is optional, and its most used to call Scripts and C# functions back and forth
             Helpers.checkLicenceRequest(true);
-            Object ob = Jacksonsoft.WaitWindow.Show(this.WorkerMethodLoading, "Please wait...");
+            Jacksonsoft.WaitWindow.Show(this.WorkerMethodLoading, "Please wait...");
         }
         private void webBrowser1_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
@@ -143,10 +143,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     r.Style = "display:none;";
                 }
 
-                HtmlElement ass = webBrowser1.Document.GetElementById("EmailHeaders");
-                if (ass != null)
+                HtmlElement emailHeaders = webBrowser1.Document.GetElementById("EmailHeaders");
+                if (emailHeaders != null)
                 {
-                    ass.Style = "display:none;";
+                    emailHeaders.Style = "display:none;";
                 }
             }
 
@@ -281,8 +281,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 string data = OutlookAddInApp4LegalV._1._0._0.Properties.Resources.AddCaseNote;
-                string str = data;
-                File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\addMatterNote.html", str);
+                File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\addMatterNote.html", data);
                 webBrowser1.Url = new Uri(String.Format("file:///{0}/addMatterNote.html", ThisAddIn.WebResourcePath + "\\forms"));
             }
             catch (Exception)
@@ -393,7 +392,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 CreateAnother = CreateAnotherVal;
-                CaseSubject = CaseSubjecthtml;
+                CaseId = CaseSubjecthtml;
                 Casetext = Casetexthtml;
                 if (notehtml != null)
                 {
@@ -434,11 +433,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             if (itemGL != null)
             {
                 SavingFilesBeforeSend();
-                Object ob = Jacksonsoft.WaitWindow.Show(this.WorkerMethodSendingFilesAddCaseNote, "Please wait.....");
+                Jacksonsoft.WaitWindow.Show(this.WorkerMethodSendingFilesAddCaseNote, "Please wait.....");
             }
             else if (MailItemsSelected != null)
             {
-                Object ob3 = Jacksonsoft.WaitWindow.Show(this.WorkerMethodAddMatterNoteMultiEmail, "Please wait.....");
+                Jacksonsoft.WaitWindow.Show(this.WorkerMethodAddMatterNoteMultiEmail, "Please wait.....");
             }
             else
             {
@@ -450,8 +449,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                HtmlElement eml = webBrowser1.Document.GetElementById("cbOne");
-                HtmlElement bodyAttach = webBrowser1.Document.GetElementById("cbTwo");
+                HtmlElement emailAttachmentsCheckBox = webBrowser1.Document.GetElementById("cbOne");
+                HtmlElement includeEmailCheckBox = webBrowser1.Document.GetElementById("cbTwo");
                 HtmlElement elist = webBrowser1.Document.GetElementById("listAttach");
                 HtmlElement ebody = webBrowser1.Document.GetElementById("Ebody");
                 HtmlElement einline = webBrowser1.Document.GetElementById("EInlineImages");
@@ -470,9 +469,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 //checking if Save as Attachment is checked.
                 try
                 {
-                    if (bodyAttach != null)
+                    if (includeEmailCheckBox != null)
                     {
-                        if (bodyAttach.GetAttribute("checked").ToString().ToLower() == "true")
+                        if (includeEmailCheckBox.GetAttribute("checked").ToString().ToLower() == "true")
                         {
                             if (itemGL != null)
                             {
@@ -499,9 +498,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     MessageBoxWEbForm.Show();
                 }
 
-                if (eml != null)
+                if (emailAttachmentsCheckBox != null)
                 {
-                    if (eml.GetAttribute("checked").ToLower() == "true")
+                    if (emailAttachmentsCheckBox.GetAttribute("checked").ToLower() == "true")
                     {
                         Helpers.SaveEmailAttachInTemporaryFileWeb(EmailAttachList, itemGL);
                     }
@@ -533,8 +532,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
         private void WorkerMethodSendingFilesAddCaseNote(object sender, Jacksonsoft.WaitWindowEventArgs e)
         {
             string data = string.Empty;
-            string response = string.Empty;
-            string date = DateTime.Now.ToString();
             string CustomerPortal = string.Empty;
             string dir = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false);
 
@@ -562,12 +559,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     CaseNotesParams += "&email_date=" + reformatDate(itemGL.ReceivedTime.ToString());
                     CaseNotesParams += "&email_subject=" + HttpUtility.UrlEncode(Helpers.getValidSubjectName(itemGL));
 
-                    urparams = "&comment=" + Environment.NewLine + HttpUtility.UrlEncode(note) + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + CustomerPortal + "&case_id=" + CaseSubject + CaseNotesParams;
+                    urparams = "&comment=" + Environment.NewLine + HttpUtility.UrlEncode(note) + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + CustomerPortal + "&case_id=" + CaseId + CaseNotesParams;
                     data = Web.sendRequestToPostFormDataAddEmailAsNote(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + App4Legal_API_Reference.NewAddNoteApi, dir, urparams);
                 }
                 else
                 {
-                    urparams = "&comment=" + Environment.NewLine + HttpUtility.UrlEncode(note) + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + CustomerPortal + "&case_id=" + CaseSubject;
+                    urparams = "&comment=" + Environment.NewLine + HttpUtility.UrlEncode(note) + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + CustomerPortal + "&case_id=" + CaseId;
                     data = Web.sentRequestToPostFormDataANDMultipleFiles(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/cases/note_add", dir, urparams);
                 }
                 var ser = new JavaScriptSerializer();
@@ -578,18 +575,18 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     this.Invoke((Action)(() =>
                     {
-                        string valueObject = "{\"id\": \"" + CaseSubject + "\",\"subject\":\"" + Helpers.RemoveSpecialCharacters(Casetext) + "\",\"url\":\"" + XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + CaseSubject + "\",\"name\":\"" + Helpers.RemoveSpecialCharacters(Casetext) + "\",\"type\":\"CaseNote\"}";
+                        string valueObject = "{\"id\": \"" + CaseId + "\",\"subject\":\"" + Helpers.RemoveSpecialCharacters(Casetext) + "\",\"url\":\"" + XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + CaseId + "\",\"name\":\"" + Helpers.RemoveSpecialCharacters(Casetext) + "\",\"type\":\"CaseNote\"}";
                         Helpers.AddUserProperty(itemGL, "OTACases", valueObject);
                         if (!string.IsNullOrEmpty(CreateAnother))
                         {
-                            AddNoteToCaseWebForm niw = new AddNoteToCaseWebForm(itemGL, IsContextMenu, "M" + CaseSubject);
-                            niw.Show();
-                            niw.TopMost = true;
-                            niw.TopMost = false;
+                            AddNoteToCaseWebForm anotherForm = new AddNoteToCaseWebForm(itemGL, IsContextMenu, "M" + CaseId);
+                            anotherForm.Show();
+                            anotherForm.TopMost = true;
+                            anotherForm.TopMost = false;
                         }
                         else
                         {
-                            OTAMessageBoxWebForm MessageBoxWEbForm = new OTAMessageBoxWebForm(lang.get("Alert_Case_Note_added_successfully"), MessageTypeEnum.success, FormNameEnum.Casenote, "M" + CaseSubject);
+                            OTAMessageBoxWebForm MessageBoxWEbForm = new OTAMessageBoxWebForm(lang.get("Alert_Case_Note_added_successfully"), MessageTypeEnum.success, FormNameEnum.Casenote, "M" + CaseId);
                             MessageBoxWEbForm.Show();
                             MessageBoxWEbForm.TopMost = true;
                             MessageBoxWEbForm.TopMost = false;
@@ -620,8 +617,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     try
                     {
                         dynamic jsonObject = Newtonsoft.Json.JsonConvert.DeserializeObject(data);
-                        dynamic a = jsonObject["error"];
-                        var myJObject = (Newtonsoft.Json.Linq.JObject)a;
+                        dynamic errorObject = jsonObject["error"];
+                        var myJObject = (Newtonsoft.Json.Linq.JObject)errorObject;
                         int childrenCount = 0;
                         foreach (var child in myJObject.Children())//For the new API 7.6 both warning and success can be returned, so we merge them in one message
                         {
@@ -675,14 +672,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         if (!string.IsNullOrEmpty(CreateAnother))
                         {
-                            AddNoteToCaseWebForm niw = new AddNoteToCaseWebForm(itemGL, IsContextMenu);
-                            niw.Show();
-                            niw.TopMost = true;
-                            niw.TopMost = false;
+                            AddNoteToCaseWebForm anotherForm = new AddNoteToCaseWebForm(itemGL, IsContextMenu);
+                            anotherForm.Show();
+                            anotherForm.TopMost = true;
+                            anotherForm.TopMost = false;
                         }
                         else
                         {
-                            OTAMessageBoxWebForm MessageBoxWEbForm = new OTAMessageBoxWebForm(lang.get("Alert_Case_Note_added_successfully"), MessageTypeEnum.success, FormNameEnum.Casenote, "M" + CaseSubject, SuccessWithErrorMsg);
+                            OTAMessageBoxWebForm MessageBoxWEbForm = new OTAMessageBoxWebForm(lang.get("Alert_Case_Note_added_successfully"), MessageTypeEnum.success, FormNameEnum.Casenote, "M" + CaseId, SuccessWithErrorMsg);
                             MessageBoxWEbForm.Show();
                             MessageBoxWEbForm.TopMost = true;
                             MessageBoxWEbForm.TopMost = false;
@@ -709,8 +706,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
         private void WorkerMethodAddMatterNoteMultiEmail(object sender, Jacksonsoft.WaitWindowEventArgs e)
         {
             string data = string.Empty;
-            string response = string.Empty;
-            string date = DateTime.Now.ToString();
             string CustomerPortal = string.Empty;
             string dir = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false);
 
@@ -728,13 +723,13 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 var AttachedFilesArray = Directory.GetFiles(ThisAddIn.pathTemporaryDirectory);
                 string urparams = string.Empty;
                 note = HttpUtility.HtmlDecode(note);
-                Tuple<bool, List<requestResponseObj>> responses = MailItemHelper.addMailItemSelected(MailItemsSelected, CustomerPortal, note, CaseSubject, ExtAttach, webBrowser1);
+                Tuple<bool, List<requestResponseObj>> responses = MailItemHelper.addMailItemSelected(MailItemsSelected, CustomerPortal, note, CaseId, ExtAttach, webBrowser1);
 
                 this.Invoke((Action)(() =>
                 {
                     //In case of Specific E-mail Selection, we need to Mark Selected E-mails 
                     MailItemHelper.tagSelectedMailItems(MailItemsSelected, webBrowser1);
-                    string valueObject = "{\"id\": \"" + CaseSubject + "\",\"subject\":\"" + Helpers.RemoveSpecialCharacters(Casetext) + "\",\"url\":\"" + XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + CaseSubject + "\",\"name\":\"" + Helpers.RemoveSpecialCharacters(Casetext) + "\",\"type\":\"CaseNote\"}";
+                    string valueObject = "{\"id\": \"" + CaseId + "\",\"subject\":\"" + Helpers.RemoveSpecialCharacters(Casetext) + "\",\"url\":\"" + XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + CaseId + "\",\"name\":\"" + Helpers.RemoveSpecialCharacters(Casetext) + "\",\"type\":\"CaseNote\"}";
                     MailItemHelper.AddUserPropertyForSelectedEmails(MailItemsSelected, valueObject, webBrowser1);
                 }));
 
@@ -744,14 +739,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         if (!string.IsNullOrEmpty(CreateAnother))
                         {
-                            AddNoteToCaseWebForm niw = new AddNoteToCaseWebForm(MailItemsSelected, IsContextMenu, "M" + CaseSubject);
-                            niw.Show();
-                            niw.TopMost = true;
-                            niw.TopMost = false;
+                            AddNoteToCaseWebForm anotherForm = new AddNoteToCaseWebForm(MailItemsSelected, IsContextMenu, "M" + CaseId);
+                            anotherForm.Show();
+                            anotherForm.TopMost = true;
+                            anotherForm.TopMost = false;
                         }
                         else
                         {
-                            OTAMessageBoxWebForm MessageBoxWEbForm = new OTAMessageBoxWebForm(lang.get("Alert_Case_Note_added_successfully"), MessageTypeEnum.success, FormNameEnum.Casenote, "M" + CaseSubject, responses.Item2);
+                            OTAMessageBoxWebForm MessageBoxWEbForm = new OTAMessageBoxWebForm(lang.get("Alert_Case_Note_added_successfully"), MessageTypeEnum.success, FormNameEnum.Casenote, "M" + CaseId, responses.Item2);
                             MessageBoxWEbForm.Show();
                             MessageBoxWEbForm.TopMost = true;
                             MessageBoxWEbForm.TopMost = false;
@@ -884,7 +879,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         #region Drag and Drop Controls
 
-        private void panel2_DragDrop(object sender, DragEventArgs e)
+        private void panel1_DragDrop(object sender, DragEventArgs e)
         {
             panel1.SendToBack();
             string[] FileList = (string[])e.Data.GetData(DataFormats.FileDrop, false);
@@ -906,7 +901,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             DrawAttachFilesInHtml();
         }
 
-        private void panel2_DragEnter(object sender, DragEventArgs e)
+        private void panel1_DragEnter(object sender, DragEventArgs e)
         {
 
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
@@ -914,11 +909,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             else
                 e.Effect = DragDropEffects.None;
         }
-        private void panel2_DragLeave(object sender, EventArgs e)
+        private void panel1_DragLeave(object sender, EventArgs e)
         {
             panel1.SendToBack();
         }
-        private void panel2_MouseLeave(object sender, EventArgs e)
+        private void panel1_MouseLeave(object sender, EventArgs e)
         {
             panel1.SendToBack();
         }
@@ -931,7 +926,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             if (webBrowser1.Document != null)
             {
-                var ret = webBrowser1.Document.InvokeScript("FillNote", new object[] { bdy });
+                webBrowser1.Document.InvokeScript("FillNote", new object[] { bdy });
             }
         }
 
@@ -1102,10 +1097,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
             this.panel1.Size = new System.Drawing.Size(855, 586);
             this.panel1.TabIndex = 3;
             this.panel1.AllowDrop = true;
-            this.panel1.DragDrop += new System.Windows.Forms.DragEventHandler(this.panel2_DragDrop);
-            this.panel1.DragEnter += new System.Windows.Forms.DragEventHandler(this.panel2_DragEnter);
-            this.panel1.DragLeave += new System.EventHandler(this.panel2_DragLeave);
-            this.panel1.MouseLeave += new System.EventHandler(this.panel2_MouseLeave);
+            this.panel1.DragDrop += new System.Windows.Forms.DragEventHandler(this.panel1_DragDrop);
+            this.panel1.DragEnter += new System.Windows.Forms.DragEventHandler(this.panel1_DragEnter);
+            this.panel1.DragLeave += new System.EventHandler(this.panel1_DragLeave);
+            this.panel1.MouseLeave += new System.EventHandler(this.panel1_MouseLeave);
             // 
             // headerPanel1
             // 
