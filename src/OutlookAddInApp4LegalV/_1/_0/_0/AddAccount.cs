@@ -100,7 +100,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // ScriptManager through window.external, and WebBrowser requires that object to be
             // COM-visible.
             webBrowser1.ObjectForScripting = new ScriptManager(this);
-            var window = Jacksonsoft.WaitWindow.Show(WorkerMethodGetCompanyData, "Please wait.....");
+            Jacksonsoft.WaitWindow.Show(WorkerMethodGetCompanyData, "Please wait.....");
         }
 
         private void saveAccounts(string dataToPost)
@@ -125,8 +125,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 }
                 else
                 {
-                    OTAMessageBoxWebForm mg2 = new OTAMessageBoxWebForm(response, MessageTypeEnum.error);
-                    mg2.Show();
+                    OTAMessageBoxWebForm errorBox = new OTAMessageBoxWebForm(response, MessageTypeEnum.error);
+                    errorBox.Show();
                 }
             }
             catch (Exception ex)
@@ -183,15 +183,15 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 Language lang = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage", false));
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
-                string sd = Web.serializeJson(JsonResponse);
-                CompanyResponseSuccess objCompanyResponseSuccess = serializer.Deserialize<CompanyResponseSuccess>(sd);
+                string json = Web.serializeJson(JsonResponse);
+                CompanyResponseSuccess objCompanyResponseSuccess = serializer.Deserialize<CompanyResponseSuccess>(json);
                 HtmlElement customerId = webBrowser1.Document.GetElementById("custId");
                 string id = string.Empty;
-                bool flag = objCompanyResponseSuccess.data.flag_to_change_category;
+                bool flagToChangeCategory = objCompanyResponseSuccess.data.flag_to_change_category;
                 if (!string.IsNullOrEmpty(companyContactId))
                 {
                     id = companyContactId;
-                    HtmlElement elm = webBrowser1.Document.GetElementById("select-category");
+                    HtmlElement categorySelect = webBrowser1.Document.GetElementById("select-category");
                     foreach (var item in objCompanyResponseSuccess.categories)
                     {
                         var key = item.Key;
@@ -200,14 +200,13 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         option.SetAttribute("value", key);
                         option.InnerText = value;
 
-                        if (elm != null)
-                            elm.AppendChild(option);
+                        if (categorySelect != null)
+                            categorySelect.AppendChild(option);
                     }
 
                     // setDefaultValue is called only after all options are appended, so the
                     // category value it selects already exists in the list.
-                    Object[] objj = new Object[] { categoryId };
-                    webBrowser1.Document.InvokeScript("setDefaultValue", objj);
+                    webBrowser1.Document.InvokeScript("setDefaultValue", new Object[] { categoryId });
                 }
                 else
                 {
@@ -240,9 +239,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         divCategory.Style = "display:block;";
                 }
 
-                // This check runs after the block above, so a false flag hides the category field
-                // even when an id was passed in.
-                if (!flag)
+                // This check runs after the block above, so a false flagToChangeCategory hides the
+                // category field even when an id was passed in.
+                if (!flagToChangeCategory)
                 {
                     if (divCategory != null)
                         divCategory.Style = "display:none;";
@@ -276,8 +275,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             // contact form does not.
                             moneyAccount = objCompanyResponseSuccess.data.money_accounts[j].account_name;
 
-                            Object[] objPopupMessage1 = new Object[] { tableRowHtml };
-                            webBrowser1.Document.InvokeScript("addTableRow", objPopupMessage1);
+                            webBrowser1.Document.InvokeScript("addTableRow", new Object[] { tableRowHtml });
                         }
                         HtmlElement contactCompanyName = webBrowser1.Document.GetElementById("contactCompanyName");
                         if (contactCompanyName != null)
@@ -312,15 +310,15 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 Language lang = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage", false));
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
-                string sd = Web.serializeJson(JsonResponse);
-                SUCCESS objResponseSuccess = serializer.Deserialize<SUCCESS>(sd);
+                string json = Web.serializeJson(JsonResponse);
+                SUCCESS objResponseSuccess = serializer.Deserialize<SUCCESS>(json);
                 HtmlElement customerId;
                 string id = string.Empty;
-                bool flag = objResponseSuccess.data.flag_to_change_category;
+                bool flagToChangeCategory = objResponseSuccess.data.flag_to_change_category;
                 if (!string.IsNullOrEmpty(companyContactId))
                 {
                     id = companyContactId;
-                    HtmlElement elm = webBrowser1.Document.GetElementById("select-category");
+                    HtmlElement categorySelect = webBrowser1.Document.GetElementById("select-category");
                     foreach (var item in objResponseSuccess.categories)
                     {
                         var key = item.Key;
@@ -329,11 +327,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         option.SetAttribute("value", key);
                         option.InnerText = value;
 
-                        if (elm != null)
-                            elm.AppendChild(option);
+                        if (categorySelect != null)
+                            categorySelect.AppendChild(option);
                     }
-                    Object[] objj = new Object[] { categoryId };
-                    webBrowser1.Document.InvokeScript("setDefaultValue", objj);
+                    webBrowser1.Document.InvokeScript("setDefaultValue", new Object[] { categoryId });
                 }
                 else
                 {
@@ -362,7 +359,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         divCategory.Style = "display:block;";
                 }
 
-                if (!flag)
+                if (!flagToChangeCategory)
                 {
                     if (divCategory != null)
                         divCategory.Style = "display:none;";
@@ -383,8 +380,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             string tableRowHtml = "<tr><td><div class=\"form-check\"><input data-json='" + WebUtility.HtmlEncode(commonRowItem) + "' class=\"form-check-input accountItem\" type=\"checkbox\" value=\"\" id=\"defaultCheck2\" " + disabled + "></div></td><td>" + WebUtility.HtmlEncode(Convert.ToString(objResponseSuccess.data.money_accounts[j].organization_name)) + "</td><td>" + WebUtility.HtmlEncode(Convert.ToString(objResponseSuccess.data.money_accounts[j].currency)) + "</td><td>" + WebUtility.HtmlEncode(Convert.ToString(objResponseSuccess.data.money_accounts[j].account_name)) + "</td></tr>";
                             moneyAccount = objResponseSuccess.data.money_accounts[j].account_name;
 
-                            Object[] objPopupMessage1 = new Object[] { tableRowHtml };
-                            webBrowser1.Document.InvokeScript("addTableRow", objPopupMessage1);
+                            webBrowser1.Document.InvokeScript("addTableRow", new Object[] { tableRowHtml });
                         }
                         HtmlElement contactCompanyName = webBrowser1.Document.GetElementById("contactCompanyName");
                         if (contactCompanyName != null)
@@ -410,33 +406,33 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 Language lang = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage", false));
-                HtmlElement lb1 = webBrowser1.Document.GetElementById("hintAddAccount");
-                if (lb1 != null)
-                    lb1.InnerText = lang.get("hintAddAccount");
-                HtmlElement lb2 = webBrowser1.Document.GetElementById("labelEntity");
-                if (lb2 != null)
-                    lb2.InnerText = lang.get("labelEntity");
-                HtmlElement lb3 = webBrowser1.Document.GetElementById("labelCurrency");
-                if (lb3 != null)
-                    lb3.InnerText = lang.get("labelCurrency");
-                HtmlElement lb4 = webBrowser1.Document.GetElementById("labelClientAccount");
-                if (lb4 != null)
-                    lb4.InnerText = lang.get("labelClientAccount");
-                HtmlElement lb5 = webBrowser1.Document.GetElementById("btnAddAccount");
-                if (lb5 != null)
-                    lb5.InnerText = lang.get("btnAddAccount");
-                HtmlElement lb6 = webBrowser1.Document.GetElementById("btnCancel");
-                if (lb6 != null)
-                    lb6.InnerText = lang.get("cancel");
-                HtmlElement lb7 = webBrowser1.Document.GetElementById("hintChangeCategory");
-                if (lb7 != null)
-                    lb7.InnerText = lang.get("hintChangeCategory");
+                HtmlElement hintAddAccountLb = webBrowser1.Document.GetElementById("hintAddAccount");
+                if (hintAddAccountLb != null)
+                    hintAddAccountLb.InnerText = lang.get("hintAddAccount");
+                HtmlElement labelEntityLb = webBrowser1.Document.GetElementById("labelEntity");
+                if (labelEntityLb != null)
+                    labelEntityLb.InnerText = lang.get("labelEntity");
+                HtmlElement labelCurrencyLb = webBrowser1.Document.GetElementById("labelCurrency");
+                if (labelCurrencyLb != null)
+                    labelCurrencyLb.InnerText = lang.get("labelCurrency");
+                HtmlElement labelClientAccountLb = webBrowser1.Document.GetElementById("labelClientAccount");
+                if (labelClientAccountLb != null)
+                    labelClientAccountLb.InnerText = lang.get("labelClientAccount");
+                HtmlElement addAccountButtonLb = webBrowser1.Document.GetElementById("btnAddAccount");
+                if (addAccountButtonLb != null)
+                    addAccountButtonLb.InnerText = lang.get("btnAddAccount");
+                HtmlElement cancelButtonLb = webBrowser1.Document.GetElementById("btnCancel");
+                if (cancelButtonLb != null)
+                    cancelButtonLb.InnerText = lang.get("cancel");
+                HtmlElement hintChangeCategoryLb = webBrowser1.Document.GetElementById("hintChangeCategory");
+                if (hintChangeCategoryLb != null)
+                    hintChangeCategoryLb.InnerText = lang.get("hintChangeCategory");
                 // Only the parent of hintChangeCategory gets right-to-left direction. The other
                 // labels keep the page's default direction.
                 if (XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage", false).ToLower() == "arabic")
                 {
-                    if (lb7 != null)
-                        lb7.Parent.SetAttribute("dir", "rtl");
+                    if (hintChangeCategoryLb != null)
+                        hintChangeCategoryLb.Parent.SetAttribute("dir", "rtl");
                 }
             }
             catch (Exception ex)

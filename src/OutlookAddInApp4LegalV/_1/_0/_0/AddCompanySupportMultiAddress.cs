@@ -128,7 +128,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             webBrowser1.ObjectForScripting = new ScriptManager(this);
             // The server data is fetched while the wait window is shown. The page is also written
             // inside the worker, which passes the navigation to this form's thread.
-            var worker = Jacksonsoft.WaitWindow.Show(WorkerMethodGetCompanyData, "Please wait.....");
+            Jacksonsoft.WaitWindow.Show(WorkerMethodGetCompanyData, "Please wait.....");
         }
         private void WorkerMethodGetCompanyData(object sender, Jacksonsoft.WaitWindowEventArgs e)
         {
@@ -229,15 +229,15 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             LoadJsonData = "{\"result\":[";
             JavaScriptSerializer jss = new JavaScriptSerializer();
-            errors a = jss.Deserialize<errors>(jsondata);
-            string err = a.error.ToString();
+            errors errorResult = jss.Deserialize<errors>(jsondata);
+            string err = errorResult.error.ToString();
             // The server reports success with an empty error string. Any other text is shown to
             // the user, and the form closes.
             if (err.Equals(""))
             {
-                string Value = Web.serializeJson(jsondata);
-                CompanySuccess caseResult = jss.Deserialize<CompanySuccess>(Value);
-                foreach (var item in caseResult.data.Company_Legal_Types)
+                string json = Web.serializeJson(jsondata);
+                CompanySuccess addCompany = jss.Deserialize<CompanySuccess>(json);
+                foreach (var item in addCompany.data.Company_Legal_Types)
                 {
                     // Entries with an empty or null display value are left out of the list.
                     // Backslashes are removed from the text.
@@ -249,7 +249,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 LoadJsonData = LoadJsonData.TrimEnd(',');
                 LoadJsonData += "],";
                 LoadJsonData += "\"Companies\":[";
-                foreach (var item in caseResult.data.Companies)
+                foreach (var item in addCompany.data.Companies)
                 {
                     if (!string.IsNullOrEmpty(item.Value))
                         LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": " + JsonConvert.ToString(item.Value.Replace("\\", "")) + " },";
@@ -258,7 +258,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 LoadJsonData += "],";
 
                 LoadJsonData += "\"Countries\":[";
-                foreach (var item in caseResult.data.Countries)
+                foreach (var item in addCompany.data.Countries)
                 {
                     if (!string.IsNullOrEmpty(item.Value))
                         LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": " + JsonConvert.ToString(item.Value.Replace("\\", "")) + " },";
@@ -267,7 +267,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 LoadJsonData += "],";
 
                 LoadJsonData += "\"Currencies\":[";
-                foreach (var item in caseResult.data.Currencies)
+                foreach (var item in addCompany.data.Currencies)
                 {
                     if (!string.IsNullOrEmpty(item.Value))
                         LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": " + JsonConvert.ToString(item.Value.Replace("\\", "")) + " },";
@@ -281,7 +281,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 this.Invoke(new Action(() =>
                 {
                     Close();
-                    OTAMessageBoxWebForm myform = new OTAMessageBoxWebForm(err.ToString(), MessageTypeEnum.error);
+                    OTAMessageBoxWebForm myform = new OTAMessageBoxWebForm(err, MessageTypeEnum.error);
                     myform.ShowDialog();
                 }));
             }
@@ -310,11 +310,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             string company_id = string.Empty;
             if (CompanyContainerHtml != null)
                 company_id = "&company_id=" + CompanyContainerHtml;
-            string shortcode = string.Empty;
             string nationality_id = string.Empty;
             if (NationalityHtml != null)
                 nationality_id = "&nationality_id=" + NationalityHtml;
-            string Companylawyer = string.Empty;
             string capital = string.Empty;
             if (CapitalHtml != null)
                 capital = "&capital=" + CapitalHtml;
@@ -343,7 +341,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // With no API key, nothing is posted and no message is shown.
                 if (!ThisAddIn.userKey.Equals(""))
                 {
-                    string postData = string.Empty;
+                    string privateParam = string.Empty;
                     string shareResult = string.Empty;
                     // Privacy is sent only when the box is checked and a share list exists. A null
                     // cbPrivateHtml throws here and is only logged.
@@ -351,7 +349,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         if (SharedWithResultsHtml != null)
                         {
-                            postData = "&private=yes";
+                            privateParam = "&private=yes";
                             shareResult = "&Company_Users=";
                             // For example, "5,9" becomes
                             // "&Company_Users=&Company_Users[0]=5&Company_Users[1]=9". An empty
@@ -366,7 +364,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // formatted as "&key=value" pairs. Category and status are always sent as
                     // Internal and Active.
                     string dataToPass = name + shortName + "&category=Internal&status=Active" + company_id + internalReference + nationality_id + company_legal_type_id + obj + AddressHtml +
-                    capital + currency + crReleasedOn + registrationNb + Comments + shareResult + postData + Comments;
+                    capital + currency + crReleasedOn + registrationNb + Comments + shareResult + privateParam + Comments;
                     string result = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL") + "modules/api/companies/add/", dataToPass);
                     dynamic jsonObj = JsonConvert.DeserializeObject(result);
                     dynamic error = jsonObj["error"];
@@ -391,8 +389,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         if (!string.IsNullOrWhiteSpace(Convert.ToString(success)))
                         {
                             JavaScriptSerializer jss = new JavaScriptSerializer();
-                            string Value = Web.serializeJson(result);
-                            CompanyResponseSuccess test = jss.Deserialize<CompanyResponseSuccess>(Value);
+                            string json = Web.serializeJson(result);
+                            CompanyResponseSuccess addNewCompany = jss.Deserialize<CompanyResponseSuccess>(json);
                             // This form closes before the next window opens. The success handling
                             // below runs on the instance that has just been closed.
                             this.Close();
@@ -400,15 +398,15 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             {
                                 // The new form receives the id of the company just created so it
                                 // can show the popup when its page loads.
-                                AddCompanySupportMultiAddress myform = new AddCompanySupportMultiAddress(test.data.company_id);
+                                AddCompanySupportMultiAddress myform = new AddCompanySupportMultiAddress(addNewCompany.data.company_id);
                                 myform.Show();
                                 myform.TopMost = true;
                                 myform.TopMost = false;
                             }
                             else
                             {
-                                Language _local = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
-                                OTAMessageBoxWebForm myform = new OTAMessageBoxWebForm(_local.get("Alert_New_Company_added_successfully"), MessageTypeEnum.success, FormNameEnum.company, test.data.company_id);
+                                Language language = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
+                                OTAMessageBoxWebForm myform = new OTAMessageBoxWebForm(language.get("Alert_New_Company_added_successfully"), MessageTypeEnum.success, FormNameEnum.company, addNewCompany.data.company_id);
                                 myform.Show();
                                 myform.TopMost = true;
                                 myform.TopMost = false;
@@ -480,149 +478,149 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                Language _local = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
+                Language language = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
                 HtmlElement mainHeaderLb = webBrowser1.Document.GetElementById("HeaderTitle");
                 if (mainHeaderLb != null)
-                    mainHeaderLb.InnerText = _local.get("add_company");
+                    mainHeaderLb.InnerText = language.get("add_company");
 
                 HtmlElement shortNameLb = webBrowser1.Document.GetElementById("lblshortname");
                 if (shortNameLb != null)
-                    shortNameLb.InnerText = _local.get("short_name");
+                    shortNameLb.InnerText = language.get("short_name");
 
                 HtmlElement nameLb = webBrowser1.Document.GetElementById("lblname");
                 if (nameLb != null)
-                    nameLb.InnerText = _local.get("name");
+                    nameLb.InnerText = language.get("name");
 
                 HtmlElement companyLegalTypeLb = webBrowser1.Document.GetElementById("lblCompanyLegalType");
                 if (companyLegalTypeLb != null)
-                    companyLegalTypeLb.InnerText = _local.get("company_legal_type");
+                    companyLegalTypeLb.InnerText = language.get("company_legal_type");
 
                 HtmlElement labelCompanyContainerLb = webBrowser1.Document.GetElementById("lblCompanyContainer");
                 if (labelCompanyContainerLb != null)
-                    labelCompanyContainerLb.InnerText = _local.get("companyContainer");
+                    labelCompanyContainerLb.InnerText = language.get("companyContainer");
 
                 HtmlElement moreLb = webBrowser1.Document.GetElementById("lblmore");
                 if (moreLb != null)
-                    moreLb.InnerText = _local.get("more");
+                    moreLb.InnerText = language.get("more");
 
                 HtmlElement nationalityLb = webBrowser1.Document.GetElementById("lblNationality");
                 if (nationalityLb != null)
-                    nationalityLb.InnerText = _local.get("nationality");
+                    nationalityLb.InnerText = language.get("nationality");
 
                 HtmlElement address1Lb = webBrowser1.Document.GetElementById("lblAddress1");
                 if (address1Lb != null)
-                    address1Lb.InnerText = _local.get("address1");
+                    address1Lb.InnerText = language.get("address1");
                 HtmlElement address2Lb = webBrowser1.Document.GetElementById("lblAddress2");
                 if (address2Lb != null)
-                    address2Lb.InnerText = _local.get("address2");
+                    address2Lb.InnerText = language.get("address2");
 
                 HtmlElement AddressLb = webBrowser1.Document.GetElementById("lblAddress");
                 if (AddressLb != null)
-                    AddressLb.InnerText = _local.get("Address");
+                    AddressLb.InnerText = language.get("Address");
 
                 HtmlElement cityLb = webBrowser1.Document.GetElementById("lblCity");
                 if (cityLb != null)
-                    cityLb.InnerText = _local.get("city");
+                    cityLb.InnerText = language.get("city");
 
                 HtmlElement stateLb = webBrowser1.Document.GetElementById("lblState");
                 if (stateLb != null)
-                    stateLb.InnerText = _local.get("state");
+                    stateLb.InnerText = language.get("state");
 
                 HtmlElement countryLb = webBrowser1.Document.GetElementById("lblCountry");
                 if (countryLb != null)
-                    countryLb.InnerText = _local.get("country");
+                    countryLb.InnerText = language.get("country");
 
                 HtmlElement zipLb = webBrowser1.Document.GetElementById("lblZip");
                 if (zipLb != null)
-                    zipLb.InnerText = _local.get("zip");
+                    zipLb.InnerText = language.get("zip");
 
                 HtmlElement websiteLb = webBrowser1.Document.GetElementById("lblWebsite");
                 if (websiteLb != null)
-                    websiteLb.InnerText = _local.get("website");
+                    websiteLb.InnerText = language.get("website");
 
                 HtmlElement phoneLb = webBrowser1.Document.GetElementById("lblPhone");
                 if (phoneLb != null)
-                    phoneLb.InnerText = _local.get("phone");
+                    phoneLb.InnerText = language.get("phone");
 
                 HtmlElement faxLb = webBrowser1.Document.GetElementById("lblFax");
                 if (faxLb != null)
-                    faxLb.InnerText = _local.get("fax");
+                    faxLb.InnerText = language.get("fax");
 
                 HtmlElement capitalLb = webBrowser1.Document.GetElementById("lblCapital");
                 if (capitalLb != null)
-                    capitalLb.InnerText = _local.get("capital");
+                    capitalLb.InnerText = language.get("capital");
 
                 HtmlElement currencyLb = webBrowser1.Document.GetElementById("lblCurrency");
                 if (currencyLb != null)
-                    currencyLb.InnerText = _local.get("currency");
+                    currencyLb.InnerText = language.get("currency");
 
                 HtmlElement labelInternalReferenceLb = webBrowser1.Document.GetElementById("lblReference");
                 if (labelInternalReferenceLb != null)
-                    labelInternalReferenceLb.InnerText = _local.get("labelInternalReference");
+                    labelInternalReferenceLb.InnerText = language.get("labelInternalReference");
 
                 HtmlElement hintInternalReferenceLb = webBrowser1.Document.GetElementById("hintInternalReference");
                 if (hintInternalReferenceLb != null)
-                    hintInternalReferenceLb.InnerText = _local.get("hintInternalReference");
+                    hintInternalReferenceLb.InnerText = language.get("hintInternalReference");
 
                 HtmlElement mobileLb = webBrowser1.Document.GetElementById("lblMobile");
                 if (mobileLb != null)
-                    mobileLb.InnerText = _local.get("mobile");
+                    mobileLb.InnerText = language.get("mobile");
 
                 HtmlElement emailLb = webBrowser1.Document.GetElementById("lblEmail");
                 if (emailLb != null)
-                    emailLb.InnerText = _local.get("email");
+                    emailLb.InnerText = language.get("email");
 
                 HtmlElement labelActivityLb = webBrowser1.Document.GetElementById("lblObject");
                 if (labelActivityLb != null)
-                    labelActivityLb.InnerText = _local.get("labelActivity");
+                    labelActivityLb.InnerText = language.get("labelActivity");
 
                 HtmlElement labelCrReleasedOnLb = webBrowser1.Document.GetElementById("lblRegistrationDate");
                 if (labelCrReleasedOnLb != null)
-                    labelCrReleasedOnLb.InnerText = _local.get("labelCrReleasedOn");
+                    labelCrReleasedOnLb.InnerText = language.get("labelCrReleasedOn");
 
                 HtmlElement labelCrNumberLb = webBrowser1.Document.GetElementById("lblRegistrationNb");
                 if (labelCrNumberLb != null)
-                    labelCrNumberLb.InnerText = _local.get("labelcrNumber");
+                    labelCrNumberLb.InnerText = language.get("labelcrNumber");
 
                 HtmlElement PrivateLb = webBrowser1.Document.GetElementById("lblcbPrivate");
                 if (PrivateLb != null)
-                    PrivateLb.InnerText = _local.get("Private");
+                    PrivateLb.InnerText = language.get("Private");
 
                 HtmlElement shareWithLb = webBrowser1.Document.GetElementById("lblSharedWith");
                 if (shareWithLb != null)
-                    shareWithLb.InnerText = _local.get("shared_with");
+                    shareWithLb.InnerText = language.get("shared_with");
 
                 HtmlElement commentsLb = webBrowser1.Document.GetElementById("lblComments");
                 if (commentsLb != null)
-                    commentsLb.InnerText = _local.get("comments");
+                    commentsLb.InnerText = language.get("comments");
 
                 HtmlElement submitButton = webBrowser1.Document.GetElementById("edit-issue-submit");
                 if (submitButton != null)
-                    submitButton.InnerText = _local.get("save");
+                    submitButton.InnerText = language.get("save");
 
                 HtmlElement cancelButton = webBrowser1.Document.GetElementById("edit-issue-Cancel");
                 if (cancelButton != null)
-                    cancelButton.InnerText = _local.get("cancel");
+                    cancelButton.InnerText = language.get("cancel");
 
 
                 HtmlElement lblStartTypingToSelectPossibleMatches = webBrowser1.Document.GetElementById("lblStartTypingToSelectPossibleMatches");
                 if (lblStartTypingToSelectPossibleMatches != null)
-                    lblStartTypingToSelectPossibleMatches.InnerText = _local.get("lblStartTypingToSelectPossibleMatches");
+                    lblStartTypingToSelectPossibleMatches.InnerText = language.get("lblStartTypingToSelectPossibleMatches");
 
                 HtmlElement lblStartTypingToSelectFromPossibleMatchesOrUseMatterId = webBrowser1.Document.GetElementById("lblStartTypingToSelectFromPossibleMatchesOrUseMatterId");
                 if (lblStartTypingToSelectFromPossibleMatchesOrUseMatterId != null)
-                    lblStartTypingToSelectFromPossibleMatchesOrUseMatterId.InnerText = _local.get("lblStartTypingToSelectFromPossibleMatchesOrUseMatterId");
+                    lblStartTypingToSelectFromPossibleMatchesOrUseMatterId.InnerText = language.get("lblStartTypingToSelectFromPossibleMatchesOrUseMatterId");
 
                 HtmlElement lblUserSemicolonsSeparatorToAddMultiEmails = webBrowser1.Document.GetElementById("lblUserSemicolonsSeparatorToAddMultiEmails");
                 if (lblUserSemicolonsSeparatorToAddMultiEmails != null)
-                    lblUserSemicolonsSeparatorToAddMultiEmails.InnerText = _local.get("lblUserSemicolonsSeparatorToAddMultiEmails");
+                    lblUserSemicolonsSeparatorToAddMultiEmails.InnerText = language.get("lblUserSemicolonsSeparatorToAddMultiEmails");
 
                 HtmlElement btnSaveAnother = webBrowser1.Document.GetElementById("btnSaveAnother");
                 if (btnSaveAnother != null)
-                    btnSaveAnother.InnerText = _local.get("btnSaveAnother");
+                    btnSaveAnother.InnerText = language.get("btnSaveAnother");
                 HtmlElement btnAddAnotherAddress = webBrowser1.Document.GetElementById("btnAddAnotherAddress");
                 if (btnAddAnotherAddress != null)
-                    btnAddAnotherAddress.InnerText = _local.get("btnAddAnotherAddress");
+                    btnAddAnotherAddress.InnerText = language.get("btnAddAnotherAddress");
             }
             catch (Exception ex)
             {
@@ -672,21 +670,21 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// </summary>
         public string additionalAddressTranslation(string label)
         {
-            Language _local = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
+            Language language = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
             switch (label)
             {
-                case "Address": return _local.get("Address");
-                case "City": return _local.get("city");
-                case "State": return _local.get("state");
-                case "Country": return _local.get("country");
-                case "Zip": return _local.get("zip");
-                case "Website": return _local.get("website");
-                case "Phone": return _local.get("phone");
-                case "Fax": return _local.get("fax");
-                case "Mobile": return _local.get("mobile");
-                case "Email": return _local.get("email");
-                case "smallEmail": return _local.get("lblUserSemicolonsSeparatorToAddMultiEmails");
-                case "remove": return _local.get("btnRemove");
+                case "Address": return language.get("Address");
+                case "City": return language.get("city");
+                case "State": return language.get("state");
+                case "Country": return language.get("country");
+                case "Zip": return language.get("zip");
+                case "Website": return language.get("website");
+                case "Phone": return language.get("phone");
+                case "Fax": return language.get("fax");
+                case "Mobile": return language.get("mobile");
+                case "Email": return language.get("email");
+                case "smallEmail": return language.get("lblUserSemicolonsSeparatorToAddMultiEmails");
+                case "remove": return language.get("btnRemove");
                 default: return label;
             }
         }

@@ -74,7 +74,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // This is set before the page is opened so its script can reach ScriptManager through
             // window.external.
             webBrowser1.ObjectForScripting = new ScriptManager(this);
-            var window = WaitWindow.Show(WorkerMethodGetCompanyData, "Please wait.....");
+            WaitWindow.Show(WorkerMethodGetCompanyData, "Please wait.....");
         }
 
         void WorkerMethodGetCompanyData(object sender, WaitWindowEventArgs e)
@@ -162,12 +162,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     btnMenu.Enabled = false;
                 }
             }
-            HtmlElement btnMenu1 = webBrowser1.Document.GetElementById("edit-issue-Cancel");
+            HtmlElement cancelButton = webBrowser1.Document.GetElementById("edit-issue-Cancel");
 
-            if (btnMenu1 != null)
+            if (cancelButton != null)
             {
                 // The page's Cancel button closes this window through a handler attached from C#.
-                btnMenu1.AttachEventHandler("onclick", delegate (object se, EventArgs ar)
+                cancelButton.AttachEventHandler("onclick", delegate (object se, EventArgs ar)
                 {
                     this.Close();
                 });
@@ -199,8 +199,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         private void Fill_Data()
         {
             LoadJsonData = @"{""result"":[";
-            JavaScriptSerializer j = new JavaScriptSerializer();
-            errors resultserror = j.Deserialize<errors>(jsondata);
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            errors resultserror = serializer.Deserialize<errors>(jsondata);
 
             string err = resultserror.error.ToString();
 
@@ -209,7 +209,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             if (err.Equals(""))
             {
                 string Json = Web.serializeJson(jsondata);
-                CompanySuccess addCompany = j.Deserialize<CompanySuccess>(Json);
+                CompanySuccess addCompany = serializer.Deserialize<CompanySuccess>(Json);
 
                 if (addCompany.data.Company_Legal_Types != null)
                 {
@@ -298,7 +298,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     this.Close();
 
-                    OTAMessageBoxWebForm otaWebFrom = new OTAMessageBoxWebForm(err.ToString(), MessageTypeEnum.error);
+                    OTAMessageBoxWebForm otaWebFrom = new OTAMessageBoxWebForm(err, MessageTypeEnum.error);
                     otaWebFrom.ShowDialog();
 
 
@@ -422,7 +422,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     // The body is handed to the worker through the dataToPost field, since the
                     // worker signature takes no request data.
-                    var window = WaitWindow.Show(WorkerMethodSaveCompanyData, "Please wait.....");
+                    WaitWindow.Show(WorkerMethodSaveCompanyData, "Please wait.....");
 
                 }
             }
@@ -503,10 +503,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                 if (!string.IsNullOrEmpty(CreateAnotherGlobal))
                                 {
                                     // show add new one
-                                    AddCompanyV8 addCompanyv7 = new AddCompanyV8(addNewCompany.data.company_id);
-                                    addCompanyv7.Show();
-                                    addCompanyv7.TopMost = true;
-                                    addCompanyv7.TopMost = false;
+                                    AddCompanyV8 addCompanyForm = new AddCompanyV8(addNewCompany.data.company_id);
+                                    addCompanyForm.Show();
+                                    addCompanyForm.TopMost = true;
+                                    addCompanyForm.TopMost = false;
                                 }
                                 else
                                 {
@@ -582,18 +582,17 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     lbCompanyLegalTypeElement.InnerText = language.get("company_legal_type");
 
 
-                // Despite the variable name, this sets the company group label.
-                HtmlElement lbNationalityElement = webBrowser1.Document.GetElementById("lblCompanyContainer");
-                if (lbNationalityElement != null)
-                    lbNationalityElement.InnerText = language.get("lblCompanyGroup");
+                HtmlElement lbCompanyContainerElement = webBrowser1.Document.GetElementById("lblCompanyContainer");
+                if (lbCompanyContainerElement != null)
+                    lbCompanyContainerElement.InnerText = language.get("lblCompanyGroup");
 
                 HtmlElement lblmoreElement = webBrowser1.Document.GetElementById("lblmore");
                 if (lblmoreElement != null)
                     lblmoreElement.InnerText = language.get("more");
 
-                HtmlElement lbNationalityElement1 = webBrowser1.Document.GetElementById("lblNationality");
-                if (lbNationalityElement1 != null)
-                    lbNationalityElement1.InnerText = language.get("nationality");
+                HtmlElement lbNationalityElement = webBrowser1.Document.GetElementById("lblNationality");
+                if (lbNationalityElement != null)
+                    lbNationalityElement.InnerText = language.get("nationality");
 
                 HtmlElement lbAddress1Element = webBrowser1.Document.GetElementById("lblAddress1");
                 if (lbAddress1Element != null)
@@ -729,7 +728,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // under its own label.
                     if (webBrowser1.Document != null)
                     {
-                        var setHint = webBrowser1.Document.InvokeScript("setAutoCompleteHint", new object[] { "select-statType", language.get("start_typing"), null });
+                        webBrowser1.Document.InvokeScript("setAutoCompleteHint", new object[] { "select-statType", language.get("start_typing"), null });
                     }
                 }
                 catch (Exception ex)

@@ -1,4 +1,3 @@
-using System.Security.Permissions;
 namespace OutlookAddInApp4LegalV._1._0._0
 {
     using App4legal.Model.Classes;
@@ -77,7 +76,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         #region Global Needed var declarations
-        private App4legal.Model.Classes.Cases res;
+        private App4legal.Model.Classes.Cases linkedCases;
         private String ListOfCases;
         private Language lang;
         private string dataToPostAddCaseGL, DueDate, CasePriority;
@@ -93,7 +92,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         private System.ComponentModel.BackgroundWorker backgroundWorker1;
 
         /// <summary>
-        /// Leaves the result null, so the window shows the "no related matter" card.
+        /// Leaves linkedCases null, so the window shows the "no related matter" card.
         /// </summary>
         public LinkedCasesListWeb()
         {
@@ -103,7 +102,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             InitializeComponent();
         }
 
-        public LinkedCasesListWeb(App4legal.Model.Classes.Cases _res)
+        public LinkedCasesListWeb(App4legal.Model.Classes.Cases linkedCases)
         {         
             this.ListOfCases = string.Empty;
             lang = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
@@ -112,7 +111,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // Keeps the designer title "Related" when the language file has no label.
             if (string.IsNullOrEmpty(lang.get("label_activity")) == false)
             { this.Text = lang.get("label_activity"); }
-            this.res = _res;           
+            this.linkedCases = linkedCases;           
         }
 
         private void LinkedCasesListWeb_Load(object sender, EventArgs e)
@@ -133,28 +132,27 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
 
-                string result = string.Empty;
-                // A null result shows the "no related matter" card. An empty list adds no cards at
-                // all.
-                if (this.res != null)
+                // A null linkedCases shows the "no related matter" card. An empty list adds no cards
+                // at all.
+                if (this.linkedCases != null)
                 {
 
-                    if (this.res.data.Count > 0)
+                    if (this.linkedCases.data.Count > 0)
                     {
                         // Reverses the caller's list in place, so entries are shown in the
                         // opposite order from how they arrived.
-                        this.res.data.Reverse();
+                        this.linkedCases.data.Reverse();
                         int i = 1;
-                        foreach (var kv in this.res.data)
+                        foreach (var linkedCase in this.linkedCases.data)
                         {
                             // Backslashes become forward slashes so the path works as an image
                             // source.
-                            string imgHref = (ThisAddIn.WebResourcePath + "/aui/images/" + kv.type + ".png")
+                            string imgHref = (ThisAddIn.WebResourcePath + "/aui/images/" + linkedCase.type + ".png")
                         .Replace("\\", "/");
-                            string caseName = kv.id;
+                            string caseName = linkedCase.id;
                             // Falls back to the text before the first colon of the name. "AB-12:
                             // Lease" gives "AB-12", and a name with no colon is used whole.
-                            if (string.IsNullOrEmpty(caseName)) caseName = kv.name.Split(':')[0];
+                            if (string.IsNullOrEmpty(caseName)) caseName = linkedCase.name.Split(':')[0];
 
                             string case_data = string.Empty;
 
@@ -168,7 +166,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             // The type check ignores case and surrounding spaces. Any type other
                             // than "task" is fetched from the cases endpoint and read from
                             // caseValues.
-                            if (kv.type.ToLower().Trim() == "task")
+                            if (linkedCase.type.ToLower().Trim() == "task")
                             {
                                 // A failed request or unexpected JSON jumps to the catch block.
                                 // That appends the error card after any cards already built.
@@ -222,7 +220,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             {
                                 FormModified = CreatedOn;
                             }
-                            string caseUrl = kv.url;
+                            string caseUrl = linkedCase.url;
                            
                             if (caseUrl != null && caseUrl.Contains("https://www.jalretec.com/site"))
                             {
@@ -236,7 +234,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                             // The subject arrives URL-encoded and is decoded before being
                             // HTML-encoded for display.
-                            string casesubject = HttpUtility.UrlDecode(kv.subject);
+                            string casesubject = HttpUtility.UrlDecode(linkedCase.subject);
 
                             // Every value placed here is HTML-encoded because the block is
                             // inserted through InnerHtml. The anchor's name holds the link that
@@ -258,11 +256,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 CLogger.WriteLog(ELogLevel.ERROR, "Getting related Cases Error: " + ex.Message.ToString());
               ListOfCases += "<div class=\"card\"><div class=\"card-body\">   <div class=\"row\" style=\"padding:0.3rem;\"><div class=\"col-sm-12\" style=\"color: red;\">" +searchingError+ " </div></div></div></div><br>";
             }
-            string aspxFile = OutlookAddInApp4LegalV._1._0._0.Properties.Resources.LinkedCases;
+            string pageHtml = OutlookAddInApp4LegalV._1._0._0.Properties.Resources.LinkedCases;
             // Overwrites the page file from the embedded resource on every load. The list is
             // injected only later, in DocumentCompleted, so ListOfCases must be complete before
             // this navigation.
-            System.IO.File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\Linked Cases.html", aspxFile);
+            System.IO.File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\Linked Cases.html", pageHtml);
             this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\Linked Cases.html")));
         }
 
@@ -287,12 +285,12 @@ WebBrowserDocumentCompletedEventArgs e)
             string imagePath = ThisAddIn.WebResourcePath
             .Replace("\\", "/");
 
-            HtmlElement elem = webBrowser1.Document
+            HtmlElement imgHeader = webBrowser1.Document
                 .GetElementById("ImgHeader");
-            if (elem != null)
+            if (imgHeader != null)
             {
 
-                elem.SetAttribute("src", imagePath + "/aui/images/CompaniesHeader.png");
+                imgHeader.SetAttribute("src", imagePath + "/aui/images/CompaniesHeader.png");
             }
 
             // The page elements only exist once the document has finished loading. That is why the
@@ -375,11 +373,11 @@ WebBrowserDocumentCompletedEventArgs e)
         {
             try
             {
-                HtmlElement itmLogOutLnk = webBrowser1.Document.GetElementById("header-wrap");
-                if (itmLogOutLnk != null)
+                HtmlElement headerWrap = webBrowser1.Document.GetElementById("header-wrap");
+                if (headerWrap != null)
                 {
 
-                    itmLogOutLnk.AttachEventHandler("onmousedown", (se, ar) =>
+                    headerWrap.AttachEventHandler("onmousedown", (se, ar) =>
                     {
 
                         this.MoveWindow();

@@ -44,74 +44,74 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 
 			public string MethodScriptGetEmailContent()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getEmailContent();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getEmailContent();
 			}
 			
 			public string MethodScriptGetOpenEmailContent()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getOpenEmailContent();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getOpenEmailContent();
 			}
 			
 			public string MethodScriptGetEmailAttachments()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getEmailAttachmentsFromDirectory();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getEmailAttachmentsFromDirectory();
 			}
 			
 			public bool MethodScriptIsReplyOrComposeEmail()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.isReplyOrComposeEmail();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.isReplyOrComposeEmail();
 			}
 			
 			public string MethodScriptGetCurrentUserInfo()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.GetCurrentUserInfo();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.GetCurrentUserInfo();
 			}
 			
 			public void MethodScriptSetOutlookTheme(string newTheme)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.setOutlookTheme(newTheme);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.setOutlookTheme(newTheme);
 			}
 
 			public void MethodScriptSetThemeVersion(string themeVersion)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.setThemeVersion(themeVersion);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.setThemeVersion(themeVersion);
 			}
 
 			public void MethodScriptSetThemeObject(string themeObj)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.setThemeObject(themeObj);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.setThemeObject(themeObj);
 			}
 
 			public void MethodScriptSetSavedTimer(string timerValue)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.setSavedTimer(timerValue);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.setSavedTimer(timerValue);
 			}
 			
 			public string MethodScriptGetActivitiesComposeEmail()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getActivitiesComposeEmail();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getActivitiesComposeEmail();
 			}
 			
 			public void MethodScriptCloseTaskPane()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.closeTaskPane();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.closeTaskPane();
 			}
 
 			public void MethodScriptAccessContacts()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.AccessContacts();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.AccessContacts();
 			}
 
 			/// <summary>
@@ -140,62 +140,62 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 			
 			public string MethodScriptGetAppVersion()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getAppVersion();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getAppVersion();
 			}
 			
 			public string MethodScriptDeleteAllActivities(string emailType = null)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.deleteAllActivities(emailType);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.deleteAllActivities(emailType);
 			}
 			
 			public string MethodScriptAddAttachmentFromFile(string fileName, string fileBase64)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.AddAttachmentFromFile(fileName, fileBase64);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.AddAttachmentFromFile(fileName, fileBase64);
 			}
 
 			public string MethodScriptGetAppNewVersion()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getAppNewVersion();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getAppNewVersion();
 			}
 
 			public string MethodScriptUploadEmailAttachments(string data)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.uploadEmailAttachments(data);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.uploadEmailAttachments(data);
 			}
 
 			public string MethodScriptGetZipLoggersFile(string clientLogs)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.zipLoggersFile(clientLogs);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.zipLoggersFile(clientLogs);
 			}
 
 			public string MethodScriptGetZipLoggersFileToBlob(string clientLogs)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.zipLoggersFileToBlob(clientLogs);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.zipLoggersFileToBlob(clientLogs);
 			}
 
 			public string MethodScriptGetSelectedTextFromEmail()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getSelectedTextFromEmail();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getSelectedTextFromEmail();
 			}
 			
 			public void MethodScriptTagEmail(string data, string emailType = null)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.TagEmail(data, emailType);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.TagEmail(data, emailType);
 			}
 
 			public void MethodScriptTagOpenEmailInThread(string data)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.TagOpenEmailInThread(data);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.TagOpenEmailInThread(data);
 			}
 
 			/// <summary>
@@ -208,99 +208,99 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 
 			public void MethodScriptRemoveRulesData(string ruleGuid)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.removeRulesData(ruleGuid);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.removeRulesData(ruleGuid);
 			}
 
 			
 			public string MethodScriptgGettAppPreferences()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getAppPreferences();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getAppPreferences();
 			}
 
 			public string MethodScriptGetEmailContentA()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getEmailContent();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getEmailContent();
 			}
 
 			public void MethodScriptGetParamsFromReactJs(string page)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.getParamsFromReactJs(page);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.getParamsFromReactJs(page);
 			}
 
 			public void MethodScriptOpenSSoLoginScreen(string url)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.openSSoLoginScreen(url);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.openSSoLoginScreen(url);
 			}
 			
 			public string MethodScriptCheckForUpdates()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.checkForUpdate();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.checkForUpdate();
 			}
 
 			public bool MethodScriptAddSettingsEmailRules(string newRule)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.setRulesData(newRule);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.setRulesData(newRule);
 			}
 
 			public string MethodScriptGetSettingsEmailRules()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getRulesData();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getRulesData();
 			}
 
 			public bool MethodScriptIsUpdatesAvailable()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.isSystemUpdateAvailable();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.isSystemUpdateAvailable();
 			}
 
 			public void MethodScriptStartDownloadingNewVersion()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.startDownloadingNewVersion();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.startDownloadingNewVersion();
 			}
 
 			public void MethodScriptgSetUploadEmailAttachmentInAutoMatedRulesData(string data)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.setUploadEmailAttachmentInAutoMatedRulesData(data);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.setUploadEmailAttachmentInAutoMatedRulesData(data);
 			}
                              
 			public string MethodScriptGetActivities(string emailType = null)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getActivities(emailType);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getActivities(emailType);
 			}
 
 			public string MethodScriptGetLatestActivity(string emailType = null)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getLatestActivity(emailType);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getLatestActivity(emailType);
 			}
 
 			public string MethodScriptDetActivitiesFromOpenEmail()
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getActivitiesFromOpenEmail();
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getActivitiesFromOpenEmail();
 			}
 
 			public void MethodScriptgSetAppPreferences(string data)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.setAppPreferences(data);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.setAppPreferences(data);
 			}
 
 			public void MethodScriptgSetLanguageSelected(string lang)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				v8Scripted.setLanguageSelected(lang);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				dotnetInterop.setLanguageSelected(lang);
 			}
 			
 			public void MethodScriptRefreshToken(string jsonString)
@@ -312,12 +312,11 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 			
 			public void MethodScriptgLogin(string webMessageAsJson)
 			{
-				var messageAsJson = webMessageAsJson;
 				// IsNullOrWhiteSpace already covers null and empty. Any backEndResponse other than
 				// "loggedIn-Successfully" is ignored.
-				if (!string.IsNullOrEmpty(messageAsJson) && !string.IsNullOrWhiteSpace(messageAsJson))
+				if (!string.IsNullOrEmpty(webMessageAsJson) && !string.IsNullOrWhiteSpace(webMessageAsJson))
 				{
-					dynamic responseMessageObj = JsonConvert.DeserializeObject(messageAsJson);
+					dynamic responseMessageObj = JsonConvert.DeserializeObject(webMessageAsJson);
 
 					if (responseMessageObj.backEndResponse == "loggedIn-Successfully")
 					{
@@ -339,28 +338,28 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 
 			public string MethodScriptGetEmailAsAttachmentFromDirectory(string emailType = null)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getEmailAsAttachmentFromDirectory(emailType);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getEmailAsAttachmentFromDirectory(emailType);
 			}
 
 			public string MethodScriptGetSelectedEmailsFromDirectory(string emailType = null)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.getSelectedEmailsFromDirectory(emailType);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.getSelectedEmailsFromDirectory(emailType);
 			}
 
 			
 			public string MethodScriptDeleteActivity(string activityId, string emailType = null)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.deleteActivity(activityId, emailType);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.deleteActivity(activityId, emailType);
 			}
 
 			
 			public bool MethodScriptOpenURL(string url)
 			{
-				DomManipulationDotnetInterop v8Scripted = new DomManipulationDotnetInterop();
-				return v8Scripted.openUrlInDefaultBrowser(url);
+				DomManipulationDotnetInterop dotnetInterop = new DomManipulationDotnetInterop();
+				return dotnetInterop.openUrlInDefaultBrowser(url);
 			}
 		}
 
@@ -375,7 +374,7 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 		private static MyBrowser webBrowser1;
 		public static WebView2 webView21;
 
-		static System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
+		static System.Windows.Forms.Timer clickResetTimer = new System.Windows.Forms.Timer();
 		private string navigateTaskPaneUrl = string.Empty;
 
 
@@ -999,11 +998,11 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 				if (!oneTimeClick)
 				{
 					oneTimeClick = true;
-					t.Enabled = true;
-					t.Interval = 5000;
+					clickResetTimer.Enabled = true;
+					clickResetTimer.Interval = 5000;
 					// Tick is added again each time oneTimeClick is reset. Every added handler
 					// only sets counter to 0.
-					t.Tick += new EventHandler(t_Tick);
+					clickResetTimer.Tick += new EventHandler(clickResetTimer_Tick);
 				}
 
 			}
@@ -1012,7 +1011,7 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
 		}
 
 		private bool oneTimeClick = false;
-		static public void t_Tick(object sender, EventArgs e)
+		static public void clickResetTimer_Tick(object sender, EventArgs e)
 		{
 			counter = 0;
 		}
