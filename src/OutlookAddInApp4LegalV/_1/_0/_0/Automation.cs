@@ -148,14 +148,14 @@ namespace Automation
         }
 
         protected abstract string NewAppApi { get; }
-        protected abstract string Flag { get; }
+        protected abstract string LitigationFlag { get; }
         protected abstract string TagType { get; }
 
         public void CreateNewMatter()
         {
             try
             {
-                string body = ThisAddIn.IsNewWebApp ? string.Empty : "channel=outlook&litigationFlag=" + Flag + "&";
+                string body = ThisAddIn.IsNewWebApp ? string.Empty : "channel=outlook&litigationFlag=" + LitigationFlag + "&";
                 body += "subject=" + HttpUtility.UrlEncode(matter.subject ?? string.Empty)
                     + AutomationRecord.Part("description", matter.description)
                     + AutomationRecord.Part("case_type_id", matter.case_type_id)
@@ -183,7 +183,7 @@ namespace Automation
     {
         public LitigationMatter(MatterClass matter, Outlook.MailItem mail) : base(matter, mail) { }
         protected override string NewAppApi => "modules/api/cases/add_litigation";
-        protected override string Flag => "litigation";
+        protected override string LitigationFlag => "litigation";
         protected override string TagType => "Litigation";
     }
 
@@ -191,7 +191,7 @@ namespace Automation
     {
         public CorporateMatter(MatterClass matter, Outlook.MailItem mail) : base(matter, mail) { }
         protected override string NewAppApi => "modules/api/cases/add_legal_matter";
-        protected override string Flag => "corporate";
+        protected override string LitigationFlag => "corporate";
         protected override string TagType => "LegalMatter";
     }
 }

@@ -563,11 +563,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// Writes the signed-in user's picture as aui/images/ProfileImage.&lt;type&gt; and stores
         /// the type in Config ImageFormat. A type that would leave that folder is ignored.
         /// </summary>
-        public static void SaveProfileImage(Success s)
+        public static void SaveProfileImage(Success login)
         {
             try
             {
-                string type = s.data.profilePicture.type;
+                string type = login.data.profilePicture.type;
                 string folder = Path.GetFullPath(Path.Combine(ThisAddIn.WebResourcePath, "aui", "images"));
                 string file = Path.GetFullPath(Path.Combine(folder, "ProfileImage." + type));
                 if (!string.Equals(Path.GetDirectoryName(file), folder, StringComparison.OrdinalIgnoreCase))
@@ -575,7 +575,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     return;
                 }
                 Directory.CreateDirectory(folder);
-                File.WriteAllBytes(file, Convert.FromBase64String(s.data.profilePicture.content));
+                File.WriteAllBytes(file, Convert.FromBase64String(login.data.profilePicture.content));
                 XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "ImageFormat", type, false);
             }
             catch (Exception ex)

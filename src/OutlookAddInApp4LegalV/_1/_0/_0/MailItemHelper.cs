@@ -93,11 +93,11 @@ namespace A4O_MailItem_Class
             }
         }
 
-        public static Tuple<bool, List<requestResponseObj>> addMailItemSelected(List<Outlook.MailItem> mails, string cpParam, string note, string caseId, List<VA> ext, WebBrowser wb)
+        public static Tuple<bool, List<requestResponseObj>> addMailItemSelected(List<Outlook.MailItem> mails, string customerPortalParam, string note, string caseId, List<VA> externalAttachments, WebBrowser wb)
         {
             bool allOk = true;
             List<requestResponseObj> responses = new List<requestResponseObj>();
-            Helpers h = new Helpers();
+            Helpers helpers = new Helpers();
             string baseUrl = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false);
             bool emailNote = Helpers.IsNewerVersion("7.6", XMLParser.ReadTextNode(ThisAddIn.Versions, "App4legalVersion", false));
             foreach (Outlook.MailItem mail in CheckedMails(mails, wb))
@@ -107,13 +107,13 @@ namespace A4O_MailItem_Class
                 {
                     DeleteFilesInTempDirectory();
                     Helpers.SaveEmailAsAttachmentWeb(mail);
-                    Helpers.SaveExternalAttachmentsWeb(ext);
-                    string fields = "&comment=" + Environment.NewLine + HttpUtility.UrlEncode(note) + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + cpParam + "&case_id=" + caseId;
+                    Helpers.SaveExternalAttachmentsWeb(externalAttachments);
+                    string fields = "&comment=" + Environment.NewLine + HttpUtility.UrlEncode(note) + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + customerPortalParam + "&case_id=" + caseId;
                     string data;
                     if (emailNote)
                     {
                         fields += "&email_to=" + (string.IsNullOrEmpty(mail.To) ? "Unknown" : HttpUtility.UrlEncode(mail.To));
-                        fields += "&email_from=" + HttpUtility.UrlEncode(h.GetSenderSMTPAddress(mail));
+                        fields += "&email_from=" + HttpUtility.UrlEncode(helpers.GetSenderSMTPAddress(mail));
                         fields += "&email_from_name=" + HttpUtility.UrlEncode(mail.SenderName);
                         fields += "&email_date=" + mail.ReceivedTime.ToString("yyyy-MM-dd HH:mm:ss");
                         fields += "&email_subject=" + HttpUtility.UrlEncode(Helpers.getValidSubjectName(mail));

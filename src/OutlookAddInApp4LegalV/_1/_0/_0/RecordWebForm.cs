@@ -229,8 +229,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     Web.sentRequestToPostFormDataANDMultipleFiles(Url + uploadApi, dir, uploadFields);
                 }
-                string s = HttpUtility.UrlEncode(subject);
-                string json = "{\"id\": \"" + id + "\",\"subject\":\"" + s + "\",\"url\":\"" + url + "\",\"name\":\"" + id + ":" + s + "\",\"type\":\"" + tagType + "\"}";
+                string encodedSubject = HttpUtility.UrlEncode(subject);
+                string json = "{\"id\": \"" + id + "\",\"subject\":\"" + encodedSubject + "\",\"url\":\"" + url + "\",\"name\":\"" + id + ":" + encodedSubject + "\",\"type\":\"" + tagType + "\"}";
                 Helpers.SetOTJMailIcon(itemGL);
                 Helpers.AddUserProperty(itemGL, "OTACases", json);
                 RunOnUi(() =>
