@@ -212,7 +212,8 @@ public class AccountSettingsTests : AccountTestBase
         var earlier = Application.OpenForms.OfType<OTAUpdateMessageBoxWebForm>().ToList();
         SignIn();
         f.Host.AddIn.ThisAddInStartup();
-        Func<Form> prompt = () => Application.OpenForms.OfType<OTAUpdateMessageBoxWebForm>().Except(earlier).FirstOrDefault(p => p.IsHandleCreated);
+        // Mono marks the handle created before it records the creating thread; until then Invoke runs inline.
+        Func<Form> prompt = () => Application.OpenForms.OfType<OTAUpdateMessageBoxWebForm>().Except(earlier).FirstOrDefault(p => p.IsHandleCreated && p.InvokeRequired);
         AddInFixture.Wait(() => prompt() != null, 30);
         Assert.Same(f.UiThread, prompt().Invoke((Func<System.Threading.Thread>)(() => System.Threading.Thread.CurrentThread)));
     }
