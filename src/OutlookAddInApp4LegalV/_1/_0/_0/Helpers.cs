@@ -129,6 +129,21 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
+        /// Every element XMLParser.CreateXMLConfig writes at the top of Config.xml, with its default.
+        /// </summary>
+        internal static readonly string[][] ConfigDefaults =
+        {
+            new[] { "App4LegalURL", "http://" }, new[] { "OTAUpdateUrl", "" },
+            new[] { "AttachmentsTemporaryDirectoryPath", "" }, new[] { "App4LegalLogFile", "" },
+            new[] { "FTP", "" }, new[] { "FTPU", "" }, new[] { "FTPState", "" }, new[] { "FTPP", "" },
+            new[] { "OTAStatus", "0" }, new[] { "reactApp", "0" },
+            new[] { "includeEmailHeaderAndTimeStamp", "no" }, new[] { "includeEmailAttachmentInAutomatedRules", "no" },
+            new[] { "outlookTheme", "light" }, new[] { "themeVersion", "" }, new[] { "themeObj", "" },
+            new[] { "saved-timer", "" }, new[] { "SelectedLanguage", "" }, new[] { "webView2Rendering", "no" },
+            new[] { "HostedAppURL", "" }, new[] { "ImageFormat", "" }, new[] { "CloudSignInURL", "" }
+        };
+
+        /// <summary>
         /// Adds to the existing Config.xml every element XMLParser.CreateXMLConfig writes that the
         /// file lacks (with the same defaults), since ChangeXmlNode cannot create elements, and
         /// points the path elements at the current folders.
@@ -141,18 +156,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(ThisAddIn.pathConfigFile);
                 XmlElement root = xmlDoc.DocumentElement;
-                string[][] defaults =
-                {
-                    new[] { "App4LegalURL", "http://" }, new[] { "OTAUpdateUrl", "" },
-                    new[] { "AttachmentsTemporaryDirectoryPath", "" }, new[] { "App4LegalLogFile", "" },
-                    new[] { "FTP", "" }, new[] { "FTPU", "" }, new[] { "FTPState", "" }, new[] { "FTPP", "" },
-                    new[] { "OTAStatus", "0" }, new[] { "reactApp", "0" },
-                    new[] { "includeEmailHeaderAndTimeStamp", "no" }, new[] { "includeEmailAttachmentInAutomatedRules", "no" },
-                    new[] { "outlookTheme", "light" }, new[] { "themeVersion", "" }, new[] { "themeObj", "" },
-                    new[] { "saved-timer", "" }, new[] { "SelectedLanguage", "" }, new[] { "webView2Rendering", "no" },
-                    new[] { "HostedAppURL", "" }, new[] { "ImageFormat", "" }, new[] { "CloudSignInURL", "" }
-                };
-                foreach (string[] node in defaults)
+                foreach (string[] node in ConfigDefaults)
                 {
                     EnsureXmlNode(xmlDoc, root, node[0], node[1]);
                 }

@@ -213,8 +213,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
             FTPPNode.AppendChild(xmlDoc.CreateTextNode(ReadTextNode(ThisAddIn.pathConfigFile, "FTPP", false)));
             rootNode.AppendChild(FTPPNode);
             //Carry over the other settings
-            foreach (string name in new[] { "OTAUpdateUrl", "OTAStatus", "reactApp", "includeEmailHeaderAndTimeStamp", "includeEmailAttachmentInAutomatedRules", "outlookTheme", "themeVersion", "themeObj", "saved-timer", "SelectedLanguage", "webView2Rendering", "HostedAppURL", "ImageFormat", "CloudSignInURL" })
+            foreach (string[] setting in Helpers.ConfigDefaults)
             {
+                string name = setting[0];
+                if (xmlDoc.GetElementsByTagName(name).Count > 0) continue;
                 string text = ReadTextNode(ThisAddIn.pathConfigFile, name, false);
                 if (text == null) continue;
                 XmlNode node = xmlDoc.CreateElement(name);
